@@ -13,7 +13,7 @@ public class InventoryItemUI : MonoBehaviour, IPointerEnterHandler, IPointerExit
     public Color selectedOutlineColor = Color.yellow;
     public Vector2 outlineThickness = new Vector2(3f, -3f); // Tady si v Inspectoru nastavíš tloušťku (X, Y)
 
-    private Outline iconOutline; // Obrys ikony, přidaný za běhu
+    private UnityEngine.UI.Outline iconOutline; // Obrys ikony, přidaný za běhu
 
     private InventoryItemData itemData;
     private InventoryItem dragComponent;
@@ -40,10 +40,10 @@ public class InventoryItemUI : MonoBehaviour, IPointerEnterHandler, IPointerExit
 
             // The outline is reused if the prefab already has one, so a repeated Setup never
             // stacks outlines.
-            iconOutline = itemIcon.gameObject.GetComponent<Outline>();
+            iconOutline = itemIcon.gameObject.GetComponent<UnityEngine.UI.Outline>();
             if (iconOutline == null)
             {
-                iconOutline = itemIcon.gameObject.AddComponent<Outline>(); // Přidáme obrys k ikoně, pokud tam není
+                iconOutline = itemIcon.gameObject.AddComponent<UnityEngine.UI.Outline>(); // Přidáme obrys k ikoně, pokud tam není
             }
             iconOutline.effectDistance = outlineThickness; // Nastavíme síťce tloušťku
             iconOutline.enabled = false; // A skryjeme ji (důležité!)
