@@ -116,10 +116,13 @@ public class PlayerInteract : MonoBehaviour
             hitStationary == null && hitDoor == null && hitMirror == null && hitGramophone == null)
         {
             ManageHighlight(ref currentHighlighter, hitHighlighter);
+            // Křížek ukáže ikonu interakce i nad objektem, který má jen monolog
+            if (CrosshairController.Instance != null) CrosshairController.Instance.SetInteractIcon(hitMonologue != null);
         }
         else
         {
             ManageHighlight(ref currentHighlighter, (ObjectHighlighter)null);
+            if (CrosshairController.Instance != null) CrosshairController.Instance.SetInteractIcon(true);
         }
 
         // No highlight callbacks exist for monologues, so it is just replaced.

@@ -9,7 +9,15 @@ using Xunit;
 /// <summary>Each test starts from a fresh engine stand-in; helpers build the plain objects a scene would hold.</summary>
 public abstract class GameTest : IDisposable
 {
-    protected GameTest() { Engine.Reset(); Engine.LogWriter = null; }
+    protected GameTest()
+    {
+        Engine.Reset();
+        Engine.LogWriter = null;
+        // The game's statics (singletons, once-per-run flags) all start at their defaults, as in a fresh run.
+        foreach (Type t in typeof(PlayerState).Assembly.GetTypes())
+            foreach (var f in t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+    }
     public void Dispose() => Engine.Reset();
 
     protected static T Add<T>(string name, Transform parent = null) where T : Component
