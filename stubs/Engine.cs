@@ -43,6 +43,7 @@ namespace UnityEngine
             QuitRequested = false; OpenedUrls.Clear(); Log.Clear(); Errors.Clear();
             Time.Reset(); Input.Reset(); PlayerPrefs.DeleteAll(); Cursor.Reset(); Screen.Reset();
             AudioListener.volume = 1f; AudioListener.pause = false;
+            AudioSource.clipsPlayedAtPoint.Clear(); AudioSource.pointsPlayedAt.Clear(); AudioSource.volumesPlayedAtPoint.Clear();
         }
 
         // ---------- scenes and building ----------
