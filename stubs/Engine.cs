@@ -71,7 +71,7 @@ namespace UnityEngine
             finally { s_building--; }
             if (s_building == 0)
                 foreach (GameObject go in s_objects.ToArray())
-                    if (!before.Contains(go) && go.m_transform.m_parent == null) Activate(go);
+                    if (!before.Contains(go) && (go.m_transform.m_parent == null || before.Contains(go.m_transform.m_parent.m_gameObject))) Activate(go);
         }
 
         // ---------- frames ----------
