@@ -24,8 +24,8 @@ public class GramophoneInteract : MonoBehaviour
     // Pomocné proměnné pro pamatování původních nastavení
     private float originalBgmVolume;
     /// <summary>
-    /// Indexed in parallel with ambientAudios. Volumes are captured once in Start, so changes made
-    /// at runtime are lost on restore.
+    /// Indexed in parallel with ambientAudios. Volumes are captured again each time the record starts,
+    /// so volumes set at runtime (the intro's fade-in) are the ones restored.
     /// </summary>
     private float[] originalAmbientVolumes;
     private bool isPlaying = false;
@@ -93,6 +93,7 @@ public class GramophoneInteract : MonoBehaviour
             {
                 if (ambientAudios[i] != null)
                 {
+                    originalAmbientVolumes[i] = ambientAudios[i].volume;
                     ambientAudios[i].volume = duckedVolume;
                 }
             }
