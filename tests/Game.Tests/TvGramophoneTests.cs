@@ -95,6 +95,7 @@ public class TvGramophoneTests : GameTest
             tv.transform.position = new Vector3(0, 0, -5);
             tv.tvAudioSource = tvSound = tv.gameObject.AddComponent<AudioSource>();
             tvSound.clip = Clip("News", 60);
+            tv.screenRenderer = tv.gameObject.AddComponent<MeshRenderer>();
             intro.tvScript = tv;
 
             gramophone = Interactable<GramophoneInteract>("Gramophone", "Gramofon", new Vector3(0, 1.7f, 2));
