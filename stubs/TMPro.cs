@@ -31,13 +31,16 @@ namespace TMPro
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         public SubmitEvent onSubmit = new SubmitEvent();
         public SubmitEvent onEndEdit = new SubmitEvent();
+        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
         public int characterLimit;
+        /// <summary>Set in the scene; with MultiLineNewline, Enter types a line break instead of submitting.</summary>
+        public LineType lineType;
         public CharacterValidation characterValidation;
 
         [SerializeField] TMP_Text m_TextComponent;
         string m_text = "";
         int m_caret;
-        bool m_focused;
+        bool m_focused, m_activateNext;
 
         public bool isFocused => m_focused;
 
@@ -82,10 +85,18 @@ namespace TMPro
             set { m_TextComponent = value; if (value != null) value.text = m_text; }
         }
 
-        /// <summary>Focuses the field at once (and selects it in the EventSystem), if it is active and interactable.</summary>
+        /// <summary>As in TMP: asks for focus if the field is active and interactable; it takes it (and the EventSystem selection) in its next LateUpdate.</summary>
         public void ActivateInputField()
         {
             if (!isActiveAndEnabled || !IsInteractable()) return;
+            m_activateNext = true;
+        }
+
+        protected virtual void LateUpdate()
+        {
+            if (!m_activateNext) return;
+            m_activateNext = false;
+            if (m_focused) return;
             m_focused = true;
             m_caret = m_text.Length;
             EventSystem es = EventSystem.current;
@@ -127,7 +138,12 @@ namespace TMPro
                     else if (Accepts(c)) text = m_text + c;
                 }
             }
-            if (m_focused && (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)))
+            bool enter = Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter);
+            if (m_focused && enter && lineType == LineType.MultiLineNewline)
+            {
+                if (characterLimit <= 0 || m_text.Length < characterLimit) text = m_text + "\n";
+            }
+            else if (m_focused && enter)
             {
                 // Unfocused before the callbacks, so a listener may focus the field again.
                 m_focused = false;
