@@ -34,6 +34,46 @@ public class RoomPuzzleTests : GameTest
 
     bool Says(string line) => Engine.RunUntil(() => subtitle.text == line, 10f);
 
+    InventoryManager inv;
+
+    /// <summary>The inventory panel; its slot prefab is a clickable Image with InventoryItemUI and an icon carrying InventoryItem.</summary>
+    void Inventory(Transform canvas)
+    {
+        var panel = new GameObject("Inventory", typeof(RectTransform));
+        panel.transform.SetParent(canvas, false);
+        inv = panel.AddComponent<InventoryManager>();
+        inv.itemsContainer = inv.transform;
+        var slot = new GameObject("SlotPrefab", typeof(RectTransform));
+        slot.AddComponent<Image>();
+        var ui = slot.AddComponent<InventoryItemUI>();
+        var icon = new GameObject("Icon", typeof(RectTransform));
+        icon.transform.SetParent(slot.transform, false);
+        ui.itemIcon = icon.AddComponent<Image>();
+        ui.itemIcon.raycastTarget = false;
+        ui.itemIcon.gameObject.AddComponent<InventoryItem>();
+        inv.itemSlotPrefab = slot;
+    }
+
+    /// <summary>Gives the player an item (asset name = item name) and returns its slot, moved to a screen x.</summary>
+    GameObject Give(string name, float x = 960)
+    {
+        var data = ScriptableObject.CreateInstance<InventoryItemData>();
+        data.name = data.itemName = name;
+        inv.AddItem(data);
+        GameObject slot = inv.transform.Find(name).gameObject;
+        slot.transform.position = new Vector3(x, 700, 0);
+        return slot;
+    }
+
+    /// <summary>The player (PlayerInteract) with the main camera as its child, looking along +z.</summary>
+    static Camera Player()
+    {
+        var player = Add<PlayerInteract>("Player");
+        var cam = Add<Camera>("Camera", player.transform);
+        cam.gameObject.tag = "MainCamera";
+        return cam;
+    }
+
     [Fact]
     public void CipherNoteTakesTheSecretAndRemembersTheTypedText()
     {
@@ -79,5 +119,57 @@ public class RoomPuzzleTests : GameTest
         Engine.Click();
         Assert.Equal("hiyou", PlayerPrefs.GetString("CipherSavedText"));
         Assert.Equal("H I    Y O U ", game.visibleText.text);
+    }
+
+    [Fact]
+    public void CloseUpViewOpensThePizzaLidAndShowsTheRazorBlade()
+    {
+        Camera cam = null; Transform lid = null, pizza = null, view = null;
+        Engine.Build(() =>
+        {
+            Transform canvas = Canvas();
+            Mono(canvas);
+            Inventory(canvas);
+            cam = Player();
+            var box = Prop<StationaryInteract>("PizzaBox", new Vector3(0, 0, 2), "Stationary");
+            box.gameObject.AddComponent<PizzaBoxInteract>();
+            view = box.viewPosition = new GameObject("View").transform;
+            view.position = new Vector3(10, 0, 0);
+            lid = Prop<PizzaLid>("Lid", new Vector3(10, 0, 2)).transform;
+            pizza = Prop<PoisonedPizza>("Pizza", new Vector3(10, -1.2f, 2)).transform;
+        });
+        Cursor.lockState = CursorLockMode.Locked;
+        Engine.Step();
+
+        Engine.Click();
+        Engine.Run(0.6f);
+        Assert.Equal(view.position, cam.transform.position);
+        Assert.Equal(CursorLockMode.None, Cursor.lockState);
+
+        void DragUp(float pixels)
+        {
+            Engine.HoldKey(KeyCode.Mouse0);
+            Engine.Step();
+            Engine.MoveMouse(0, pixels);
+            Engine.Step();
+            Assert.Equal(pixels * 5f, lid.localEulerAngles.y, 1);
+            Engine.ReleaseKey(KeyCode.Mouse0);
+            Engine.Step();
+            Engine.MoveMouse(0, -pixels);
+            Engine.Run(0.5f);
+        }
+        DragUp(20);   // 100 degrees: falls shut
+        Assert.Equal(0f, lid.localEulerAngles.y, 1);
+        DragUp(30);   // 150 degrees: stays open
+        Assert.Equal(160f, lid.localEulerAngles.y, 1);
+
+        Engine.ClickAt(cam.WorldToScreenPoint(pizza.position));
+        Assert.True(Says(pizza.GetComponent<PoisonedPizza>().shockMonologue));
+
+        Engine.PressKey(KeyCode.Escape);
+        Engine.Run(0.6f);
+        Assert.Equal(Vector3.zero, cam.transform.position);
+        Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+        Assert.False(PlayerState.IsInteracting);
     }
 }
