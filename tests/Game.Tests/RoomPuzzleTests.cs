@@ -172,4 +172,57 @@ public class RoomPuzzleTests : GameTest
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
         Assert.False(PlayerState.IsInteracting);
     }
+
+    [Fact]
+    public void ReceiptNoteOpensAndCombinesWithTheSecondPart()
+    {
+        GameObject noteUI = null, complete = null, blur = null; Button combine = null; ReadNote note = null;
+        Engine.RegisterScene("Room", () =>
+        {
+            Transform canvas = Canvas();
+            Mono(canvas);
+            Inventory(canvas);
+            Cam();
+            blur = new GameObject("WorldBlur");
+            Add<UIManager>("UI").worldBlur = blur;
+            blur.SetActive(false);
+            note = Prop<ReadNote>("Receipt", new Vector3(0, 0, 2));
+            note.gameObject.AddComponent<MonologueTrigger>().message = "Half a receipt.";
+            noteUI = note.noteUI = new GameObject("NoteUI", typeof(RectTransform));
+            noteUI.transform.SetParent(canvas, false);
+            complete = note.completeReceiptVisual = new GameObject("Complete");
+            complete.transform.SetParent(noteUI.transform, false);
+            complete.SetActive(false);
+            combine = UIButton("Combine", noteUI.transform, 300, 300, note.TryCombineNote);
+            noteUI.SetActive(false);
+        });
+        Engine.LoadScene("Room");
+        Cursor.lockState = CursorLockMode.Locked;
+        Engine.Step();
+
+        Engine.Click();
+        Assert.True(noteUI.activeSelf && blur.activeSelf);
+        Assert.True(Says("Half a receipt."));
+        Engine.PressKey(KeyCode.Escape);
+        Engine.Step();
+        Assert.False(noteUI.activeSelf || blur.activeSelf);
+
+        GameObject wrong = Give("Klic", 700), part = Give("Uctenka_Cast_2", 1200);
+        Engine.Click();
+        Engine.PressKey(KeyCode.I);
+        Engine.Step();
+        Engine.ClickUI(wrong);
+        Engine.ClickUI(combine.gameObject);
+        Assert.True(Says(note.wrongItemText));
+        Engine.ClickUI(part);
+        Engine.ClickUI(combine.gameObject);
+        Assert.True(complete.activeSelf);
+        Assert.False(inv.HasItem("Uctenka_Cast_2"));
+        Assert.Equal(1, PlayerPrefs.GetInt("UctenkaKompletni"));
+        Assert.True(Says(note.successText));
+
+        Engine.LoadScene("Room");
+        Engine.Step();
+        Assert.True(complete.activeSelf);
+    }
 }
