@@ -32,6 +32,18 @@ public class RoomPuzzleTests : GameTest
         subtitle = m.subtitleText = UIText("Subtitle", canvas);
     }
 
+    static AudioClip Clip(string name) => AudioClip.Create(name, 4410, 1, 44100, false);
+
+    /// <summary>Opens the inventory, selects the item's slot and closes the inventory again.</summary>
+    static void Select(GameObject slot)
+    {
+        Engine.PressKey(KeyCode.I);
+        Engine.Step();
+        Engine.ClickUI(slot);
+        Engine.PressKey(KeyCode.I);
+        Engine.Step();
+    }
+
     bool Says(string line) => Engine.RunUntil(() => subtitle.text == line, 10f);
 
     InventoryManager inv;
@@ -224,5 +236,94 @@ public class RoomPuzzleTests : GameTest
         Engine.LoadScene("Room");
         Engine.Step();
         Assert.True(complete.activeSelf);
+    }
+
+    [Fact]
+    public void MicrowavePuzzleOpensTheDoorAndCooksThePizza()
+    {
+        Camera cam = null; MicrowavePuzzle puzzle = null; MicrowaveOven oven = null; MicrowaveDoor door = null;
+        Transform resetBtn = null; Collider slot = null;
+        Engine.Build(() =>
+        {
+            Transform canvas = Canvas();
+            Mono(canvas);
+            Inventory(canvas);
+            cam = Player();
+            var view = Prop<StationaryInteract>("Microwave", new Vector3(0, 0, 2), "Stationary");
+            view.viewPosition = new GameObject("View").transform;
+            view.viewPosition.position = new Vector3(10, 0, 0);
+            oven = view.gameObject.AddComponent<MicrowaveOven>();
+            oven.interactScript = view;
+            oven.doorScript = door = Prop<MicrowaveDoor>("Door", new Vector3(10, 0, 2));
+            slot = Prop<Transform>("InsertSlot", new Vector3(10, 0, 3)).GetComponent<Collider>();
+            oven.insertSlotCollider = slot;
+            oven.rawPizzaModel = new GameObject("RawPizza");
+            oven.cookedPizzaModel = new GameObject("CookedPizza");
+            oven.receiptInteractable = new GameObject("Receipt");
+            oven.timerText = UIText("Timer", canvas);
+            oven.sfxSource = Add<AudioSource>("Sfx");
+            oven.doorOpenSound = Clip("open");
+            oven.timerBeepSound = Clip("beep");
+            puzzle = oven.puzzleScript = Add<MicrowavePuzzle>("Puzzle", canvas);
+            puzzle.doorScript = door;
+            puzzle.microwaveOvenScript = oven;
+            puzzle.puzzleButtons = new Button[6];
+            puzzle.buttonTexts = new TextMeshProUGUI[6];
+            for (int i = 0; i < 6; i++)
+            {
+                puzzle.puzzleButtons[i] = UIButton("Tile" + i, canvas, 200 + 150 * i, 200);
+                puzzle.buttonTexts[i] = UIText("Text", puzzle.puzzleButtons[i].transform);
+            }
+            var reset = Prop<MicrowaveResetButton>("Reset", new Vector3(11.5f, 0, 2));
+            reset.puzzleScript = puzzle;
+            resetBtn = reset.transform;
+        });
+        Cursor.lockState = CursorLockMode.Locked;
+        Engine.Step();
+        string Tiles() => string.Join(" ", System.Array.ConvertAll(puzzle.buttonTexts, t => t.text == "" ? "_" : t.text));
+        void Tile(int i) => Engine.ClickUI(puzzle.puzzleButtons[i].gameObject);
+        GameObject pizza = Give("Pizza", 700), key = Give("Klic", 1200);
+
+        Engine.Click();
+        Engine.Run(0.6f);
+        Assert.Equal("4 5 _ 1 2 3", Tiles());
+        Engine.ClickAt(cam.WorldToScreenPoint(door.transform.position));
+        Assert.True(Says(door.lockedText));
+        Select(pizza);
+        Engine.ClickAt(cam.WorldToScreenPoint(slot.transform.position));
+        Assert.True(Says("The puzzle needs to be solved first before I can use the microwave."));
+        Select(key);
+        Engine.ClickAt(cam.WorldToScreenPoint(slot.transform.position));
+        Assert.True(Says("Nah, I don't need this warm haha"));
+
+        Tile(3);
+        Assert.Equal("4 5 1 _ 2 3", Tiles());
+        Engine.ClickAt(cam.WorldToScreenPoint(resetBtn.position));
+        Assert.Equal("4 5 _ 1 2 3", Tiles());
+        foreach (int i in new[] { 1, 3, 4, 2, 0, 1, 3, 5, 4, 2 }) Tile(i);
+        Assert.Equal("1 2 _ 3 4 5", Tiles());
+        Assert.Equal(puzzle.colorCorrect, puzzle.buttonTexts[0].color);
+        Assert.Equal(puzzle.colorGroupB, puzzle.buttonTexts[3].color);
+        Tile(3);
+        Assert.Equal("1 2 3 _ 4 5", Tiles());
+        Assert.Contains(oven.doorOpenSound, oven.sfxSource.playedOneShots);
+        Engine.ClickAt(cam.WorldToScreenPoint(resetBtn.position));
+        Assert.Equal("1 2 3 _ 4 5", Tiles());
+        Engine.Run(0.5f);
+        Assert.Equal(110f, door.transform.localEulerAngles.z, 1);
+
+        Select(pizza);
+        Engine.ClickAt(cam.WorldToScreenPoint(slot.transform.position));
+        Assert.False(inv.HasItem("Pizza"));
+        Assert.True(oven.rawPizzaModel.activeSelf);
+        Assert.True(Engine.RunUntil(() => oven.timerText.text == "00:10", 5f));
+        Assert.Equal(0f, door.transform.localEulerAngles.z, 1);
+        Assert.True(Engine.RunUntil(() => oven.cookedPizzaModel.activeSelf, 11f));
+        Assert.Equal("00:00", oven.timerText.text);
+        Assert.Equal(10, oven.sfxSource.playedOneShots.FindAll(c => c == oven.timerBeepSound).Count);
+        Assert.True(oven.receiptInteractable.activeSelf);
+        Assert.False(oven.rawPizzaModel.activeSelf);
+        Engine.Run(2f);
+        Assert.Equal(110f, door.transform.localEulerAngles.z, 1);
     }
 }
