@@ -32,6 +32,14 @@ public class RoomPuzzleTests : GameTest
         subtitle = m.subtitleText = UIText("Subtitle", canvas);
     }
 
+    static Image Img(string name, Transform parent, float x, float y)
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent, false);
+        go.transform.position = new Vector3(x, y, 0);
+        return go.AddComponent<Image>();
+    }
+
     static AudioClip Clip(string name) => AudioClip.Create(name, 4410, 1, 44100, false);
 
     /// <summary>Opens the inventory, selects the item's slot and closes the inventory again.</summary>
@@ -44,7 +52,9 @@ public class RoomPuzzleTests : GameTest
         Engine.Step();
     }
 
-    bool Says(string line) => Engine.RunUntil(() => subtitle.text == line, 10f);
+    /// <summary>Waits until the line is on screen, then until the monologue is done.</summary>
+    bool Says(string line) =>
+        Engine.RunUntil(() => subtitle.text == line, 10f) && Engine.RunUntil(() => !MonologueManager.Instance.IsBusy(), 10f);
 
     InventoryManager inv;
 
@@ -71,6 +81,7 @@ public class RoomPuzzleTests : GameTest
     {
         var data = ScriptableObject.CreateInstance<InventoryItemData>();
         data.name = data.itemName = name;
+        data.icon = new Sprite();
         inv.AddItem(data);
         GameObject slot = inv.transform.Find(name).gameObject;
         slot.transform.position = new Vector3(x, 700, 0);
@@ -325,5 +336,64 @@ public class RoomPuzzleTests : GameTest
         Assert.False(oven.rawPizzaModel.activeSelf);
         Engine.Run(2f);
         Assert.Equal(110f, door.transform.localEulerAngles.z, 1);
+    }
+
+    [Fact]
+    public void PaperComparisonTakesEvidenceAndChecksTheTopPaper()
+    {
+        GameObject panel = null, blur = null; Button compare = null, use = null, stackButton = null;
+        Image slot = null, shown = null; PaperStack stack = null;
+        Engine.Build(() =>
+        {
+            Transform canvas = Canvas();
+            Mono(canvas);
+            Inventory(canvas);
+            use = inv.globalUseButton = UIButton("Use", canvas, 1500, 800);
+            Player();
+            blur = new GameObject("WorldBlur");
+            Add<UIManager>("UI").worldBlur = blur;
+            Prop<PaperInteract>("Paper", new Vector3(0, 0, 2), "Paper");
+            var manager = Add<PaperManager>("PaperManager");
+            manager.correctPaperIndexInStack = 1;
+            panel = manager.paperUIPanel = new GameObject("PaperPanel", typeof(RectTransform));
+            panel.transform.SetParent(canvas, false);
+            compare = manager.compareButton = UIButton("Compare", panel.transform, 1500, 300);
+            stackButton = UIButton("Stack", panel.transform, 960, 400);
+            stack = manager.paperStackScript = stackButton.gameObject.AddComponent<PaperStack>();
+            stackButton.onClick.AddListener(stack.CycleNextPaper);
+            for (int i = 0; i < 3; i++) stack.papers.Add(Img("Page" + i, stackButton.transform, 960, 400).gameObject);
+            slot = Img("EvidenceSlot", panel.transform, 400, 400);
+            var evidence = slot.gameObject.AddComponent<EvidenceSlot>();
+            evidence.paperManager = manager;
+            shown = evidence.bigDisplayImage = Img("Shown", panel.transform, 400, 700);
+            shown.gameObject.SetActive(false);
+        });
+        Cursor.lockState = CursorLockMode.Locked;
+        Engine.Step();
+        void Drop(GameObject item)
+        {
+            Engine.PressKey(KeyCode.I);
+            Engine.Step();
+            Engine.ClickUI(item);
+            Engine.ClickUI(use.gameObject);
+            Engine.ClickUI(slot.gameObject);
+        }
+        void Compare(string line) { Engine.ClickUI(compare.gameObject); Assert.True(Says(line)); }
+
+        Engine.Click();
+        Assert.True(panel.activeSelf && blur.activeSelf);
+        Assert.Equal(CursorLockMode.None, Cursor.lockState);
+        Compare("I need to find some evidence first.");
+        Drop(Give("Fotka", 700));
+        Compare("No, that doesn't fit the evidence.");
+        GameObject letter = Give("Důležitý Dopis", 1200);
+        Sprite icon = letter.GetComponent<InventoryItemUI>().GetItemData().icon;
+        Drop(letter);
+        Assert.True(shown.gameObject.activeSelf);
+        Assert.Equal(icon, shown.sprite);
+        Compare("No, that doesn't fit the evidence.");
+        Engine.ClickUI(stackButton.gameObject);
+        Assert.Equal(2, stack.papers[1].transform.GetSiblingIndex());
+        Compare("Hell yeah! That's the guy who's been threatening me! I should write him down somewhere...");
     }
 }
