@@ -396,4 +396,37 @@ public class RoomPuzzleTests : GameTest
         Assert.Equal(2, stack.papers[1].transform.GetSiblingIndex());
         Compare("Hell yeah! That's the guy who's been threatening me! I should write him down somewhere...");
     }
+
+    [Fact]
+    public void DrawerTogglesWithItsSoundAndKeepsItsOutline()
+    {
+        Camera cam = null; OpenDrawer drawer = null; Outline outline = null;
+        Engine.Build(() =>
+        {
+            cam = Player();
+            drawer = Prop<OpenDrawer>("Drawer", new Vector3(0, 0, 2), "Drawer");
+            outline = drawer.gameObject.AddComponent<Outline>();
+            drawer.openSounds = new[] { Clip("open") };
+            drawer.closeSounds = new[] { Clip("close") };
+        });
+        Cursor.lockState = CursorLockMode.Locked;
+        Engine.Step();
+        Assert.True(outline.enabled);
+        var animator = drawer.GetComponent<Animator>();
+        var audio = drawer.GetComponent<AudioSource>();
+
+        Engine.Click();
+        Assert.True(animator.GetBool("isOpen"));
+        Assert.Equal(drawer.openSounds[0], audio.playedOneShots[0]);
+        Assert.False(outline.enabled);
+        cam.transform.rotation = Quaternion.Euler(0, 90, 0);
+        Engine.Step();
+        Engine.AimAt(drawer.gameObject);
+        Engine.Step();
+        Assert.True(outline.enabled);
+
+        Engine.Click();
+        Assert.False(animator.GetBool("isOpen"));
+        Assert.Equal(drawer.closeSounds[0], audio.playedOneShots[1]);
+    }
 }
