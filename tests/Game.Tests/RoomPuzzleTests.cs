@@ -9,9 +9,9 @@ public class RoomPuzzleTests : GameTest
 
     public RoomPuzzleTests() { PlayerState.IsInteracting = false; }
 
-    static Camera Cam()
+    static Camera Cam(Transform parent = null)
     {
-        var cam = Add<Camera>("Camera");
+        var cam = Add<Camera>("Camera", parent);
         cam.gameObject.tag = "MainCamera";
         return cam;
     }
@@ -68,9 +68,7 @@ public class RoomPuzzleTests : GameTest
         var slot = new GameObject("SlotPrefab", typeof(RectTransform));
         slot.AddComponent<Image>();
         var ui = slot.AddComponent<InventoryItemUI>();
-        var icon = new GameObject("Icon", typeof(RectTransform));
-        icon.transform.SetParent(slot.transform, false);
-        ui.itemIcon = icon.AddComponent<Image>();
+        ui.itemIcon = Img("Icon", slot.transform, 0, 0);
         ui.itemIcon.raycastTarget = false;
         ui.itemIcon.gameObject.AddComponent<InventoryItem>();
         inv.itemSlotPrefab = slot;
@@ -89,13 +87,7 @@ public class RoomPuzzleTests : GameTest
     }
 
     /// <summary>The player (PlayerInteract) with the main camera as its child, looking along +z.</summary>
-    static Camera Player()
-    {
-        var player = Add<PlayerInteract>("Player");
-        var cam = Add<Camera>("Camera", player.transform);
-        cam.gameObject.tag = "MainCamera";
-        return cam;
-    }
+    static Camera Player() => Cam(Add<PlayerInteract>("Player").transform);
 
     [Fact]
     public void CipherNoteTakesTheSecretAndRemembersTheTypedText()
