@@ -551,7 +551,13 @@ namespace UnityEngine
                 case Object o: return map.TryGetValue(o, out Object m) ? m : o;
                 case string _: return v;
                 case Delegate _: return null;
-                case Events.UnityEventBase ev: return Activator.CreateInstance(ev.GetType(), true);
+                case Events.UnityEventBase ev:
+                    var copy = (Events.UnityEventBase)Activator.CreateInstance(ev.GetType(), true);
+                    // Listeners bound to an object's method stand for the inspector's persistent calls: copied, aimed at the copy.
+                    foreach (Delegate d in ev.EngineSnapshot())
+                        if (d.Target is Object target)
+                            copy.EngineAdd(Delegate.CreateDelegate(d.GetType(), map.TryGetValue(target, out Object mt) ? mt : target, d.Method));
+                    return copy;
             }
             Type t = v.GetType();
             if (t.IsValueType) return v;
