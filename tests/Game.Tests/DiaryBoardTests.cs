@@ -218,4 +218,163 @@ public class DiaryBoardTests : GameTest
         Assert.True(ach.easterEggFound);
         Assert.Equal(7, dm.diaryPages.Count);
     }
+
+    [Fact]
+    public void PhotoSlotsTakeTheMatchingBoardOrInventoryPhoto()
+    {
+        Build(); Engine.Step();
+        InvItem("photo_bob", 960); InvItem("cyril", 1110);
+        CollectDiary(); Key(KeyCode.Escape);
+        ToBoard(); ZoomOn(anna.gameObject); ClickOn(take);
+        Assert.True(dm.IsDiaryOpen());
+        Assert.Equal("anna", pcm.heldPhotoID);
+        ClickOn(Shown().photoSlot);                           // nobody named on this page yet
+        Assert.True(Said("I don't even know the name of this person"));
+        Assert.True(anna.gameObject.activeSelf && !annaGhost.activeSelf);
+        Assert.Equal("", pcm.heldPhotoID);
+        Name("Anna Kova"); AddAndName("Bob Ross"); AddAndName("Cyril");
+        ClickOn(take); ClickOn(Shown().photoSlot);           // Cyril's page
+        Assert.True(Said("This is not him..."));
+        Assert.True(anna.gameObject.activeSelf);
+        ClickOn(take); ClickOn(tabSus); ClickOn(Shown().photoSlot);
+        Assert.Same(anna.uiPhotoSprite, Shown().photoSlot.slotImage.sprite);
+        Assert.Equal("", pcm.heldPhotoID);
+        Assert.False(anna.gameObject.activeSelf);
+        Key(KeyCode.I);
+        foreach (string item in new[] { "photo_bob", "cyril" })
+        {
+            ClickOn(next);
+            ClickOn(inv.itemsContainer.Find(item)); ClickOn(Shown().photoSlot);
+            Assert.False(inv.HasItem(item));
+        }
+        Assert.True(ach.photosMatched);
+        Assert.True(System.Array.TrueForAll(profiles, p => !p.isMainSuspect || p.clueImage.activeSelf));
+    }
+
+    [Fact]
+    public void ItemSlotTakesItsItemByClickOrDrop()
+    {
+        Build();
+        ItemSlot a = null, b = null;
+        Engine.Build(() =>
+        {
+            a = UIButton("SlotA", canvas, 400, 300).gameObject.AddComponent<ItemSlot>();
+            b = UIObj("SlotB", canvas, 700, 300).AddComponent<ItemSlot>(); b.gameObject.AddComponent<Image>();
+            a.slotImage = a.GetComponent<Image>(); b.slotImage = b.GetComponent<Image>();
+            a.requiredItemName = "photo_bob"; b.requiredItemName = "photo_lena";
+            a.GetComponent<Button>().onClick.AddListener(a.OnSlotClicked);
+        });
+        int placed = 0;
+        a.onItemPlaced.AddListener(() => placed++); b.onItemPlaced.AddListener(() => placed++);
+        Engine.Step();
+        InvItem("photo_bob", 960); InvItem("photo_lena", 1110);
+        Key(KeyCode.I);
+        ClickOn(inv.itemsContainer.Find("photo_bob")); ClickOn(a);
+        Assert.True(a.IsFilled());
+        Assert.False(inv.HasItem("photo_bob"));
+        ClickOn(inv.itemsContainer.Find("photo_lena")); ClickOn(useButton);
+        ClickOn(b);                                           // drops the carried photo
+        Assert.True(b.IsFilled());
+        Assert.False(inv.HasItem("photo_lena"));
+        Assert.Equal(2, placed);
+    }
+
+    [Fact]
+    public void CipherLettersLockWhenRightAndComeBackOnLoad()
+    {
+        Engine.RegisterScene("SampleScene", Build);
+        Engine.LoadScene("SampleScene"); Engine.Step();
+        CollectDiary(); ClickOn(tabCipher);
+        var n = cipherPage.transform.Find("N").GetComponent<TMP_InputField>();
+        ClickOn(n); Engine.TypeText("x"); Engine.Step();
+        Assert.Equal(Color.red, n.textComponent.color);
+        Engine.Run(0.5f);
+        Assert.Equal("x", n.text);
+        Engine.Run(0.2f);
+        Assert.Equal("", n.text);
+        Assert.True(n.interactable);
+        Engine.TypeText("n"); Engine.Step(); Engine.Step();
+        Assert.Equal("N", n.text);
+        Assert.Equal(Color.black, n.textComponent.color);
+        Assert.False(n.interactable);
+        Assert.Equal(1, PlayerPrefs.GetInt("CipherSolved_N"));
+        Key(KeyCode.Tab);
+        Engine.LoadScene("SampleScene"); Engine.Step();
+        CollectDiary(); ClickOn(tabCipher);
+        n = cipherPage.transform.Find("N").GetComponent<TMP_InputField>();
+        Assert.Equal("N", n.text);
+        Assert.False(n.interactable);
+        Assert.True(cipherPage.transform.Find("J").GetComponent<TMP_InputField>().interactable);
+    }
+
+    [Fact]
+    public void SuspectMarksShowTheirCircle()
+    {
+        Build(); Engine.Step();
+        CollectDiary(); Name("Anna Kova");
+        SuspectStatus st = Shown().statusScript;
+        Assert.True(st.suspectCircle.activeSelf && !st.innocentCircle.activeSelf);
+        ClickOn(page1.transform.Find("MarkInnocent"));
+        Assert.True(st.innocentCircle.activeSelf && !st.suspectCircle.activeSelf);
+        ClickOn(page1.transform.Find("MarkSuspect"));
+        Assert.True(st.suspectCircle.activeSelf && !st.innocentCircle.activeSelf);
+    }
+
+    [Fact]
+    public void EvidenceBoardZoomsTakesExaminesAndTakesPhotosBack()
+    {
+        Build(); Engine.Step();
+        InvItem("photo_lena", 960); InvItem("photo_cyril", 1110);
+        ToBoard();
+        Assert.True(board.isViewing);
+        Assert.Equal(board.viewPosition.position, cam.transform.position);
+        ZoomOn(anna.gameObject);
+        Assert.True(board.isDeepViewing);
+        Assert.Equal(1f, pui.uiCanvasGroup.alpha);
+        ClickOn(take);                                        // no diary yet
+        Assert.True(Said(anna.missingDiaryMonologue));
+        Assert.True(anna.gameObject.activeSelf);
+        Engine.MoveMouseTo(((RectTransform)examine.transform).ScreenCenter()); Engine.Step();
+        Assert.True(examine.GetComponent<UnityEngine.UI.Outline>().enabled);
+        ClickOn(examine);
+        Assert.True(lens.isActive && lens.lupaUI.gameObject.activeSelf);
+        Engine.MoveMouseTo(new Vector2(300, 300)); Engine.Step();
+        Assert.Equal(new Vector3(300, 300, 0), lens.lupaUI.position);
+        Key(KeyCode.Escape);                                  // lens off, panel back
+        Assert.False(lens.lupaUI.gameObject.activeSelf);
+        Assert.Equal(1f, pui.uiCanvasGroup.alpha);
+        Key(KeyCode.Escape); Engine.Run(0.5f);                // back to the whole board
+        Assert.True(board.isViewing && !board.isDeepViewing);
+        Assert.Equal(0f, pui.uiCanvasGroup.alpha);
+        ZoomOn(note);
+        Assert.True(board.isDeepViewing);
+        Assert.Equal(0f, pui.uiCanvasGroup.alpha);
+        Key(KeyCode.Escape); Engine.Run(0.5f);
+        Key(KeyCode.Escape); Engine.Run(0.6f);                // leaves the board
+        Assert.False(board.isViewing);
+        Assert.Same(player, cam.transform.parent);
+        Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+
+        CollectDiary(); Key(KeyCode.Tab);
+        ToBoard(); ZoomOn(anna.gameObject); ClickOn(take);
+        Assert.True(dm.IsDiaryOpen());
+        Assert.True(annaGhost.activeSelf && !anna.gameObject.activeSelf);
+        Engine.MoveMouseTo(new Vector2(700, 800)); Engine.Step();
+        Assert.Equal(new Vector3(700, 800, 0), pcm.cursorImage.transform.position);
+        Key(KeyCode.Tab);                                     // closing the diary puts it back
+        Assert.True(anna.gameObject.activeSelf && !annaGhost.activeSelf);
+        Assert.True(take.interactable);
+
+        Key(KeyCode.Escape); Engine.Run(0.5f);
+        ZoomOn(pin);
+        Assert.False(take.interactable);
+        Key(KeyCode.I);
+        ClickOn(inv.itemsContainer.Find("photo_lena")); ClickWorld(pin);
+        Assert.True(Said("I had a different person here..."));
+        Assert.False(cyril.gameObject.activeSelf);
+        ClickOn(inv.itemsContainer.Find("photo_cyril")); ClickWorld(pin);
+        Assert.True(cyril.gameObject.activeSelf && !pin.activeSelf);
+        Assert.False(inv.HasItem("photo_cyril"));
+        Assert.True(take.interactable);
+    }
 }
