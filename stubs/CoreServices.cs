@@ -80,8 +80,8 @@ namespace UnityEngine
         internal static void BeginFrame()
         {
             s_down.Clear(); s_up.Clear();
-            foreach (KeyCode k in s_pendingDown) if (s_held.Add(k)) s_down.Add(k);
             foreach (KeyCode k in s_pendingUp) if (s_held.Remove(k)) s_up.Add(k);
+            foreach (KeyCode k in s_pendingDown) if (s_held.Add(k)) s_down.Add(k);
             s_pendingDown.Clear(); s_pendingUp.Clear();
             foreach (KeyCode k in s_autoRelease) s_pendingUp.Add(k);
             s_autoRelease.Clear();
