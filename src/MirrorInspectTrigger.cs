@@ -113,5 +113,7 @@ public class MirrorInspectTrigger : MonoBehaviour
         if (PlayerMovement.Instance != null)
             PlayerMovement.Instance.enabled = true;
         PlayerState.SetInteracting(false);
+
+        if (manager != null) manager.StopInspecting();
     }
 }

@@ -360,10 +360,13 @@ namespace UnityEngine
         // ---------- mouse messages to colliders ----------
         static void SendMouseMessages()
         {
-            Camera cam = Camera.main;
+            // Every enabled camera, in Unity's default depth order (the main camera -1 first, others 0 after it):
+            // the last camera whose ray hits a collider decides, as Unity's mouse events do.
+            Camera main = Camera.main;
             GameObject over = null;
-            if (cam != null && Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out RaycastHit hit, cam.farClipPlane))
-                over = hit.collider.gameObject;
+            foreach (Camera cam in FindAll<Camera>(false).Where(c => c.enabled).OrderBy(c => c == main ? 0 : 1))
+                if (Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out RaycastHit hit, cam.farClipPlane))
+                    over = hit.collider.gameObject;
             if (over != s_mouseOver)
             {
                 if (s_mouseOver != null) SendToEnabled(s_mouseOver, "OnMouseExit");
