@@ -218,4 +218,99 @@ public class MirrorPcFrameTests : GameTest
         Engine.PressKey(KeyCode.I); Engine.Run(0.5f);
         Assert.True(PlayerFree);
     }
+
+    // ---------------- PC ----------------
+
+    MonitorInteract monitor;
+    PCManager pc;
+    TMP_InputField password;
+    Button submit, next, prev;
+    Button[] thumbs;
+    PhotoGalleryManager gallery;
+    readonly Sprite[] photos = { new Sprite(), new Sprite(), new Sprite() };
+    readonly string[] photoLines = { "Me at the lake.", "Who is that?", "The old flat." };
+
+    void BuildMonitor()
+    {
+        monitor = Box<MonitorInteract>("Monitor", new Vector3(0, 1.6f, 1.5f), null, 0.6f);
+        monitor.tag = "Monitor";
+        monitor.viewPosition = Obj("MonitorView", new Vector3(0, 1.6f, 1.1f)).transform;
+        monitor.playerCamera = cam;
+        monitor.playerMovementScript = player;
+        monitor.playerCameraScript = player;
+    }
+
+    void BuildPc()
+    {
+        Engine.Build(() =>
+        {
+            Room();
+            BuildMonitor();
+            pc = Add<PCManager>("PC");
+            pc.monitorScript = monitor;
+            pc.uiAudioSource = pc.gameObject.AddComponent<AudioSource>();
+            pc.errorSound = Clip("error"); pc.clickSound = Clip("click");
+            pc.loginPanel = new GameObject("Login", typeof(RectTransform));
+            pc.loginPanel.transform.SetParent(canvas, false);
+            password = new GameObject("Password", typeof(RectTransform)).AddComponent<TMP_InputField>();
+            password.transform.SetParent(pc.loginPanel.transform, false);
+            password.gameObject.AddComponent<PCTypingSounds>().keySounds = new[] { Clip("key") };
+            pc.passwordInput = password;
+            pc.submitButton = submit = UIButton("Submit", pc.loginPanel.transform, 960, 400);
+            pc.desktopPanel = new GameObject("Desktop", typeof(RectTransform));
+            pc.desktopPanel.transform.SetParent(canvas, false);
+
+            gallery = Add<PhotoGalleryManager>("Gallery");
+            gallery.photoSprites = photos;
+            gallery.photoMonologues = photoLines;
+            gallery.galleryPanel = new GameObject("GalleryPanel", typeof(RectTransform));
+            gallery.galleryPanel.transform.SetParent(canvas, false);
+            gallery.bigDisplayImage = new GameObject("Big", typeof(RectTransform)).AddComponent<Image>();
+            gallery.bigDisplayImage.transform.SetParent(gallery.galleryPanel.transform, false);
+            next = UIButton("Next", gallery.galleryPanel.transform, 1500, 540, gallery.NextPhoto);
+            prev = UIButton("Prev", gallery.galleryPanel.transform, 400, 540, gallery.PrevPhoto);
+            thumbs = new Button[3];
+            for (int i = 0; i < 3; i++) { int n = i; thumbs[i] = UIButton("Thumb" + i, pc.desktopPanel.transform, 700 + 260 * i, 300, () => gallery.OpenGallery(n)); }
+        });
+        Engine.Step();
+    }
+
+    int Narrated(int photo) => Engine.Log.Count(l => l.EndsWith("Spouštím monolog pro fotku " + photo));
+
+    [Fact]
+    public void MonitorPasswordDesktopAndGallery()
+    {
+        BuildPc();
+        ClickOn(monitor);
+        Engine.Run(0.6f);
+        Assert.Equal(monitor.viewPosition.position, cam.transform.position);
+        Assert.Equal(85f, cam.fieldOfView, 1);
+        Assert.True(password.isFocused && !player.enabled && Cursor.lockState == CursorLockMode.None);
+
+        Engine.TypeText("17.5.2008"); Engine.Step();
+        Engine.PressKey(KeyCode.Return); Engine.Step();
+        Assert.True(Says("No, that's not right."));
+        Assert.Equal(9, password.GetComponent<AudioSource>().playedOneShots.Count);
+        Assert.Contains(pc.errorSound, pc.uiAudioSource.playedOneShots);
+        Assert.True(pc.loginPanel.activeSelf);
+
+        Engine.TypeText("17 5 2009"); Engine.Step();
+        Engine.ClickUI(submit.gameObject);
+        Assert.True(pc.desktopPanel.activeSelf && !pc.loginPanel.activeSelf);
+        Assert.Contains(pc.clickSound, pc.uiAudioSource.playedOneShots);
+
+        Engine.ClickUI(thumbs[1].gameObject);
+        Assert.True(gallery.galleryPanel.activeSelf);
+        Assert.Same(photos[1], gallery.bigDisplayImage.sprite);
+        Assert.True(Says(photoLines[1]));
+        foreach (Button b in new[] { next, prev, prev, next }) { Engine.ClickUI(b.gameObject); Engine.Run(0.2f); }
+        Assert.Same(photos[1], gallery.bigDisplayImage.sprite);
+        Assert.Equal(new[] { 1, 1, 1 }, new[] { Narrated(0), Narrated(1), Narrated(2) });
+
+        Engine.PressKey(KeyCode.Escape); Engine.Run(0.6f);
+        Assert.True(!gallery.galleryPanel.activeSelf && monitor.IsViewing());
+        Engine.PressKey(KeyCode.Escape); Engine.Run(0.6f);
+        Assert.True(PlayerFree && !password.isFocused);
+        Assert.True(Vector3.Distance(new Vector3(0, 1.6f, 0), cam.transform.position) < 0.05f);
+    }
 }
