@@ -313,4 +313,39 @@ public class MirrorPcFrameTests : GameTest
         Assert.True(PlayerFree && !password.isFocused);
         Assert.True(Vector3.Distance(new Vector3(0, 1.6f, 0), cam.transform.position) < 0.05f);
     }
+
+    // ---------------- Revelation ----------------
+
+    [Fact]
+    public void MonitorAfterTheMirrorPlaysTheRevelationOnce()
+    {
+        RevelationController rev = null;
+        AchievementManager achievements = null;
+        Engine.Build(() =>
+        {
+            Room();
+            BuildMonitor();
+            mirrorManager = Add<MirrorPuzzleManager>("MirrorManager");
+            rev = Add<RevelationController>("Revelation");
+            rev.playerCamera = cam;
+            rev.cutsceneCanvas = new GameObject("Cutscene", typeof(RectTransform)).AddComponent<Canvas>();
+            achievements = Add<AchievementManager>("Achievements");
+        });
+        Engine.Step();
+        for (int i = 0; i < 5; i++) mirrorManager.ShardPlaced();
+
+        ClickOn(monitor);
+        Assert.True(Says("My tattoo... it's missing in this photo."));
+        Assert.True(rev.cutsceneCanvas.gameObject.activeSelf);
+        Engine.PressKey(KeyCode.Escape); Engine.Run(1f);
+        Assert.True(monitor.IsViewing());
+        Assert.True(Engine.RunUntil(() => achievements.bodyTruthDiscovered, 40f));
+        Assert.False(rev.cutsceneCanvas.gameObject.activeSelf);
+        Assert.Equal(85f, cam.fieldOfView, 1);
+
+        Engine.PressKey(KeyCode.Escape); Engine.Run(1f);
+        Assert.True(PlayerFree);
+        ClickOn(monitor); Engine.Run(3f);
+        Assert.True(monitor.IsViewing() && !rev.cutsceneCanvas.gameObject.activeSelf);
+    }
 }
