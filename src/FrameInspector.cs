@@ -178,8 +178,9 @@ public class FrameInspector : MonoBehaviour
     public void StopInspecting()
     {
         isInspecting = false;
-        // Stops any flip in progress, which leaves isRotating set.
+        // Stops any flip in progress, so isRotating is cleared with it.
         StopAllCoroutines();
+        isRotating = false;
 
         if (UIManager.Instance != null) UIManager.Instance.SetWorldBlur(false);
     }

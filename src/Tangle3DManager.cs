@@ -127,8 +127,8 @@ public class Tangle3DManager : MonoBehaviour
         // stays in front of the board.
         draggingPoint.position = ray.GetPoint(distToCamera - 0.2f);
 
-        // While dragging, exactly one rope has a null hole, so this finds the rope being dragged.
-        var rd = ropes.Find(r => r.startHole == null || r.endHole == null);
+        // While dragging, the dragged rope is the one with a null hole that is not hanging mid-detach.
+        var rd = ropes.Find(r => (r.startHole == null || r.endHole == null) && !r.isDetachingInProgress);
         if (rd != null) SyncMirror(rd);
     }
 
@@ -162,7 +162,7 @@ public class Tangle3DManager : MonoBehaviour
             // else is undone.
             if ((sA && clA) || (sB && clB))
             {
-                var r = ropes.Find(x => x.startHole == null || x.endHole == null);
+                var r = ropes.Find(x => (x.startHole == null || x.endHole == null) && !x.isDetachingInProgress);
                 if (r != null)
                 {
                     if (r.startHole == null)
@@ -228,7 +228,7 @@ public class Tangle3DManager : MonoBehaviour
 
     private void ReturnToOriginal()
     {
-        var r = ropes.Find(x => x.startHole == null || x.endHole == null);
+        var r = ropes.Find(x => (x.startHole == null || x.endHole == null) && !x.isDetachingInProgress);
         if (r != null)
         {
             if (r.startHole == null)

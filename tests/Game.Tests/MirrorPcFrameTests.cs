@@ -348,4 +348,145 @@ public class MirrorPcFrameTests : GameTest
         ClickOn(monitor); Engine.Run(3f);
         Assert.True(monitor.IsViewing() && !rev.cutsceneCanvas.gameObject.activeSelf);
     }
+
+    // ---------------- Falling frame, inspection and wires ----------------
+
+    InspectTrigger wallFrame;
+    FrameInspector inspector;
+    Tangle3DManager tangle;
+    Camera tangleCam;
+    GameObject inspectUI;
+    Button right, close;
+    Transform plate, plateOpen;
+    readonly List<Transform> holesA = new List<Transform>(), holesB = new List<Transform>();
+
+    /// <summary>The room with the monitor and the wall frame; the frame's inspection view with its wires (pairs of hole rows, A to B) on the back.</summary>
+    void BuildFrame(bool onGround, params (int a, int b)[] wires)
+    {
+        Engine.Build(() =>
+        {
+            Room();
+            BuildMonitor();
+            wallFrame = Box<InspectTrigger>("WallFrame", new Vector3(-1.5f, 1.6f, 1.5f), null, 0.6f);
+            wallFrame.tag = "Ramecek";
+            wallFrame.isOnGround = onGround;
+            monitor.fallingFrame = wallFrame.gameObject.AddComponent<FallingFrame>();
+            wallFrame.gameObject.AddComponent<MonologueTrigger>().message = "Our old photo.";
+
+            inspectUI = new GameObject("InspectUI", typeof(RectTransform));
+            inspectUI.transform.SetParent(canvas, false);
+            tangleCam = ViewCamera("TangleCam", new Vector3(50, 0, -3));
+            GameObject model = Obj("FrameModel", new Vector3(50, 0, 0));
+            inspector = model.AddComponent<FrameInspector>();
+            inspector.inspectUIRoot = inspectUI;
+            inspector.triggerOnFrame = wallFrame;
+            inspector.puzzleGroup = Obj("Puzzle", Vector3.zero, model.transform);
+            UIButton("Left", inspectUI.transform, 200, 540).onClick.AddListener(inspector.RotateLeft);
+            right = UIButton("Right", inspectUI.transform, 1700, 540);
+            right.onClick.AddListener(inspector.RotateRight);
+            close = UIButton("Close", inspectUI.transform, 1800, 1000);
+            close.onClick.AddListener(inspector.ExitInspection);
+
+            tangle = Add<Tangle3DManager>("Tangle");
+            tangle.inspectCamera = tangleCam;
+            tangle.plateTransform = plate = Obj("Deska", new Vector3(0, 0, 0.05f), inspector.puzzleGroup.transform).transform;
+            tangle.plateTargetTransform = plateOpen = Obj("PlateOpen", new Vector3(52, -1, 0)).transform;
+            for (int i = 0; i < 4; i++)
+                foreach (var (side, x) in new[] { (holesA, -1f), (holesB, 1f) })
+                {
+                    Transform h = Box<Transform>("Hole", new Vector3(x, 1.5f - i, 0.1f), inspector.puzzleGroup.transform, 0.2f);
+                    h.tag = "Hole";
+                    side.Add(h);
+                }
+            tangle.groupA = holesA; tangle.groupB = holesB;
+            foreach (var (a, b) in wires)
+                tangle.ropes.Add(new Tangle3DManager.RopeData { ropeObject = Obj("Wire", Vector3.zero), startHole = holesA[a], endHole = holesB[b] });
+            foreach (var r in tangle.ropes) r.ropeScript = r.ropeObject.AddComponent<Rope>();
+
+            wallFrame.inspectUIPanel = inspectUI;
+            wallFrame.inspectFrameScript = inspector;
+            wallFrame.tangleManager = tangle;
+        });
+        Engine.Step();
+    }
+
+    bool ShowsBack => Quaternion.Angle(inspector.transform.localRotation, Quaternion.Euler(0, 180, 0)) < 1f && inspector.puzzleGroup.activeSelf;
+
+    void FlipToBack() { ClickOn(wallFrame); Engine.ClickUI(right.gameObject); Engine.Run(1f); }
+
+    void ClickHole(Transform hole) => Engine.ClickAt(Screen(tangleCam, hole));
+
+    [Fact]
+    public void MonitorLeftDropsTheFrameWhichThenOpensForInspection()
+    {
+        BuildFrame(false);
+        ClickOn(wallFrame);
+        Assert.True(Says("Our old photo."));
+        Assert.False(inspectUI.activeSelf);
+
+        ClickOn(monitor); Engine.Run(0.6f);
+        Engine.PressKey(KeyCode.Escape); Engine.Run(4f);
+        Assert.True(wallFrame.isOnGround);
+        Assert.Equal(1.6f - 1.33f, wallFrame.transform.position.y, 2);
+
+        ClickOn(wallFrame);
+        Assert.True(inspectUI.activeSelf && worldBlur.activeSelf && tangleCam.gameObject.activeSelf && !player.enabled);
+        Engine.MoveMouseTo(new Vector2(960, 200)); Engine.Step();
+        Engine.HoldKey(KeyCode.Mouse0); Engine.MoveMouse(30, 20); Engine.Step();
+        Assert.True(Quaternion.Angle(Quaternion.identity, inspector.transform.localRotation) > 2f);
+        Engine.ReleaseKey(KeyCode.Mouse0); Engine.Run(2f);
+
+        Engine.ClickUI(right.gameObject); Engine.Run(1f);
+        Assert.True(ShowsBack);
+        Assert.True(Says("The photo keeps falling out... I've tried fixing it so many times."));
+
+        Engine.ClickUI(close.gameObject);
+        Assert.True(PlayerFree && !inspectUI.activeSelf && !worldBlur.activeSelf && !tangleCam.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void LeavingTheFrameMidFlipLetsItTurnAgain()
+    {
+        BuildFrame(true);
+        ClickOn(wallFrame);
+        Engine.ClickUI(right.gameObject); Engine.Run(0.2f);
+        Engine.PressKey(KeyCode.Escape); Engine.Step();
+        Assert.True(PlayerFree && !inspectUI.activeSelf);
+        FlipToBack();
+        Assert.True(ShowsBack);
+    }
+
+    [Fact]
+    public void WiresUntangleAndThePlateOpens()
+    {
+        BuildFrame(true, (0, 1), (1, 0));
+        FlipToBack();
+        Rope wire2 = tangle.ropes[1].ropeScript;
+        ClickHole(holesB[0]);
+        Engine.MoveMouse(-200, -100); Engine.Step();
+        Assert.Equal("MouseFollower", wire2.EndPoint.name);
+        ClickHole(holesB[3]);
+        Assert.Same(holesB[3], wire2.EndPoint);
+
+        ClickHole(holesA[0]); Engine.Run(0.7f);
+        ClickHole(holesB[1]); Engine.Run(1f);
+        Assert.Single(tangle.ropes);
+        ClickHole(holesA[1]); Engine.Run(0.7f);
+        ClickHole(holesB[3]); Engine.Run(3f);
+        Assert.Empty(tangle.ropes);
+        Assert.True(Vector3.Distance(plateOpen.position, plate.position) < 0.001f);
+    }
+
+    [Fact]
+    public void ADraggedWireIsPluggedWhileAnotherHangsLoose()
+    {
+        BuildFrame(true, (2, 2), (0, 1), (1, 0));
+        FlipToBack();
+        Rope hanging = tangle.ropes[0].ropeScript, dragged = tangle.ropes[2].ropeScript;
+        ClickHole(holesA[2]); Engine.Run(0.7f);
+        ClickHole(holesB[0]);
+        ClickHole(holesB[3]);
+        Assert.Same(holesB[3], dragged.EndPoint);
+        Assert.StartsWith("DroppedEnd1", hanging.StartPoint.name);
+    }
 }
