@@ -37,11 +37,7 @@ public class MirrorPcFrameTests : GameTest
         return go.AddComponent<T>();
     }
 
-    static Camera ViewCamera(string name, Vector3 pos)
-    {
-        Camera c = Obj(name, pos).AddComponent<Camera>();
-        return c;
-    }
+    static Camera ViewCamera(string name, Vector3 pos) => Obj(name, pos).AddComponent<Camera>();
 
     static AudioClip Clip(string name) => AudioClip.Create(name, 4410, 1, 44100, false);
 
