@@ -401,6 +401,8 @@ public class InventoryManager : MonoBehaviour
         if (monitor != null && monitor.IsViewing()) return true;
         if (cipherNote != null && cipherNote.cipherNoteUI.activeSelf) return true;
         if (mirrorManager != null && mirrorManager.IsInspecting()) return true;
+        DemoEndManager demoEnd = FindAnyObjectByType<DemoEndManager>();
+        if (demoEnd != null && demoEnd.IsEnding()) return true;
 
         return false;
     }
