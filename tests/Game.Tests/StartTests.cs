@@ -1,0 +1,218 @@
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityEngine.Video;
+using Xunit;
+
+/// <summary>The jobs of the start, on the example's scenes, driven by keys and clicks.</summary>
+public class StartTests : GameTest
+{
+    public StartTests() { PlayerState.IsInteracting = false; Scenes.Register(); }
+
+    static GameObject Find(string name) => GameObject.Find(name);
+    static void Click(string name) => Engine.ClickUI(Find(name));
+    static void Key(KeyCode key) { Engine.PressKey(key); Engine.Step(); Engine.Step(); }
+    static string Subtitle => Find("SubtitleText")?.GetComponent<TextMeshProUGUI>().text;
+
+    static void ToRoom()
+    {
+        Engine.LoadScene("SampleScene");
+        Engine.Step();
+        Assert.True(Engine.RunUntil(() => Find("StandUpButton") != null && Find("StandUpGroup").GetComponent<CanvasGroup>().alpha == 1f, 60));
+        Click("StandUpButton");
+        Assert.True(Engine.RunUntil(() => !PauseMenuManager.Instance.isIntroRunning, 30));
+    }
+
+    static void PickUpKey()
+    {
+        Program.Aim(Find("Key"));
+        Engine.Click();
+        Assert.True(InventoryManager.Instance.HasItem("Klic_WC"));
+        Program.Aim(Find("ExitDoor"));
+        Key(KeyCode.I);
+        Engine.Run(0.5f);
+        Click("Klic_WC");
+    }
+
+    [Fact]
+    public void MainMenuFadesInOpensItsPanelsAndPlayLoadsTheRoomKeepingVolumes()
+    {
+        Engine.LoadScene("MainMenu");
+        Engine.Step();
+        Assert.True(Find("FadeImage").GetComponent<Image>().color.a > 0.9f);
+        Engine.Run(2.1f);
+        Assert.Null(Find("FadeImage"));
+
+        Click("SettingsButton");
+        Assert.NotNull(Find("SettingsPanel"));
+        Assert.Null(Find("MainButtons"));
+        Assert.Equal(0f, Time.timeScale);
+        Key(KeyCode.Escape);
+        Assert.Null(Find("SettingsPanel"));
+        Assert.Equal(1f, Time.timeScale);
+        Click("HowToPlayButton");
+        Click("HowToPlayBackButton");
+        Click("AboutButton");
+        AudioSource music = Find("MenuMusic").GetComponent<AudioSource>();
+        VideoPlayer trailer = Find("Trailer").GetComponent<VideoPlayer>();
+        Click("Trailer");
+        Engine.Run(1f);
+        Assert.True(trailer.isPlaying);
+        Assert.False(music.isPlaying);
+        Assert.Null(Find("PlayIcon"));
+        Click("Trailer");
+        Assert.False(trailer.isPlaying);
+        Assert.NotNull(Find("PlayIcon"));
+        Click("ItchioButton");
+        Assert.Single(Engine.OpenedUrls);
+        Key(KeyCode.Escape);
+        Assert.Null(Find("AboutPanel"));
+        Assert.True(music.isPlaying);
+        Click("QuitButton");
+        Assert.True(Engine.QuitRequested);
+
+        PlayerPrefs.SetFloat("musicVol", 0.3f);
+        PlayerPrefs.SetInt("Progress", 1);
+        Click("PlayButton");
+        Engine.Run(1f);
+        Assert.Equal(0.4f, music.volume, 1);
+        Engine.Run(2.1f);
+        Assert.Equal("SampleScene", SceneManager.GetActiveScene().name);
+        Assert.Equal(0.3f, PlayerPrefs.GetFloat("musicVol"));
+        Assert.Equal(0.75f, PlayerPrefs.GetFloat("sfxVol"));
+        Assert.False(PlayerPrefs.HasKey("Progress"));
+    }
+
+    [Fact]
+    public void SettingsSlidersSetTheMixerAndAreSavedForTheNextLoad()
+    {
+        Engine.LoadScene("MainMenu");
+        Engine.Run(2.1f);
+        Click("SettingsButton");
+        Engine.ClickAt(new Vector2(810, 650));   // a quarter along the music slider (660..1260)
+        Engine.ClickAt(new Vector2(960, 550));   // half way along the sound slider
+        Click("FullscreenToggle");
+        AudioMixer mixer = Object.FindAnyObjectByType<SettingsManager>().mainMixer;
+        mixer.GetFloat("musicVol", out float music);
+        mixer.GetFloat("sfxVol", out float sfx);
+        Assert.Equal(-12.04f, music, 1);
+        Assert.Equal(-6.02f, sfx, 1);
+        Assert.Equal(0.25f, PlayerPrefs.GetFloat("musicVol"), 2);
+        Assert.Equal(0.5f, PlayerPrefs.GetFloat("sfxVol"), 2);
+        Assert.False(Screen.fullScreen);
+
+        mixer.SetFloat("musicVol", 0f);
+        Engine.LoadScene("MainMenu");
+        Engine.Step();
+        SettingsManager settings = Object.FindAnyObjectByType<SettingsManager>();
+        Assert.Equal(0.25f, settings.musicSlider.value, 2);
+        Assert.Equal(0.5f, settings.sfxSlider.value, 2);
+        Assert.True(mixer.GetFloat("musicVol", out music));
+        Assert.Equal(-12.04f, music, 1);
+    }
+
+    [Fact]
+    public void IntroRunsByItselfAndStandingUpHandsControlToThePlayer()
+    {
+        Engine.LoadScene("SampleScene");
+        Engine.Step();
+        Camera cam = Camera.main;
+        Assert.Equal(Find("SofaViewStart").transform.position, cam.transform.position);
+        Assert.Equal(1f, Find("BlackScreen").GetComponent<CanvasGroup>().alpha);
+        Assert.True(Find("TV").GetComponent<AudioSource>().isPlaying);
+        Assert.True(Engine.RunUntil(() => Find("IntroImage").GetComponent<CanvasGroup>().alpha == 1f, 5));
+        Assert.True(Engine.RunUntil(() => Find("BlackScreenText").GetComponent<TextMeshProUGUI>().text == "Nobody else wanted this case.", 25));
+        Assert.True(Engine.RunUntil(() => Subtitle == "The news again. Still no word about the missing man.", 10));
+        Assert.True(Engine.RunUntil(() => Find("StandUpButton") != null && Find("StandUpGroup").GetComponent<CanvasGroup>().alpha == 1f, 20));
+        Assert.Equal(CursorLockMode.None, Cursor.lockState);
+        Assert.False(PlayerMovement.Instance.enabled);
+
+        Click("StandUpButton");
+        Assert.True(Engine.RunUntil(() => Subtitle == "Enough waiting. Time to look around.", 5));
+        Assert.True(Vector3.Distance(Find("Head").transform.position, cam.transform.position) < 0.05f);
+        Assert.True(Engine.RunUntil(() => !PauseMenuManager.Instance.isIntroRunning, 10));
+        Assert.True(Find("Player").GetComponent<PlayerInteract>().enabled);
+        Assert.NotNull(Find("CrosshairDot"));
+        Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+        Engine.HoldKey(KeyCode.D);
+        Engine.Run(1f);
+        Assert.Equal(2.5f, Find("Player").transform.position.x, 1);
+    }
+
+    [Fact]
+    public void PauseMenuStopsTimeOpensItsPanelsResumesAndGoesToTheMainMenu()
+    {
+        ToRoom();
+        Key(KeyCode.Escape);
+        Assert.True(PauseMenuManager.Instance.isPaused);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Equal(CursorLockMode.None, Cursor.lockState);
+        Click("PauseHowToPlayButton");
+        Assert.NotNull(Find("PauseHowToPlayPanel"));
+        Key(KeyCode.Escape);
+        Assert.NotNull(Find("PauseButtons"));
+        Click("PauseSettingsButton");
+        Click("PauseSettingsBackButton");
+        Key(KeyCode.Escape);
+        Assert.False(PauseMenuManager.Instance.isPaused);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+        Assert.Null(Find("PauseMenu"));
+
+        Key(KeyCode.Escape);
+        Click("ResumeButton");
+        Assert.Equal(1f, Time.timeScale);
+        Key(KeyCode.Escape);
+        Click("MainMenuButton");
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void LockedDoorThenKeyFromTheInventoryEndsTheGameAndReturnGoesBack()
+    {
+        ToRoom();
+        AchievementManager.Instance.SetCipherDecoded();
+        Program.Aim(Find("ExitDoor"));
+        Engine.Click();
+        Assert.True(Engine.RunUntil(() => Subtitle == "The door is locked.", 2));
+        PickUpKey();
+        Key(KeyCode.I);
+        Engine.Click();   // PlayerInteract's click on the door with the key selected
+        Assert.False(InventoryManager.Instance.HasItem("Klic_WC"));
+        Assert.True(Engine.RunUntil(() => Find("EndText").GetComponent<TextMeshProUGUI>().alpha == 1f, 5));
+        Assert.True(Engine.RunUntil(() => Find("EndButtons").GetComponent<CanvasGroup>().interactable, 30));
+        for (int i = 1; i <= 5; i++) Assert.NotNull(Find("Row" + i));
+        Assert.Equal(new[] { false, false, false, true, false }, new[] { 1, 2, 3, 4, 5 }.Select(i => Find("Check" + i) != null));
+
+        Engine.MoveMouseTo(new Vector2(960, 540));
+        Click("ReturnButton");
+        Assert.True(Engine.RunUntil(() => PlayerMovement.Instance.enabled && !PlayerState.IsInteracting, 5));
+        Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+    }
+
+    [Fact]
+    public void KeyCarriedWithUseAndDroppedOnTheDoorKeepsThePlayerFrozenUntilEnd()
+    {
+        ToRoom();
+        PickUpKey();
+        Click("UseButton");
+        Engine.MoveMouseTo(new Vector2(960, 540));
+        Engine.Step();
+        Engine.Click();   // drops the carried key on the door under the mouse
+        Assert.True(Object.FindAnyObjectByType<DemoEndManager>().IsEnding());
+        Engine.HoldKey(KeyCode.W);
+        Engine.Run(1f);
+        Engine.ReleaseKey(KeyCode.W);
+        Assert.Equal(Vector3.zero, Find("Player").transform.position - new Vector3(0, 1, 0));
+        Assert.False(PlayerMovement.Instance.enabled);
+        Assert.Equal(CursorLockMode.None, Cursor.lockState);
+
+        Assert.True(Engine.RunUntil(() => Find("EndButtons").GetComponent<CanvasGroup>().interactable, 30));
+        Assert.False(PlayerMovement.Instance.enabled);
+        Click("EndGameButton");
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 15));
+    }
+}
