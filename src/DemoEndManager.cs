@@ -331,6 +331,7 @@ public class DemoEndManager : MonoBehaviour
 
         Cursor.lockState = CursorLockMode.None;
         Cursor.visible = true;
+        PlayerState.SetInteracting(false);
 
         // The scene name must match a scene in the build settings exactly, or loading fails.
         SceneManager.LoadScene(mainMenuSceneName);

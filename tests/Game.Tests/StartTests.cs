@@ -214,5 +214,6 @@ public class StartTests : GameTest
         Assert.False(PlayerMovement.Instance.enabled);
         Click("EndGameButton");
         Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 15));
+        Assert.False(PlayerState.IsInteracting);   // a new game starts with interaction free
     }
 }
