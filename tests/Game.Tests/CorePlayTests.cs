@@ -105,6 +105,7 @@ public class CorePlayTests : GameTest
     public void AimOutlinesUseByTagAndCrosshairFollows()
     {
         OpenDrawer drawer = null;
+        MonologueTrigger poster = null;
         CrosshairController crosshair = null;
         Sprite dot = new Sprite(), hand = new Sprite();
         AudioClip openClip = AudioClip.Create("open", 4410, 1, 44100, false);
@@ -112,7 +113,9 @@ public class CorePlayTests : GameTest
         {
             drawer = Thing<OpenDrawer>("Drawer", "Drawer", new Vector3(0, 1.6f, 2f));
             drawer.openSounds = new[] { openClip };
-            Thing<MonologueTrigger>("Poster", "Untagged", new Vector3(0, 1.6f, 2.9f)).message = "Old poster.";
+            poster = Thing<MonologueTrigger>("Poster", "Untagged", new Vector3(0, 1.6f, 2.9f));
+            poster.message = "Old poster.";
+            poster.gameObject.AddComponent<ObjectHighlighter>();
             crosshair = Add<CrosshairController>("Crosshair");
             crosshair.crosshairObject = UIText("Dot", canvas).gameObject;
             crosshair.crosshairImage = crosshair.crosshairObject.AddComponent<Image>();
@@ -121,12 +124,14 @@ public class CorePlayTests : GameTest
         });
         Outline outline = drawer.GetComponent<Outline>();
         Collider drawerCollider = drawer.GetComponent<Collider>();
+        Outline posterOutline = poster.GetComponent<Outline>();
         Assert.True(outline.enabled);
         Assert.Same(hand, crosshair.crosshairImage.sprite);
 
         drawerCollider.enabled = false;     // the ray now meets the poster behind it
         Engine.Step();
         Assert.False(outline.enabled);
+        Assert.True(posterOutline.enabled); // its generic highlighter
         Assert.Same(hand, crosshair.crosshairImage.sprite);
         Engine.Click();
         Engine.Run(0.2f);
@@ -134,6 +139,7 @@ public class CorePlayTests : GameTest
 
         drawerCollider.enabled = true;
         Engine.Step();
+        Assert.False(posterOutline.enabled);
         Engine.Click();
         Assert.True(drawer.GetComponent<Animator>().GetBool("isOpen"));
         Assert.Contains(openClip, drawer.GetComponent<AudioSource>().playedOneShots);
