@@ -133,9 +133,6 @@ namespace UnityEngine
         }
         public void StopAllCoroutines() { foreach (Coroutine c in m_coroutines.ToArray()) c.Stop(); }
 
-        public void Invoke(string methodName, float time) => StartCoroutine(Engine.InvokeLater(this, methodName, time));
-        public void CancelInvoke() { foreach (Coroutine c in m_coroutines.ToArray()) if (c.m_invoke != null) c.Stop(); }
-        public bool IsInvoking(string methodName) => m_coroutines.Any(c => c.m_invoke == methodName && !c.m_done);
 
         public static void print(object message) => Debug.Log(message);
     }

@@ -198,7 +198,6 @@ namespace UnityEngine
         internal int m_waitFrame;
         internal float m_resumeAt;
         internal bool m_done;
-        internal string m_invoke;
         internal void Stop() { m_done = true; Engine.Remove(this); }
     }
 

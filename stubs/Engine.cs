@@ -293,12 +293,6 @@ namespace UnityEngine
             return c;
         }
 
-        internal static IEnumerator InvokeLater(MonoBehaviour mb, string method, float time)
-        {
-            yield return new WaitForSeconds(time);
-            CallMessage(mb, method);
-        }
-
         static void Advance(Coroutine c)
         {
             while (!c.m_done)
@@ -439,7 +433,7 @@ namespace UnityEngine
 
         // ---------- the serializer's part ----------
         static bool IsSerialized(FieldInfo f) =>
-            !f.IsStatic && !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false));
+            !f.IsStatic && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), false));
 
         static bool IsEngineType(Type t) => t.Assembly == typeof(Engine).Assembly;
 
