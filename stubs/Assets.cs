@@ -18,6 +18,5 @@ namespace UnityEngine
     {
         /// <summary>A blank placeholder sprite (the host's stand-in for art).</summary>
         public Sprite() { }
-        public Texture2D texture { get; set; }
     }
 }

@@ -6,20 +6,17 @@ namespace UnityEngine
 {
     public class AudioClip : Object
     {
-        int m_samples, m_channels = 1, m_frequency = 44100;
+        int m_samples, m_frequency = 44100;
 
         /// <summary>A blank placeholder clip of length 0 (the host's stand-in for art).</summary>
         public AudioClip() { }
 
         public float length => m_frequency > 0 ? (float)m_samples / m_frequency : 0f;
-        public int samples => m_samples;
-        public int channels => m_channels;
-        public int frequency => m_frequency;
 
         /// <summary>Makes a silent clip; its length is lengthSamples / frequency seconds.</summary>
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, m_samples = Math.Max(0, lengthSamples), m_channels = channels, m_frequency = frequency };
+            return new AudioClip { name = name, m_samples = Math.Max(0, lengthSamples), m_frequency = frequency };
         }
     }
 
@@ -42,8 +39,6 @@ namespace UnityEngine
         public float volume { get => m_volume; set => m_volume = Mathf.Clamp01(value); }
         public float pitch { get => m_pitch; set => m_pitch = value; }
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public float spatialBlend { get; set; }
         /// <summary>Default false here (Unity's is true): set it true to start the clip on the source's first engine frame.</summary>
         public bool playOnAwake { get; set; }
         public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
@@ -88,7 +83,7 @@ namespace UnityEngine
         }
 
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position) => PlayClipAtPoint(clip, position, 1f);
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
+        private static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
         {
             if (clip == null) return;
             clipsPlayedAtPoint.Add(clip);
@@ -126,11 +121,9 @@ namespace UnityEngine.Audio
 
         public bool SetFloat(string name, float value) { m_values[name] = value; return true; }
         public bool GetFloat(string name, out float value) => m_values.TryGetValue(name, out value);
-        public bool ClearFloat(string name) => m_values.Remove(name);
     }
 
     public class AudioMixerGroup : Object
     {
-        public AudioMixer audioMixer { get; set; }
     }
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
         public Vector3 normal { get; internal set; }
         public float distance { get; internal set; }
         public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.GetComponentInParent<Rigidbody>() : null;
     }
 
     public class Collider : Component
@@ -68,7 +67,7 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center = Vector3.zero;
+        private Vector3 center = Vector3.zero;
         public Vector3 size = Vector3.one;
         internal override void LocalBox(out Vector3 c, out Vector3 s) { c = center; s = size; }
     }
@@ -76,8 +75,8 @@ namespace UnityEngine
     /// <summary>Moves its transform; falling stops on the top of any other collider's box below it.</summary>
     public class CharacterController : Collider
     {
-        public float height = 2f, radius = 0.5f, stepOffset = 0.3f, slopeLimit = 45f;
-        public Vector3 center = Vector3.zero;
+        private float height = 2f, radius = 0.5f, stepOffset = 0.3f;
+        private Vector3 center = Vector3.zero;
         public bool isGrounded { get; private set; }
         public Vector3 velocity { get; private set; }
         internal override void LocalBox(out Vector3 c, out Vector3 s) { c = center; s = new Vector3(radius * 2, height, radius * 2); }
@@ -113,10 +112,9 @@ namespace UnityEngine
     {
         public bool isKinematic { get; set; }
         public bool useGravity { get; set; } = true;
-        public float mass { get; set; } = 1f;
-        public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        private float mass { get; set; } = 1f;
+        private Vector3 velocity { get; set; }
+        private void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
             if (mode == ForceMode.Impulse) velocity += force / mass;
             else if (mode == ForceMode.VelocityChange) velocity += force;
@@ -158,7 +156,7 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f, farClipPlane = 1000f;
+        public float farClipPlane = 1000f;
 
         public static Camera main => Engine.FindAll<Camera>(false).FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
         float aspect => (float)Screen.width / Screen.height;

@@ -13,7 +13,6 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static float timeSinceLevelLoad => time - s_levelLoadTime;
         public static int frameCount { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -49,14 +48,12 @@ namespace UnityEngine
 
         public static Vector3 mousePosition => Cursor.lockState == CursorLockMode.Locked
             ? new Vector3(Screen.width / 2f, Screen.height / 2f, 0f) : new Vector3(s_mousePosition.x, s_mousePosition.y, 0f);
-        public static string inputString => EngineTypedText;
-        public static bool GetKey(KeyCode key) => s_held.Contains(key);
+        private static bool GetKey(KeyCode key) => s_held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => s_down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => s_up.Contains(key);
+        private static bool GetKeyUp(KeyCode key) => s_up.Contains(key);
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-        public static bool anyKeyDown => s_down.Count > 0;
 
         /// <summary>Mouse axes are this frame's movement in pixels times Unity's default sensitivity 0.1; keyboard axes are -1, 0 or 1.</summary>
         public static float GetAxis(string axisName)
@@ -70,7 +67,6 @@ namespace UnityEngine
                 default: return 0f;
             }
         }
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
         static float Dir(KeyCode a, KeyCode b) => GetKey(a) || GetKey(b) ? 1f : 0f;
 
         internal static void Press(KeyCode k) { s_pendingDown.Add(k); s_autoRelease.Add(k); }
@@ -113,7 +109,7 @@ namespace UnityEngine
 
     public static class Screen
     {
-        internal static int s_width = 1920, s_height = 1080;
+        private static int s_width = 1920, s_height = 1080;
         public static int width => s_width;
         public static int height => s_height;
         public static bool fullScreen { get; set; } = true;
@@ -122,8 +118,6 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static bool isPlaying => true;
-        public static int targetFrameRate { get; set; } = -1;
         public static void Quit() { Engine.QuitRequested = true; Debug.Log("[Application.Quit]"); }
         public static void OpenURL(string url) { Engine.OpenedUrls.Add(url); Debug.Log("[Application.OpenURL] " + url); }
     }
@@ -133,7 +127,6 @@ namespace UnityEngine
         public static void Log(object message) => Write(message?.ToString() ?? "Null");
         public static void LogWarning(object message) => Write("Warning: " + message);
         public static void LogError(object message) { Engine.Errors.Add(message?.ToString()); Write("Error: " + message); }
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         static void Write(string line) { Engine.Log.Add(line); Engine.LogWriter?.Invoke(line); }
     }
 
@@ -147,7 +140,6 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) => s_values[key] = value;
         public static void SetString(string key, string value) => s_values[key] = value;
         public static bool HasKey(string key) => s_values.ContainsKey(key);
-        public static void DeleteKey(string key) => s_values.Remove(key);
         public static void DeleteAll() => s_values.Clear();
         public static void Save() { }
     }
@@ -161,37 +153,10 @@ namespace UnityEngine
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { internal readonly float m_seconds; public WaitForSeconds(float seconds) { m_seconds = seconds; } }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
-    }
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-        public override bool keepWaiting => true;
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_predicate;
-        public WaitUntil(Func<bool> predicate) { m_predicate = predicate; }
-        public override bool keepWaiting => !m_predicate();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_predicate;
-        public WaitWhile(Func<bool> predicate) { m_predicate = predicate; }
-        public override bool keepWaiting => m_predicate();
-    }
 
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_owner;
-        internal IEnumerator m_root;
         internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
         internal readonly List<Coroutine> m_waiters = new List<Coroutine>();
         internal object m_wait;
@@ -208,7 +173,7 @@ namespace UnityEngine
     public sealed class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
     public sealed class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public sealed class SpaceAttribute : PropertyAttribute { public readonly float height; public SpaceAttribute() { height = 8; } public SpaceAttribute(float height) { this.height = height; } }
+    public sealed class SpaceAttribute : PropertyAttribute { public readonly float height; public SpaceAttribute() { height = 8; } }
     public sealed class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
     public sealed class TextAreaAttribute : PropertyAttribute
     {
@@ -221,11 +186,9 @@ namespace UnityEngine
     {
         public Type m_Type0, m_Type1, m_Type2;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
     }
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } public int order { get; set; } }
+    public sealed class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } }
 }
 
 namespace UnityEngine.SceneManagement
@@ -233,7 +196,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public bool isLoaded => true;
     }
 
     public static class SceneManager

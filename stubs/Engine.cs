@@ -48,7 +48,6 @@ namespace UnityEngine
 
         // ---------- scenes and building ----------
         public static void RegisterScene(string name, Action builder) => s_scenes[name] = builder;
-        public static void RegisterResource(string path, Object asset) => s_resources[path] = asset;
 
         /// <summary>Loads a registered scene now (between frames), as SceneManager.LoadScene does at the end of a frame.</summary>
         public static void LoadScene(string name)
@@ -75,8 +74,6 @@ namespace UnityEngine
         }
 
         // ---------- frames ----------
-        public static int FrameCount => Time.frameCount;
-
         public static void Step(float dt = 1f / 60f)
         {
             s_inFrame = true;
@@ -133,8 +130,6 @@ namespace UnityEngine
         public static void TypeText(string text) => Input.s_pendingText += text;
         public static void MoveMouse(float dx, float dy) => Input.s_pendingDelta += new Vector2(dx, dy);
         public static void MoveMouseTo(Vector2 screenPoint) => Input.s_pendingDelta = screenPoint - Input.s_mousePosition;
-        public static Vector2 MousePosition => Input.s_mousePosition + Input.s_pendingDelta;
-        public static void SetScreenSize(int width, int height) { Screen.s_width = width; Screen.s_height = height; }
 
         /// <summary>Presses and releases a mouse button over two frames at the current mouse position.</summary>
         public static void Click(int button = 0)
@@ -239,7 +234,7 @@ namespace UnityEngine
                 }
         }
 
-        internal static void ApplyActiveChange(GameObject go, bool wasActive)
+        private static void ApplyActiveChange(GameObject go, bool wasActive)
         {
             bool now = go.activeInHierarchy;
             if (now == wasActive) return;
@@ -285,7 +280,7 @@ namespace UnityEngine
         // ---------- coroutines ----------
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var c = new Coroutine { m_owner = owner, m_root = routine };
+            var c = new Coroutine { m_owner = owner };
             c.m_stack.Push(routine);
             owner.m_coroutines.Add(c);
             s_coroutines.Add(c);
@@ -313,8 +308,6 @@ namespace UnityEngine
                 c.m_wait = y;
                 switch (y)
                 {
-                    case WaitForSecondsRealtime wr: c.m_resumeAt = Time.realtimeSinceStartup + wr.waitTime; return;
-                    case CustomYieldInstruction cy: if (!cy.keepWaiting) continue; return;
                     case IEnumerator nested: c.m_stack.Push(nested); continue;
                     case Coroutine other: if (other.m_done) continue; other.m_waiters.Add(c); return;
                     case WaitForSeconds ws: c.m_resumeAt = Time.time + ws.m_seconds; return;
@@ -345,8 +338,6 @@ namespace UnityEngine
                 else if (c.m_waitFrame >= Time.frameCount) ready = false;
                 else if (w is Coroutine) ready = false;
                 else if (w is WaitForSeconds) ready = Time.time >= c.m_resumeAt;
-                else if (w is WaitForSecondsRealtime) ready = Time.realtimeSinceStartup >= c.m_resumeAt;
-                else if (w is CustomYieldInstruction cy) ready = !cy.keepWaiting;
                 else ready = true;
                 if (ready) Advance(c);
             }
@@ -402,7 +393,7 @@ namespace UnityEngine
             }
         }
 
-        internal static void DestroyNow(Object obj)
+        private static void DestroyNow(Object obj)
         {
             if (obj is GameObject go)
             {

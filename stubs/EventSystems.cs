@@ -9,19 +9,12 @@ namespace UnityEngine.EventSystems
     public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
     public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
 
     public class BaseEventData
     {
-        readonly EventSystem m_eventSystem;
-        public BaseEventData(EventSystem eventSystem) { m_eventSystem = eventSystem; }
-        public GameObject selectedObject
-        {
-            get => m_eventSystem != null ? m_eventSystem.currentSelectedGameObject : null;
-            set { if (m_eventSystem != null) m_eventSystem.SetSelectedGameObject(value); }
-        }
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class PointerEventData : BaseEventData
@@ -47,12 +40,10 @@ namespace UnityEngine.EventSystems
     public struct RaycastResult
     {
         public GameObject gameObject { get; set; }
-        public float distance;
         public int index;
         public int depth;
         public int sortingOrder;
         public Vector2 screenPosition;
-        public bool isValid => gameObject != null;
     }
 
     public class EventSystem : MonoBehaviour
@@ -102,7 +93,6 @@ namespace UnityEngine.EventSystems
         public void UpdateModules() { }
 
         public bool IsPointerOverGameObject() => HitTest(PointerPosition()).Count > 0;
-        public bool IsPointerOverGameObject(int pointerId) => IsPointerOverGameObject();
 
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
@@ -191,7 +181,6 @@ namespace UnityEngine.EventSystems
 
             if (Input.GetMouseButtonUp(0))
             {
-                Send<IPointerUpHandler>(m_downTarget, h => h.OnPointerUp(data));
                 GameObject click = FindHandler<IPointerClickHandler>(over);
                 if (click != null && click == data.pointerPress)
                     Send<IPointerClickHandler>(click, h => h.OnPointerClick(data));

@@ -7,8 +7,6 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public float intensity { get; set; } = 1f;
-        public Color color { get; set; } = Color.white;
-        public float range { get; set; } = 10f;
     }
 
     public class Material : Object
@@ -98,7 +96,7 @@ namespace UnityEngine.Rendering
 
     public class MinFloatParameter : FloatParameter
     {
-        public float min;
+        private float min;
         public MinFloatParameter(float value, float min, bool overrideState = false) : base(value, overrideState)
         {
             this.min = min;
@@ -109,7 +107,7 @@ namespace UnityEngine.Rendering
 
     public class ClampedFloatParameter : FloatParameter
     {
-        public float min, max;
+        private float min, max;
         public ClampedFloatParameter(float value, float min, float max, bool overrideState = false) : base(value, overrideState)
         {
             this.min = min;
@@ -123,7 +121,7 @@ namespace UnityEngine.Rendering
 
     public class VolumeProfile : ScriptableObject
     {
-        public List<VolumeComponent> components = new List<VolumeComponent>();
+        private List<VolumeComponent> components = new List<VolumeComponent>();
 
         /// <summary>Finds the component of exactly type T.</summary>
         public bool TryGet<T>(out T component) where T : VolumeComponent
@@ -133,26 +131,15 @@ namespace UnityEngine.Rendering
             component = null;
             return false;
         }
-
-        /// <summary>Host-facing: creates a T, stores it in components and returns it.</summary>
-        public T Add<T>(bool overrides = false) where T : VolumeComponent, new()
-        {
-            var c = new T();
-            c.name = typeof(T).Name;
-            components.Add(c);
-            return c;
-        }
     }
 
     public class Volume : MonoBehaviour
     {
         VolumeProfile m_shared;
 
-        public bool isGlobal = true;
         public float weight = 1f;
 
-        public VolumeProfile sharedProfile { get => m_shared; set => m_shared = value; }
-        /// <summary>Here the same object as sharedProfile (a new empty one is made on first read if none is set).</summary>
+        /// <summary>A new empty one is made on first read if none is set.</summary>
         public VolumeProfile profile
         {
             get { if (m_shared == null) m_shared = new VolumeProfile { name = name + " Profile" }; return m_shared; }

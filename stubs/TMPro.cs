@@ -11,7 +11,6 @@ namespace TMPro
     {
         string m_text = "";
         public virtual string text { get => m_text; set => m_text = value ?? ""; }
-        public float fontSize = 36f;
         public float alpha
         {
             get => color.a;

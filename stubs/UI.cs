@@ -58,7 +58,6 @@ namespace UnityEngine.UI
 
     public class RawImage : MaskableGraphic
     {
-        public Texture texture;
     }
 
     public class Selectable : MonoBehaviour
@@ -129,10 +128,8 @@ namespace UnityEngine.UI
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
         public SliderEvent onValueChanged = new SliderEvent();
-        float m_min, m_max = 1f, m_value;
-        public float minValue { get => m_min; set { m_min = value; this.value = m_value; } }
-        public float maxValue { get => m_max; set { m_max = value; this.value = m_value; } }
-        public float normalizedValue
+        float m_min = 0f, m_max = 1f, m_value;
+        private float normalizedValue
         {
             get => Mathf.Approximately(m_min, m_max) ? 0f : Mathf.InverseLerp(m_min, m_max, m_value);
             set => this.value = Mathf.Lerp(m_min, m_max, value);
@@ -183,6 +180,5 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        public string text = "";
     }
 }

@@ -24,7 +24,7 @@ namespace UnityEngine.Video
 
         VideoClip m_clip;
         double m_time;
-        bool m_playing, m_paused, m_everPlayed;
+        bool m_playing, m_everPlayed;
 
         public VideoClip clip { get => m_clip; set { m_clip = value; m_time = 0; } }
         public bool isLooping { get; set; }
@@ -32,7 +32,6 @@ namespace UnityEngine.Video
         public bool playOnAwake { get; set; }
         public double time { get => m_time; set => m_time = Math.Max(0.0, value); }
         public bool isPlaying => m_playing && isActiveAndEnabled;
-        public bool isPaused => m_paused;
 
         public void Play()
         {
@@ -40,19 +39,16 @@ namespace UnityEngine.Video
             if (m_clip == null) return;
             if (m_time >= m_clip.length) m_time = 0;
             m_playing = true;
-            m_paused = false;
         }
         public void Pause()
         {
             m_everPlayed = true;
             m_playing = false;
-            m_paused = true;
         }
         public void Stop()
         {
             m_everPlayed = true;
             m_playing = false;
-            m_paused = false;
             m_time = 0;
         }
 
