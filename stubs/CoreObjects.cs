@@ -34,12 +34,7 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public static implicit operator bool(Object o) => IsAlive(o);
 
-        public static void Destroy(Object obj) => Destroy(obj, 0f);
-        private static void Destroy(Object obj, float t)
-        {
-            if (!IsAlive(obj)) return;
-            Engine.ScheduleDestroy(obj, t);
-        }
+        public static void Destroy(Object obj) { if (IsAlive(obj)) Engine.ScheduleDestroy(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -160,7 +155,8 @@ namespace UnityEngine
         {
             if (m_activeSelf == value) return;
             bool wasActive = activeInHierarchy;
-            Engine.SetHierarchyActive(this, value, wasActive);
+            m_activeSelf = value;
+            Engine.ApplyActiveChange(this, wasActive);
         }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));

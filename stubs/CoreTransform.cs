@@ -55,7 +55,7 @@ namespace UnityEngine
                 m_localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
             }
             if (p != null) gameObject.m_dontDestroy = false;
-            Engine.ParentChanged(gameObject, wasActive);
+            Engine.ApplyActiveChange(gameObject, wasActive);
         }
         static float Div(float a, float b) => b == 0 ? 0 : a / b;
 

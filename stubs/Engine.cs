@@ -16,7 +16,6 @@ namespace UnityEngine
         internal static readonly List<GameObject> s_objects = new List<GameObject>();
         static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
         static readonly List<Object> s_destroyQueue = new List<Object>();
-        static readonly List<(Object obj, float time)> s_timedDestroy = new List<(Object, float)>();
         static readonly Dictionary<string, Action> s_scenes = new Dictionary<string, Action>();
         internal static readonly Dictionary<string, Object> s_resources = new Dictionary<string, Object>();
         static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
@@ -37,7 +36,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (GameObject go in s_objects) { go.m_destroyed = true; foreach (Component c in go.m_components) c.m_destroyed = true; }
-            s_objects.Clear(); s_coroutines.Clear(); s_destroyQueue.Clear(); s_timedDestroy.Clear();
+            s_objects.Clear(); s_coroutines.Clear(); s_destroyQueue.Clear();
             s_scenes.Clear(); s_resources.Clear(); s_pendingScene = null; s_building = 0; s_inFrame = false;
             s_mouseOver = s_mouseDownOn = null; s_activeScene = "";
             QuitRequested = false; OpenedUrls.Clear(); Log.Clear(); Errors.Clear();
@@ -82,20 +81,20 @@ namespace UnityEngine
             SendMouseMessages();
             EventSystems.EventSystem.EngineProcessInput();
 
-            foreach (MonoBehaviour mb in Behaviours())
+            foreach (MonoBehaviour mb in Components().OfType<MonoBehaviour>())
                 if (!mb.m_started && mb.isActiveAndEnabled && !mb.m_destroyed) { mb.m_started = true; CallMessage(mb, "Start"); }
-            foreach (GameObject go in s_objects.ToArray())
-                foreach (Component c in go.m_components.ToArray())
-                    if (!c.m_destroyed && go.activeInHierarchy && (!(c is Behaviour b) || b.enabled) && !(c is MonoBehaviour)) c.EngineUpdate();
-            foreach (MonoBehaviour mb in Behaviours())
+            // Behaviours added from here on wait for their Start next frame, so one snapshot serves the rest of the frame.
+            Component[] components = Components();
+            MonoBehaviour[] behaviours = components.OfType<MonoBehaviour>().ToArray();
+            foreach (Component c in components)
+                if (!c.m_destroyed && c.m_gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled) && !(c is MonoBehaviour)) c.EngineUpdate();
+            foreach (MonoBehaviour mb in behaviours)
                 if (mb.m_started && mb.isActiveAndEnabled && !mb.m_destroyed) { mb.EngineUpdate(); CallMessage(mb, "Update"); }
             ResumeCoroutines(false);
-            foreach (MonoBehaviour mb in Behaviours())
+            foreach (MonoBehaviour mb in behaviours)
                 if (mb.m_started && mb.isActiveAndEnabled && !mb.m_destroyed) CallMessage(mb, "LateUpdate");
             ResumeCoroutines(true);
 
-            foreach (var td in s_timedDestroy.ToArray())
-                if (Time.time >= td.time) { s_timedDestroy.Remove(td); s_destroyQueue.Add(td.obj); }
             FlushDestroyQueue();
             Input.EndFrame();
             s_inFrame = false;
@@ -120,8 +119,7 @@ namespace UnityEngine
             return condition();
         }
 
-        static MonoBehaviour[] Behaviours() =>
-            s_objects.ToArray().SelectMany(go => go.m_components.ToArray()).OfType<MonoBehaviour>().ToArray();
+        static Component[] Components() => s_objects.ToArray().SelectMany(go => go.m_components.ToArray()).ToArray();
 
         // ---------- input for the next frame ----------
         public static void PressKey(KeyCode key) => Input.Press(key);
@@ -142,7 +140,7 @@ namespace UnityEngine
         /// <summary>Moves the mouse onto a UI element's centre and clicks it.</summary>
         public static void ClickUI(GameObject element) => ClickAt(((RectTransform)element.transform).ScreenCenter());
 
-        /// <summary>Turns the main camera's holder (its parent, else the camera) and the camera so the camera looks at the target.</summary>
+        /// <summary>Turns the main camera to look at the target.</summary>
         public static void AimAt(GameObject target)
         {
             Camera cam = Camera.main;
@@ -180,12 +178,7 @@ namespace UnityEngine
             c.m_gameObject = go;
             FillSerializedFields(c);
             go.m_components.Add(c);
-            if (c is MonoBehaviour mb && s_building == 0 && go.activeInHierarchy)
-            {
-                mb.m_awoken = true;
-                CallMessage(mb, "Awake");
-                if (mb.enabled && !mb.m_destroyed && !mb.m_enabledCalled) { mb.m_enabledCalled = true; CallMessage(mb, "OnEnable"); }
-            }
+            if (c is MonoBehaviour mb && s_building == 0 && go.activeInHierarchy) Wake(mb);
             return c;
         }
 
@@ -216,12 +209,15 @@ namespace UnityEngine
             {
                 if (go.m_destroyed || !go.activeInHierarchy) continue;
                 foreach (MonoBehaviour mb in go.m_components.OfType<MonoBehaviour>().ToArray())
-                {
-                    if (mb.m_destroyed || !go.activeInHierarchy) continue;
-                    if (!mb.m_awoken) { mb.m_awoken = true; CallMessage(mb, "Awake"); }
-                    if (mb.enabled && !mb.m_enabledCalled && !mb.m_destroyed && go.activeInHierarchy) { mb.m_enabledCalled = true; CallMessage(mb, "OnEnable"); }
-                }
+                    if (!mb.m_destroyed && go.activeInHierarchy) Wake(mb);
             }
+        }
+
+        /// <summary>Awake once, then OnEnable if enabled and not yet told, for a behaviour on an active object.</summary>
+        static void Wake(MonoBehaviour mb)
+        {
+            if (!mb.m_awoken) { mb.m_awoken = true; CallMessage(mb, "Awake"); }
+            if (mb.enabled && !mb.m_enabledCalled && !mb.m_destroyed && mb.m_gameObject.activeInHierarchy) { mb.m_enabledCalled = true; CallMessage(mb, "OnEnable"); }
         }
 
         static void Deactivate(GameObject root)
@@ -234,25 +230,19 @@ namespace UnityEngine
                 }
         }
 
-        private static void ApplyActiveChange(GameObject go, bool wasActive)
+        internal static void ApplyActiveChange(GameObject go, bool wasActive)
         {
             bool now = go.activeInHierarchy;
             if (now == wasActive) return;
             if (now) Activate(go);
             else Deactivate(go);
         }
-        internal static void SetHierarchyActive(GameObject go, bool value, bool wasActive) { go.m_activeSelf = value; ApplyActiveChange(go, wasActive); }
-        internal static void ParentChanged(GameObject go, bool wasActive) => ApplyActiveChange(go, wasActive);
 
         internal static void EnabledChanged(Behaviour b, bool value)
         {
             if (!(b is MonoBehaviour mb) || s_building > 0) return;
-            if (value && !mb.m_enabledCalled)
-            {
-                if (!mb.m_awoken) { mb.m_awoken = true; CallMessage(mb, "Awake"); }
-                mb.m_enabledCalled = true; CallMessage(mb, "OnEnable");
-            }
-            else if (!value && mb.m_enabledCalled) { mb.m_enabledCalled = false; CallMessage(mb, "OnDisable"); }
+            if (value) Wake(mb);
+            else if (mb.m_enabledCalled) { mb.m_enabledCalled = false; CallMessage(mb, "OnDisable"); }
         }
 
         /// <summary>Calls a parameterless message method by name, as Unity does; returns whether one existed.</summary>
@@ -377,11 +367,7 @@ namespace UnityEngine
         }
 
         // ---------- destroying ----------
-        internal static void ScheduleDestroy(Object obj, float t)
-        {
-            if (t > 0f) s_timedDestroy.Add((obj, Time.time + t));
-            else if (!s_destroyQueue.Contains(obj)) s_destroyQueue.Add(obj);
-        }
+        internal static void ScheduleDestroy(Object obj) { if (!s_destroyQueue.Contains(obj)) s_destroyQueue.Add(obj); }
 
         static void FlushDestroyQueue()
         {
@@ -523,9 +509,7 @@ namespace UnityEngine
             bool engine = IsEngineType(src.GetType());
             foreach (FieldInfo f in Fields(src.GetType()))
             {
-                if (f.IsStatic || s_bookkeeping.Contains(f.Name) || f.IsInitOnly && !engine) continue;
-                if (!engine && !IsSerialized(f)) continue;
-                if (f.IsInitOnly) continue;
+                if (f.IsInitOnly || s_bookkeeping.Contains(f.Name) || !engine && !IsSerialized(f)) continue;
                 f.SetValue(dst, CloneValue(f.GetValue(src), map, engine));
             }
             if (src is Behaviour sb) typeof(Behaviour).GetField("m_enabled", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(dst, sb.enabled);
