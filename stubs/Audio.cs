@@ -109,7 +109,6 @@ namespace UnityEngine
     {
         static float s_volume = 1f;
         public static float volume { get => s_volume; set => s_volume = value; }
-        public static bool pause { get; set; }
     }
 }
 

@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public Vector3 point { get; internal set; }
-        public Vector3 normal { get; internal set; }
         public float distance { get; internal set; }
         public Transform transform => collider != null ? collider.transform : null;
     }
@@ -26,14 +25,13 @@ namespace UnityEngine
         internal virtual void LocalBox(out Vector3 center, out Vector3 size) { center = Vector3.zero; size = Vector3.one; }
 
         /// <summary>Slab test of the ray against the box; a ray starting inside the box does not hit it, as in Unity.</summary>
-        internal bool EngineRaycast(Ray ray, out float distance, out Vector3 normal)
+        internal bool EngineRaycast(Ray ray, out float distance)
         {
-            distance = 0f; normal = Vector3.zero;
+            distance = 0f;
             LocalBox(out Vector3 c, out Vector3 size);
             Vector3 o = transform.InverseTransformPoint(ray.origin) - c;
             Vector3 d = transform.InverseTransformVector(ray.direction);
             float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;
-            int axis = -1; float sign = 0f;
             for (int i = 0; i < 3; i++)
             {
                 float oi = i == 0 ? o.x : i == 1 ? o.y : o.z, di = i == 0 ? d.x : i == 1 ? d.y : d.z;
@@ -41,13 +39,11 @@ namespace UnityEngine
                 if (Mathf.Abs(di) < 1e-9f) { if (oi < -h || oi > h) return false; continue; }
                 float t1 = (-h - oi) / di, t2 = (h - oi) / di;
                 float near = Mathf.Min(t1, t2), far = Mathf.Max(t1, t2);
-                if (near > tMin) { tMin = near; axis = i; sign = di > 0 ? -1f : 1f; }
+                if (near > tMin) tMin = near;
                 if (far < tMax) tMax = far;
             }
-            if (tMin > tMax || tMin < 0f || axis < 0) return false;
+            if (tMin > tMax || tMin < 0f) return false;
             distance = tMin;
-            Vector3 n = axis == 0 ? new Vector3(sign, 0, 0) : axis == 1 ? new Vector3(0, sign, 0) : new Vector3(0, 0, sign);
-            normal = transform.TransformDirection(n).normalized;
             return true;
         }
 
@@ -145,8 +141,8 @@ namespace UnityEngine
             foreach (Collider col in Engine.FindAll<Collider>(false))
             {
                 if (!col.enabled) continue;
-                if (col.EngineRaycast(ray, out float dist, out Vector3 normal) && dist <= maxDistance)
-                    hits.Add(new RaycastHit { collider = col, distance = dist, normal = normal, point = ray.GetPoint(dist) });
+                if (col.EngineRaycast(ray, out float dist) && dist <= maxDistance)
+                    hits.Add(new RaycastHit { collider = col, distance = dist, point = ray.GetPoint(dist) });
             }
             return hits.OrderBy(h => h.distance).ToArray();
         }

@@ -41,7 +41,7 @@ namespace UnityEngine
             s_mouseOver = s_mouseDownOn = null; s_activeScene = "";
             QuitRequested = false; OpenedUrls.Clear(); Log.Clear(); Errors.Clear();
             Time.Reset(); Input.Reset(); PlayerPrefs.DeleteAll(); Cursor.Reset(); Screen.Reset();
-            AudioListener.volume = 1f; AudioListener.pause = false;
+            AudioListener.volume = 1f;
             AudioSource.clipsPlayedAtPoint.Clear(); AudioSource.pointsPlayedAt.Clear(); AudioSource.volumesPlayedAtPoint.Clear();
         }
 

@@ -23,27 +23,18 @@ namespace UnityEngine.EventSystems
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
-        public int pointerId { get; set; } = -1;
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
         public InputButton button { get; set; }
         public GameObject pointerEnter { get; set; }
         public GameObject pointerPress { get; set; }
         public GameObject pointerDrag { get; set; }
-        public RaycastResult pointerCurrentRaycast { get; set; }
-        public int clickCount { get; set; }
-        public float clickTime { get; set; }
-        public bool dragging { get; set; }
     }
 
     public struct RaycastResult
     {
         public GameObject gameObject { get; set; }
-        public int index;
         public int depth;
         public int sortingOrder;
-        public Vector2 screenPosition;
     }
 
     public class EventSystem : MonoBehaviour
@@ -65,7 +56,6 @@ namespace UnityEngine.EventSystems
         GameObject m_selected;
         bool m_selecting;
         PointerEventData m_pointer;
-        GameObject m_downTarget, m_lastPress;
         Vector2 m_lastPosition;
         bool m_hasLastPosition;
 
@@ -121,12 +111,11 @@ namespace UnityEngine.EventSystems
                     if (canvas == null || !canvas.enabled) continue;
                     if (!CanvasGroup.EngineAllows(t, false)) continue;
                     if (!rt.EngineContainsScreenPoint(point)) continue;
-                    hits.Add(new RaycastResult { gameObject = g.gameObject, depth = i, sortingOrder = canvas.sortingOrder, screenPosition = point });
+                    hits.Add(new RaycastResult { gameObject = g.gameObject, depth = i, sortingOrder = canvas.sortingOrder });
                     break;
                 }
             }
             hits.Sort((a, b) => a.sortingOrder != b.sortingOrder ? b.sortingOrder.CompareTo(a.sortingOrder) : b.depth.CompareTo(a.depth));
-            for (int i = 0; i < hits.Count; i++) { RaycastResult r = hits[i]; r.index = i; hits[i] = r; }
             return hits;
         }
 
@@ -139,43 +128,34 @@ namespace UnityEngine.EventSystems
 
         void Process()
         {
-            if (m_pointer == null) m_pointer = new PointerEventData(this) { pointerId = -1 };
+            if (m_pointer == null) m_pointer = new PointerEventData(this);
             PointerEventData data = m_pointer;
             Vector2 pos = PointerPosition();
             bool moved = m_hasLastPosition && (pos - m_lastPosition).sqrMagnitude > 0f;
-            data.delta = m_hasLastPosition ? pos - m_lastPosition : Vector2.zero;
             data.position = pos;
             data.button = PointerEventData.InputButton.Left;
             m_lastPosition = pos;
             m_hasLastPosition = true;
 
             List<RaycastResult> hits = HitTest(pos);
-            data.pointerCurrentRaycast = hits.Count > 0 ? hits[0] : default;
             GameObject over = hits.Count > 0 ? hits[0].gameObject : null;
             UpdateHover(data, over);
 
             if (Input.GetMouseButtonDown(0))
             {
-                data.pressPosition = pos;
                 // Clicking a non-selectable (or a non-interactable selectable) clears the selection, as in Unity.
                 Selectable sel = FindSelectable(over);
                 SetSelectedGameObject(sel != null && sel.IsInteractable() ? sel.gameObject : null);
 
                 GameObject down = FindHandler<IPointerDownHandler>(over);
-                m_downTarget = down;
                 Send<IPointerDownHandler>(down, h => h.OnPointerDown(data));
                 GameObject press = FindHandler<IPointerClickHandler>(over);
                 if (press == null) press = down;
-                float now = Time.unscaledTime;
-                data.clickCount = press != null && press == m_lastPress && now - data.clickTime < 0.3f ? data.clickCount + 1 : 1;
-                data.clickTime = now;
                 data.pointerPress = press;
                 data.pointerDrag = FindHandler<IDragHandler>(over);
-                data.dragging = false;
             }
             else if (Input.GetMouseButton(0) && moved && data.pointerDrag != null)
             {
-                data.dragging = true;
                 Send<IDragHandler>(data.pointerDrag, h => h.OnDrag(data));
             }
 
@@ -184,11 +164,8 @@ namespace UnityEngine.EventSystems
                 GameObject click = FindHandler<IPointerClickHandler>(over);
                 if (click != null && click == data.pointerPress)
                     Send<IPointerClickHandler>(click, h => h.OnPointerClick(data));
-                m_lastPress = data.pointerPress;
-                m_downTarget = null;
                 data.pointerPress = null;
                 data.pointerDrag = null;
-                data.dragging = false;
             }
         }
 
