@@ -13,8 +13,6 @@ public class DiaryBoardTests : GameTest
     Transform player, canvas; Camera cam; SuspectProfile[] profiles;
     CameraFocus board; PhotoUIManager pui; PhotoCursorManager pcm; MagnifyingGlass lens; TakeablePhoto anna, cyril;
 
-    public DiaryBoardTests() { PlayerState.IsInteracting = false; }
-
     static GameObject UIObj(string name, Transform parent, float x, float y)
     {
         var go = new GameObject(name, typeof(RectTransform));

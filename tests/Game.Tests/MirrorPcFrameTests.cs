@@ -15,13 +15,6 @@ public class MirrorPcFrameTests : GameTest
     TextMeshProUGUI subtitle;
     GameObject worldBlur;
 
-    public MirrorPcFrameTests()
-    {
-        PlayerState.IsInteracting = false;
-        MirrorShard.isDraggingAnyShard = false;
-        typeof(Tangle3DManager).GetField("hasPlayedMonologue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
-    }
-
     static GameObject Obj(string name, Vector3 pos, Transform parent = null)
     {
         var go = new GameObject(name);

@@ -7,8 +7,6 @@ public class RoomPuzzleTests : GameTest
 {
     TextMeshProUGUI subtitle;
 
-    public RoomPuzzleTests() { PlayerState.IsInteracting = false; }
-
     static Camera Cam(Transform parent = null)
     {
         var cam = Add<Camera>("Camera", parent);

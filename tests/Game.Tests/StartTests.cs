@@ -10,7 +10,7 @@ using Xunit;
 /// <summary>The jobs of the start, on the example's scenes, driven by keys and clicks.</summary>
 public class StartTests : GameTest
 {
-    public StartTests() { PlayerState.IsInteracting = false; Scenes.Register(); }
+    public StartTests() { Scenes.Register(); }
 
     static GameObject Find(string name) => GameObject.Find(name);
     static void Click(string name) => Engine.ClickUI(Find(name));
