@@ -19,7 +19,7 @@ public static class Program
         Scenes.Register();
         Engine.LoadScene("MainMenu");
         Engine.Step();
-        Console.WriteLine("MainMenu loaded. Commands: key|hold|release <Key>, mouse <x> <y>, look <dx> <dy>, aim <object>, click [<name>], type <text>, wait <seconds>, show, quit");
+        Console.WriteLine("MainMenu loaded. Commands: key|hold|release <Key>, mouse <x> <y>, look <dx> <dy>, aim <object>, walk <object>, click [<name>], type <text>, wait <seconds>, show, quit");
         string line;
         while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
         {
@@ -46,6 +46,7 @@ public static class Program
             case "mouse": Engine.MoveMouseTo(new Vector2(v[0], v[1])); Engine.Step(); break;
             case "look": Engine.MoveMouse(v[0], v[1]); Engine.Step(); break;
             case "aim": Aim(Find(arg)); Engine.Step(); break;
+            case "walk": Walk(Find(arg)); break;
             case "click":
                 if (arg == "") Engine.Click();
                 else if (Find(arg).transform is RectTransform) Engine.ClickUI(Find(arg));
@@ -74,6 +75,19 @@ public static class Program
         Vector3 d = target.transform.position - cam.transform.position;
         player.transform.rotation = Quaternion.Euler(0, Mathf.Atan2(d.x, d.z) * Mathf.Rad2Deg, 0);
         cam.transform.parent.localRotation = Quaternion.Euler(-Mathf.Atan2(d.y, new Vector2(d.x, d.z).magnitude) * Mathf.Rad2Deg, 0, 0);
+    }
+
+    /// <summary>Walks the player up to an object, as a player holding W while facing it, and stops within reach, facing it.</summary>
+    public static void Walk(GameObject target)
+    {
+        Transform player = PlayerMovement.Instance.transform;
+        float Distance() { Vector3 d = target.transform.position - player.position; return new Vector2(d.x, d.z).magnitude; }
+        Engine.HoldKey(KeyCode.W);
+        Engine.RunUntil(() => { Aim(target); return Distance() < 1.5f; }, 10);
+        Engine.ReleaseKey(KeyCode.W);
+        Engine.Step();
+        Aim(target);
+        Engine.Step();
     }
 
     /// <summary>The active scene, the player and settings, the UI showing on screen and the texts showing.</summary>
@@ -116,6 +130,11 @@ public static class Program
 
     static bool OnScreen(RectTransform rt)
     {
+        if (rt.GetComponentInParent<Canvas>().renderMode == RenderMode.WorldSpace)
+        {
+            Vector3 sp = Camera.main != null ? Camera.main.WorldToScreenPoint(rt.position) : Vector3.back;
+            return sp.z > 0 && sp.x >= 0 && sp.x <= Screen.width && sp.y >= 0 && sp.y <= Screen.height;
+        }
         Vector3 p = rt.position, s = rt.lossyScale;
         float w = rt.sizeDelta.x * s.x, h = rt.sizeDelta.y * s.y, x0 = p.x - rt.pivot.x * w, y0 = p.y - rt.pivot.y * h;
         return x0 < Screen.width && x0 + w > 0 && y0 < Screen.height && y0 + h > 0;

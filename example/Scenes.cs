@@ -9,7 +9,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityEngine.Video;
 
-public static class Scenes
+public static partial class Scenes
 {
     // Assets shared by both scenes, as project assets are.
     static readonly AudioMixer Mixer = new AudioMixer();
@@ -175,6 +175,13 @@ public static class Scenes
         inspect.itemDescriptionText = Text("InspectDescription", inspectPanel.transform, 960, 360, "");
         inspect.closeButton = Button("InspectCloseButton", inspectPanel.transform, 1300, 780, null);
 
+        // The room's areas, each in its own file beside this one; their overlay UI lies under the intro, subtitles, pause and ending.
+        var room = new Room { canvas = canvas, prefabs = prefabs.transform, player = player, move = move, cam = cam.GetComponent<Camera>(), music = music, rain = rain, tv = tv };
+        DiaryBoardArea(room);
+        PuzzleArea(room);
+        MirrorPcFrameArea(room);
+        GramophoneEffectsArea(room);
+
         IntroManager intro = new GameObject("IntroManager").AddComponent<IntroManager>();
         intro.backgroundMusic = music; intro.rainAudioSource = rain;
         intro.mainCamera = cam.GetComponent<Camera>();
@@ -252,6 +259,26 @@ public static class Scenes
         end.showRowSound = Clip("RowShow", 0.3f); end.checkmarkSound = Clip("Checkmark", 0.3f);
     }
 
+    /// <summary>What the areas of the room share with it: the overlay canvas, the inactive prefab holder, the player, its camera and the room's sounds.</summary>
+    sealed class Room
+    {
+        public Transform canvas, prefabs;
+        public GameObject player;
+        public PlayerMovement move;
+        public Camera cam;
+        public AudioSource music, rain;
+        public TVInteract tv;
+    }
+
+    // The areas (example/Scenes.<Area>.cs). The room's layout, floor 20 x 20 around the player's start (0, 0):
+    // the sofa and TV south of the start (z -2 .. -5), the key and the exit door beside it;
+    // diary and evidence board east (x 4 .. 9, z -4 .. 4); lock, cipher note, pizza, receipt, microwave, papers and drawers north (z 4.5 .. 9.5);
+    // mirror, PC and falling frame west (x -9 .. -4, z -4 .. 4); gramophone, lamp and window south behind the TV (z -6 .. -9.9).
+    static partial void DiaryBoardArea(Room room);
+    static partial void PuzzleArea(Room room);
+    static partial void MirrorPcFrameArea(Room room);
+    static partial void GramophoneEffectsArea(Room room);
+
     // ---------- small builders ----------
     static AudioClip Clip(string name, float seconds) => AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false);
 
@@ -283,12 +310,23 @@ public static class Scenes
         return go;
     }
 
-    /// <summary>A UI element at a screen point (pixels) with a size.</summary>
+    /// <summary>A canvas in the room, w x h pixels of a millimetre each, centred on position; it faces the viewer who looks along its forward, as Unity draws it.</summary>
+    static Transform WorldCanvas(string name, Vector3 position, Quaternion rotation, float w, float h)
+    {
+        GameObject go = new GameObject(name, typeof(RectTransform));
+        go.AddComponent<Canvas>().renderMode = RenderMode.WorldSpace;
+        go.transform.position = position; go.transform.rotation = rotation; go.transform.localScale = Vector3.one * 0.001f;
+        ((RectTransform)go.transform).sizeDelta = new Vector2(w, h);
+        return go.transform;
+    }
+
+    /// <summary>A UI element at a point (pixels) with a size: a screen point on the overlay canvas, a point from the centre of a world-space canvas.</summary>
     static T Element<T>(string name, Transform parent, float x, float y, float w, float h) where T : Component
     {
         GameObject go = new GameObject(name, typeof(RectTransform));
         go.transform.SetParent(parent, false);
-        go.transform.position = new Vector3(x, y, 0);
+        Canvas world = parent != null ? parent.GetComponentInParent<Canvas>(true) : null;
+        go.transform.position = world != null && world.renderMode == RenderMode.WorldSpace ? world.transform.TransformPoint(new Vector3(x, y, 0)) : new Vector3(x, y, 0);
         ((RectTransform)go.transform).sizeDelta = new Vector2(w, h);
         return go.AddComponent<T>();
     }

@@ -123,6 +123,18 @@ namespace UnityEngine
 
         internal bool EngineContainsScreenPoint(Vector2 p)
         {
+            if (EngineInWorld(out Camera cam))
+            {
+                // The camera's ray through the point meets the element's plane inside its rect.
+                Ray ray = cam.ScreenPointToRay(p);
+                Vector3 n = rotation * Vector3.forward;
+                float d = Vector3.Dot(ray.direction, n);
+                if (Mathf.Abs(d) < 1e-6f) return false;
+                float t = Vector3.Dot(position - ray.origin, n) / d;
+                if (t <= 0f) return false;
+                Vector3 l = InverseTransformPoint(ray.GetPoint(t));
+                return l.x >= -pivot.x * sizeDelta.x && l.x <= (1f - pivot.x) * sizeDelta.x && l.y >= -pivot.y * sizeDelta.y && l.y <= (1f - pivot.y) * sizeDelta.y;
+            }
             Vector3 pos = position, s = lossyScale;
             float w = sizeDelta.x * s.x, h = sizeDelta.y * s.y;
             float x0 = pos.x - pivot.x * w, y0 = pos.y - pivot.y * h;
@@ -132,7 +144,15 @@ namespace UnityEngine
         public Vector2 ScreenCenter()
         {
             Vector3 pos = position, s = lossyScale;
+            if (EngineInWorld(out Camera cam)) return (Vector2)cam.WorldToScreenPoint(TransformPoint(new Vector3((0.5f - pivot.x) * sizeDelta.x, (0.5f - pivot.y) * sizeDelta.y, 0f)));
             return new Vector2(pos.x + (0.5f - pivot.x) * sizeDelta.x * s.x, pos.y + (0.5f - pivot.y) * sizeDelta.y * s.y);
+        }
+        /// <summary>True when the element sits on a world-space canvas and a main camera looks at the room.</summary>
+        internal bool EngineInWorld(out Camera cam)
+        {
+            Canvas c = GetComponentInParent<Canvas>(true);
+            cam = c != null && c.renderMode == RenderMode.WorldSpace ? Camera.main : null;
+            return cam != null;
         }
     }
 }

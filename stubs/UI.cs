@@ -5,10 +5,16 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
+    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+
+    /// <summary>On an overlay canvas an element's world position is in screen pixels; on a world-space
+    /// canvas the elements sit in the room (their rect is sizeDelta times scale in their own plane) and
+    /// the UI hit test reaches them through the main camera's ray.</summary>
     [RequireComponent(typeof(RectTransform))]
     public class Canvas : Behaviour
     {
         public int sortingOrder;
+        public RenderMode renderMode = RenderMode.ScreenSpaceOverlay;
     }
 
     public class CanvasGroup : Behaviour

@@ -20,6 +20,23 @@ public abstract class GameTest : IDisposable
     }
     public void Dispose() => Engine.Reset();
 
+    // ---------- the player's hands on the start's scenes ----------
+    protected static GameObject Find(string name) => GameObject.Find(name);
+    protected static void Click(string name) => Engine.ClickUI(Find(name));
+    protected static void Key(KeyCode key) { Engine.PressKey(key); Engine.Step(); Engine.Step(); }
+    protected static string Subtitle => Find("SubtitleText")?.GetComponent<TMPro.TextMeshProUGUI>().text;
+
+    /// <summary>Loads the start's room and plays through the intro until the player stands up and has control.</summary>
+    protected static void ToRoom()
+    {
+        Scenes.Register();
+        Engine.LoadScene("SampleScene");
+        Engine.Step();
+        Assert.True(Engine.RunUntil(() => Find("StandUpButton") != null && Find("StandUpGroup").GetComponent<CanvasGroup>().alpha == 1f, 60));
+        Click("StandUpButton");
+        Assert.True(Engine.RunUntil(() => !PauseMenuManager.Instance.isIntroRunning, 30));
+    }
+
     protected static T Add<T>(string name, Transform parent = null) where T : Component
     {
         var go = new GameObject(name);

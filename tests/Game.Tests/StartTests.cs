@@ -12,20 +12,6 @@ public class StartTests : GameTest
 {
     public StartTests() { Scenes.Register(); }
 
-    static GameObject Find(string name) => GameObject.Find(name);
-    static void Click(string name) => Engine.ClickUI(Find(name));
-    static void Key(KeyCode key) { Engine.PressKey(key); Engine.Step(); Engine.Step(); }
-    static string Subtitle => Find("SubtitleText")?.GetComponent<TextMeshProUGUI>().text;
-
-    static void ToRoom()
-    {
-        Engine.LoadScene("SampleScene");
-        Engine.Step();
-        Assert.True(Engine.RunUntil(() => Find("StandUpButton") != null && Find("StandUpGroup").GetComponent<CanvasGroup>().alpha == 1f, 60));
-        Click("StandUpButton");
-        Assert.True(Engine.RunUntil(() => !PauseMenuManager.Instance.isIntroRunning, 30));
-    }
-
     static void PickUpKey()
     {
         Program.Aim(Find("Key"));
