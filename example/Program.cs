@@ -13,9 +13,13 @@ using Object = UnityEngine.Object;
 
 public static class Program
 {
-    public static void Main()
+    /// <summary>Where the saved preferences live unless the first argument names another file.</summary>
+    public static readonly string DefaultPrefsFile = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "DetectiveGame", "PlayerPrefs.txt");
+
+    public static void Main(string[] args)
     {
         Engine.LogWriter = line => Console.WriteLine("  " + line);
+        Engine.PrefsFile = args.Length > 0 ? args[0] : DefaultPrefsFile;
         Scenes.Register();
         Engine.LoadScene("MainMenu");
         Engine.Step();
@@ -31,6 +35,7 @@ public static class Program
             catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException) { Console.WriteLine("  ? " + e.Message); }
         }
         if (Engine.QuitRequested) Console.WriteLine("The game quit.");
+        PlayerPrefs.Save();
     }
 
     static void Run(string line)
@@ -99,6 +104,16 @@ public static class Program
         if (player != null)
             head += $", player at ({player.transform.position.x:0.0}, {player.transform.position.z:0.0}) movement {(player.enabled ? "on" : "off")}, interaction {(player.GetComponent<PlayerInteract>().enabled && !PlayerState.IsInteracting ? "on" : "off")}";
         Console.WriteLine(head);
+        // What the player sees and hears of the room: the object under the crosshair, the lights on, the sounds and videos playing.
+        var room = new List<string>();
+        if (Camera.main != null && Physics.Raycast(Camera.main.transform.position, Camera.main.transform.forward, out RaycastHit hit))
+            room.Add($"looking at {hit.collider.name} ({hit.distance:0.0} m)");
+        var lights = Object.FindObjectsByType<Light>(FindObjectsSortMode.None).Where(l => l.enabled).Select(l => $"{l.name} {l.intensity:0.00}").ToList();
+        if (lights.Count > 0) room.Add("lights " + string.Join(", ", lights));
+        var sounds = Object.FindObjectsByType<AudioSource>(FindObjectsSortMode.None).Where(a => a.isPlaying).Select(a => $"{a.name} {a.clip.name} vol {a.volume:0.00}")
+            .Concat(Object.FindObjectsByType<VideoPlayer>(FindObjectsSortMode.None).Where(vp => vp.isPlaying).Select(vp => $"{vp.name} video")).ToList();
+        if (sounds.Count > 0) room.Add("playing " + string.Join(", ", sounds));
+        if (room.Count > 0) Console.WriteLine("  " + string.Join("; ", room));
         SettingsManager settings = Object.FindAnyObjectByType<SettingsManager>();
         if (settings != null && settings.mainMixer.GetFloat("musicVol", out float music) && settings.mainMixer.GetFloat("sfxVol", out float sfx))
             Console.WriteLine($"  mixer musicVol {music:0.0} dB, sfxVol {sfx:0.0} dB; saved musicVol {PlayerPrefs.GetFloat("musicVol", -1):0.00}, sfxVol {PlayerPrefs.GetFloat("sfxVol", -1):0.00}; fullScreen {Screen.fullScreen}");

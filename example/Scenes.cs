@@ -116,6 +116,9 @@ public static partial class Scenes
         tv.screenRenderer = screen.AddComponent<MeshRenderer>();
         tv.screenRenderer.material = new Material();
         tv.offMaterial = new Material();
+        tv.tvLight = new GameObject("TVLight").AddComponent<Light>();
+        tv.tvLight.transform.SetParent(tvObj.transform, false); tv.tvLight.transform.localPosition = new Vector3(0, 0, 0.5f);
+        tv.tvLight.intensity = 1.5f;
 
         InventoryItemData keyData = ScriptableObject.CreateInstance<InventoryItemData>();
         keyData.name = "Klic_WC"; keyData.itemName = "Klic_WC"; keyData.icon = new Sprite();
@@ -223,6 +226,11 @@ public static partial class Scenes
         Text("PauseHowToPlayText", pauseHow.transform, 960, 600, "WASD to walk, mouse to look, click to interact, I for the inventory, Esc to pause.");
         Button("PauseHowToPlayBackButton", pauseHow.transform, 960, 320, pause.CloseHowToPlay);
         Image pauseSet = UIImage("PauseSettingsPanel", pauseUI.transform, 960, 540, 900, 600);
+        SettingsManager pauseSettings = pauseSet.gameObject.AddComponent<SettingsManager>();
+        pauseSettings.mainMixer = Mixer;
+        pauseSettings.musicSlider = Control<Slider>("PauseMusicSlider", pauseSet.transform, 960, 650, 600);
+        pauseSettings.sfxSlider = Control<Slider>("PauseSfxSlider", pauseSet.transform, 960, 550, 600);
+        pauseSettings.fullscreenToggle = Control<Toggle>("PauseFullscreenToggle", pauseSet.transform, 960, 450, 60);
         Button("PauseSettingsBackButton", pauseSet.transform, 960, 320, pause.CloseSettings);
         pause.pauseMenuUI = pauseUI.gameObject;
         pause.crosshairUI = crosshair;

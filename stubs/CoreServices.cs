@@ -130,9 +130,11 @@ namespace UnityEngine
         static void Write(string line) { Engine.Log.Add(line); Engine.LogWriter?.Invoke(line); }
     }
 
+    /// <summary>Saved preferences: in memory, and in the host's file when it names one (read then; written by Save).</summary>
     public static class PlayerPrefs
     {
         static readonly Dictionary<string, object> s_values = new Dictionary<string, object>();
+        static string s_file;
         public static int GetInt(string key, int defaultValue = 0) => s_values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0f) => s_values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => s_values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
@@ -141,7 +143,42 @@ namespace UnityEngine
         public static void SetString(string key, string value) => s_values[key] = value;
         public static bool HasKey(string key) => s_values.ContainsKey(key);
         public static void DeleteAll() => s_values.Clear();
-        public static void Save() { }
+
+        /// <summary>Host-facing: keeps the preferences in this file from now on, reading what it holds (null: memory only).</summary>
+        internal static string File
+        {
+            get => s_file;
+            set
+            {
+                s_file = value;
+                if (value == null || !System.IO.File.Exists(value)) return;
+                // One entry a line: type, key and value, tab-separated; the key and a string value escaped.
+                var inv = System.Globalization.CultureInfo.InvariantCulture;
+                foreach (string line in System.IO.File.ReadAllLines(value))
+                {
+                    string[] f = line.Split('\t');
+                    if (f.Length != 3) continue;
+                    string key = Uri.UnescapeDataString(f[1]);
+                    if (f[0] == "int") s_values[key] = int.Parse(f[2], inv);
+                    else if (f[0] == "float") s_values[key] = float.Parse(f[2], inv);
+                    else s_values[key] = Uri.UnescapeDataString(f[2]);
+                }
+            }
+        }
+
+        public static void Save()
+        {
+            if (s_file == null) return;
+            var lines = new List<string>();
+            foreach (var kv in s_values)
+            {
+                string type = kv.Value is int ? "int" : kv.Value is float ? "float" : "string";
+                string v = kv.Value is string s ? Uri.EscapeDataString(s) : Convert.ToString(kv.Value, System.Globalization.CultureInfo.InvariantCulture);
+                lines.Add(type + "\t" + Uri.EscapeDataString(kv.Key) + "\t" + v);
+            }
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(s_file)));
+            System.IO.File.WriteAllLines(s_file, lines);
+        }
     }
 
     public static class Resources

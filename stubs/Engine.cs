@@ -32,6 +32,9 @@ namespace UnityEngine
         /// <summary>Lets the host see each log line as it is written (the default writes it to standard output).</summary>
         public static Action<string> LogWriter = Console.WriteLine;
 
+        /// <summary>Keeps the saved preferences in this file (read now, written by PlayerPrefs.Save, which the host calls when the program ends, as Unity writes them on quit); null keeps them in memory.</summary>
+        public static string PrefsFile { get => PlayerPrefs.File; set => PlayerPrefs.File = value; }
+
         /// <summary>Forgets every object, scene, time, input, saved preference and record, as at process start.</summary>
         public static void Reset()
         {
@@ -40,7 +43,7 @@ namespace UnityEngine
             s_scenes.Clear(); s_resources.Clear(); s_pendingScene = null; s_building = 0; s_inFrame = false;
             s_mouseOver = s_mouseDownOn = null; s_activeScene = "";
             QuitRequested = false; OpenedUrls.Clear(); Log.Clear(); Errors.Clear();
-            Time.Reset(); Input.Reset(); PlayerPrefs.DeleteAll(); Cursor.Reset(); Screen.Reset();
+            Time.Reset(); Input.Reset(); PlayerPrefs.DeleteAll(); PlayerPrefs.File = null; Cursor.Reset(); Screen.Reset();
             AudioListener.volume = 1f;
             AudioSource.clipsPlayedAtPoint.Clear(); AudioSource.pointsPlayedAt.Clear(); AudioSource.volumesPlayedAtPoint.Clear();
         }

@@ -9,7 +9,10 @@ using Xunit;
 /// <summary>Each test starts from a fresh engine stand-in; helpers build the plain objects a scene would hold.</summary>
 public abstract class GameTest : IDisposable
 {
-    protected GameTest()
+    protected GameTest() => Fresh();
+
+    /// <summary>A fresh engine and game, as at process start.</summary>
+    protected static void Fresh()
     {
         Engine.Reset();
         Engine.LogWriter = null;

@@ -73,31 +73,42 @@ public class StartTests : GameTest
     }
 
     [Fact]
-    public void SettingsSlidersSetTheMixerAndAreSavedForTheNextLoad()
+    public void SettingsSlidersSetTheMixerAndAreKeptForTheNextRunOfTheStart()
     {
-        Engine.LoadScene("MainMenu");
-        Engine.Run(2.1f);
-        Click("SettingsButton");
-        Engine.ClickAt(new Vector2(810, 650));   // a quarter along the music slider (660..1260)
-        Engine.ClickAt(new Vector2(960, 550));   // half way along the sound slider
-        Click("FullscreenToggle");
-        AudioMixer mixer = Object.FindAnyObjectByType<SettingsManager>().mainMixer;
-        mixer.GetFloat("musicVol", out float music);
-        mixer.GetFloat("sfxVol", out float sfx);
-        Assert.Equal(-12.04f, music, 1);
-        Assert.Equal(-6.02f, sfx, 1);
-        Assert.Equal(0.25f, PlayerPrefs.GetFloat("musicVol"), 2);
-        Assert.Equal(0.5f, PlayerPrefs.GetFloat("sfxVol"), 2);
-        Assert.False(Screen.fullScreen);
+        string prefs = System.IO.Path.GetTempFileName();
+        string first = RunStart(prefs, "wait 2", "click SettingsButton", "mouse 810 650", "click", "mouse 960 550", "click", "click FullscreenToggle", "show");
+        Assert.Contains("mixer musicVol -12.0 dB, sfxVol -6.0 dB; saved musicVol 0.25, sfxVol 0.50; fullScreen False", first);
 
-        mixer.SetFloat("musicVol", 0f);
-        Engine.LoadScene("MainMenu");
-        Engine.Step();
-        SettingsManager settings = Object.FindAnyObjectByType<SettingsManager>();
-        Assert.Equal(0.25f, settings.musicSlider.value, 2);
-        Assert.Equal(0.5f, settings.sfxSlider.value, 2);
-        Assert.True(mixer.GetFloat("musicVol", out music));
-        Assert.Equal(-12.04f, music, 1);
+        Object.FindAnyObjectByType<SettingsManager>().mainMixer.SetFloat("musicVol", 0f);   // the mixer asset starts a new run at its default
+        Fresh();
+        string second = RunStart(prefs, "wait 2", "click SettingsButton", "show");
+        Assert.Contains("mixer musicVol -12.0 dB, sfxVol -6.0 dB", second);
+        Assert.Contains("MusicSlider(0.25), SfxSlider(0.50)", second);
+        System.IO.File.Delete(prefs);
+    }
+
+    [Fact]
+    public void TheTvSwitchesItsPictureSoundAndLightOffAndOnAsShowTells()
+    {
+        string[] shows = RunStart(System.IO.Path.GetTempFileName(), "wait 2", "click PlayButton", "wait 45", "click StandUpButton", "wait 8",
+            "walk TV", "show", "click", "show", "click", "show").Split("> show");
+        Assert.Contains("looking at TV", shows[1]);
+        foreach (string on in new[] { shows[1], shows[3] }) Assert.Matches("lights TVLight 1.50; playing TV TVMuffled vol 0.50, .*TV video", on);
+        Assert.DoesNotContain("TVLight", shows[2]);
+        Assert.DoesNotContain("TV TVMuffled", shows[2]);
+        Assert.DoesNotContain("TV video", shows[2]);
+    }
+
+    /// <summary>Runs the start with these input lines and its preferences in a file; returns what it printed.</summary>
+    static string RunStart(string prefsFile, params string[] lines)
+    {
+        var output = new System.IO.StringWriter();
+        System.IO.TextReader stdin = System.Console.In; System.IO.TextWriter stdout = System.Console.Out;
+        System.Console.SetIn(new System.IO.StringReader(string.Join("\n", lines)));
+        System.Console.SetOut(output);
+        try { Program.Main(new[] { prefsFile }); }
+        finally { System.Console.SetIn(stdin); System.Console.SetOut(stdout); }
+        return output.ToString();
     }
 
     [Fact]
@@ -129,7 +140,7 @@ public class StartTests : GameTest
     }
 
     [Fact]
-    public void PauseMenuStopsTimeOpensItsPanelsResumesAndGoesToTheMainMenu()
+    public void PauseMenuStopsTimeOpensItsPanelsSetsTheVolumesResumesAndGoesToTheMainMenu()
     {
         ToRoom();
         Key(KeyCode.Escape);
@@ -141,6 +152,11 @@ public class StartTests : GameTest
         Key(KeyCode.Escape);
         Assert.NotNull(Find("PauseButtons"));
         Click("PauseSettingsButton");
+        Engine.ClickAt(new Vector2(810, 650));   // a quarter along the music slider (660..1260)
+        AudioMixer mixer = Object.FindAnyObjectByType<SettingsManager>().mainMixer;
+        Assert.True(mixer.GetFloat("musicVol", out float music));
+        Assert.Equal(-12.04f, music, 1);
+        Assert.Equal(0.25f, PlayerPrefs.GetFloat("musicVol"), 2);
         Click("PauseSettingsBackButton");
         Key(KeyCode.Escape);
         Assert.False(PauseMenuManager.Instance.isPaused);
@@ -154,6 +170,9 @@ public class StartTests : GameTest
         Key(KeyCode.Escape);
         Click("MainMenuButton");
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        Engine.Run(2.1f);
+        Click("SettingsButton");
+        Assert.Equal(0.25f, Find("MusicSlider").GetComponent<Slider>().value, 2);
     }
 
     [Fact]
