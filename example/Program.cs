@@ -113,6 +113,12 @@ public static class Program
         var sounds = Object.FindObjectsByType<AudioSource>(FindObjectsSortMode.None).Where(a => a.isPlaying).Select(a => $"{a.name} {a.clip.name} vol {a.volume:0.00}")
             .Concat(Object.FindObjectsByType<VideoPlayer>(FindObjectsSortMode.None).Where(vp => vp.isPlaying).Select(vp => $"{vp.name} video")).ToList();
         if (sounds.Count > 0) room.Add("playing " + string.Join(", ", sounds));
+        var outlined = Object.FindObjectsByType<Outline>(FindObjectsSortMode.None).Where(o => o.enabled).Select(o => o.name).ToList();
+        if (outlined.Count > 0) room.Add("outlined " + string.Join(", ", outlined));
+        foreach (Animator an in Object.FindObjectsByType<Animator>(FindObjectsSortMode.None).Where(an => an.enabled && an.speed != 1f))
+            room.Add($"{an.name} animates at speed {an.speed:0.00}");
+        foreach (Camera c in Object.FindObjectsByType<Camera>(FindObjectsSortMode.None).Where(c => c != Camera.main))
+            room.Add($"{c.name} at {V(c.transform.position)} turned {V(c.transform.eulerAngles)} fov {c.fieldOfView:0.0}");
         if (room.Count > 0) Console.WriteLine("  " + string.Join("; ", room));
         SettingsManager settings = Object.FindAnyObjectByType<SettingsManager>();
         if (settings != null && settings.mainMixer.GetFloat("musicVol", out float music) && settings.mainMixer.GetFloat("sfxVol", out float sfx))
@@ -129,11 +135,15 @@ public static class Program
             else if (rt.GetComponent<Slider>() is Slider s) name += $"({s.value:0.00})";
             else if (rt.GetComponent<Toggle>() is Toggle tg) name += tg.isOn ? "(on)" : "(off)";
             else if (rt.GetComponent<Button>() is Button b && !b.IsInteractable()) name += "(disabled)";
+            if (Quaternion.Angle(rt.localRotation, Quaternion.identity) > 0.05f) name += $"(tilted {V(rt.localEulerAngles)})";
+            if (rt.GetComponent<UnityEngine.UI.Outline>() is UnityEngine.UI.Outline o && o.enabled) name += $"(outline {o.effectColor.a:0.00})";
             ui.Add(name);
         }
         Console.WriteLine("  ui: " + string.Join(", ", ui));
         Console.WriteLine("  texts: " + string.Join(" | ", texts));
     }
+
+    static string V(Vector3 v) => $"({v.x:0.0}, {v.y:0.0}, {v.z:0.0})";
 
     static float Alpha(Transform t)
     {

@@ -13,7 +13,7 @@ public static partial class Scenes
 {
     // Assets shared by both scenes, as project assets are.
     static readonly AudioMixer Mixer = new AudioMixer();
-    static readonly AudioClip Click = Clip("UIClick", 0.1f);
+    static readonly AudioClip Click = Clip("UIClick", 0.1f), Hover = Clip("UIHover", 0.1f), Tick = Clip("SliderTick", 0.05f);
 
     public static void Register()
     {
@@ -105,6 +105,7 @@ public static partial class Scenes
         sofaEnd.position = new Vector3(0, 1.1f, -2.6f); sofaEnd.rotation = Quaternion.Euler(8, 180, 0);
 
         GameObject tvObj = Solid("TV", "TV", new Vector3(0, 1, -4.5f), new Vector3(1.2f, 0.7f, 0.1f));
+        tvObj.AddComponent<Outline>();
         TVInteract tv = tvObj.AddComponent<TVInteract>();
         tv.videoPlayer = tvObj.AddComponent<VideoPlayer>();
         tv.videoPlayer.clip = new VideoClip(60); tv.videoPlayer.isLooping = true;
@@ -174,6 +175,7 @@ public static partial class Scenes
         Image inspectPanel = UIImage("InspectPanel", canvas, 960, 540, 800, 600);
         inspect.inspectPanel = inspectPanel.gameObject;
         inspect.objectImage = UIImage("InspectImage", inspectPanel.transform, 960, 620, 300, 300);
+        inspect.objectImage.gameObject.AddComponent<InspectTiltEffect>();
         inspect.itemNameText = Text("InspectName", inspectPanel.transform, 960, 420, "");
         inspect.itemDescriptionText = Text("InspectDescription", inspectPanel.transform, 960, 360, "");
         inspect.closeButton = Button("InspectCloseButton", inspectPanel.transform, 1300, 780, null);
@@ -202,6 +204,7 @@ public static partial class Scenes
         standUp.transform.SetParent(canvas, false);
         intro.buttonCanvasGroup = standUp.AddComponent<CanvasGroup>();
         intro.standUpButton = Button("StandUpButton", standUp.transform, 960, 300, null);
+        intro.standUpButton.gameObject.AddComponent<UIPulseOutline>();
         intro.crosshairUI = crosshair;
         intro.openingTexts = new List<string> { "Three days since the call from the station.", "Nobody else wanted this case." };
         intro.tvMonologues = new List<string> { "The news again. Still no word about the missing man." };
@@ -265,6 +268,9 @@ public static partial class Scenes
         end.creditsGameLogo = logo.gameObject.AddComponent<CanvasGroup>();
         end.audioSource = end.gameObject.AddComponent<AudioSource>();
         end.showRowSound = Clip("RowShow", 0.3f); end.checkmarkSound = Clip("Checkmark", 0.3f);
+
+        // The scene opens from black over everything.
+        new GameObject("SceneFadeIn").AddComponent<SceneFadeIn>().blackPanel = UIImage("SceneFadePanel", canvas, 960, 540, 1920, 1080, Color.black);
     }
 
     /// <summary>What the areas of the room share with it: the overlay canvas, the inactive prefab holder, the player, its camera and the room's sounds.</summary>
@@ -358,14 +364,16 @@ public static partial class Scenes
     {
         Button b = UIImage(name, parent, x, y, 220, 60).gameObject.AddComponent<Button>();
         if (onClick != null) b.onClick.AddListener(onClick);
-        b.gameObject.AddComponent<UISounds>().clickSound = Click;
+        UISounds sounds = b.gameObject.AddComponent<UISounds>();
+        sounds.clickSound = Click; sounds.hoverSound = Hover;
         return b;
     }
 
     static T Control<T>(string name, Transform parent, float x, float y, float w) where T : Selectable
     {
         T c = UIImage(name, parent, x, y, w, 40).gameObject.AddComponent<T>();
-        c.gameObject.AddComponent<UISounds>().clickSound = Click;
+        UISounds sounds = c.gameObject.AddComponent<UISounds>();
+        sounds.clickSound = Click; sounds.dragSound = Tick;
         return c;
     }
 }

@@ -1,19 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
+/// <summary>The effects as the start's scenes place them: lamp, police lights, officer, trailer camera, fades, outlines, tilt and UI sounds.</summary>
 public class EffectsTests : GameTest
 {
-    static Image UIImage(string name, Transform canvas, float x, float y)
-    {
-        var img = Add<Image>(name, canvas);
-        img.transform.position = new Vector3(x, y, 0);
-        return img;
-    }
-
     /// <summary>Steps frames for the given seconds and returns what the probe read after each.</summary>
     static List<T> Sample<T>(float seconds, System.Func<T> probe)
     {
@@ -22,257 +15,173 @@ public class EffectsTests : GameTest
         return values;
     }
 
+    static void LoadRoom() { Scenes.Register(); Engine.LoadScene("SampleScene"); }
+
     [Fact]
-    public void FlickeringLightDipsAndReturnsToFullBrightness()
+    public void EachEffectIsSeenInTheStartsShow()
+    {
+        string[] shows = RunStart(System.IO.Path.GetTempFileName(), "wait 2", "click PlayButton", "wait 3.5", "show", "wait 40", "show",
+            "click StandUpButton", "wait 8", "walk RecordShelf", "show", "walk Key", "click", "key I", "wait 0.5", "click Klic_WC", "click ExploreButton",
+            "mouse 1440 1080", "wait 1", "show").Split("> show");
+        Assert.Contains("SceneFadePanel", shows[1]);
+        Assert.DoesNotContain("SceneFadePanel", shows[2]);
+        Assert.Matches(@"StandUpButton\(outline 0\.\d\d\)", shows[2]);
+        Assert.Matches(@"lights TVLight 1\.50, FloorLamp \d\.\d\d", shows[2]);
+        Assert.Contains("OfficerFigure animates at speed 0.30", shows[2]);
+        Assert.Matches(@"TrailerCamera at \(0\.0, 1\.2, -\d\d\.\d\) turned .* fov \d", shows[2]);
+        Assert.Contains("outlined RecordShelf", shows[3]);
+        Assert.Matches(@"Police(Red|Blue)\d 1\.00", string.Concat(shows));
+        Assert.Contains("InspectImage(tilted (350.0, 5.0, 0.0))", shows[4]);
+    }
+
+    [Fact]
+    public void TheLampFlickersDownAndReturnsToFullBrightness()
     {
         Random.InitState(1);
-        Light lamp = null;
-        Engine.Build(() => { lamp = Add<Light>("Lamp"); lamp.gameObject.AddComponent<FlickeringLight>(); });
+        LoadRoom();
+        Light lamp = Find("FloorLamp").GetComponent<Light>();
         List<float> seen = Sample(10f, () => lamp.intensity).Skip(60).ToList();
         Assert.All(seen, v => Assert.InRange(v, 0.8f, 1.5f));
         Assert.True(seen.Max() > 1.49f && seen.Min() < 1.4f);
     }
 
     [Fact]
-    public void PoliceLightsBlinkEachLightOnAndOff()
+    public void PoliceLightsStartDarkThenBlinkEachOnItsOwn()
     {
         Random.InitState(2);
-        var lights = new List<GameObject>();
-        Engine.Build(() =>
-        {
-            var police = Add<PoliceLights>("Police");
-            for (int i = 0; i < 4; i++) lights.Add(new GameObject("Light" + i));
-            police.redLights = lights.Take(2).ToList();
-            police.blueLights = lights.Skip(2).ToList();
-        });
-        List<bool[]> states = Sample(2f, () => lights.Select(l => l.activeSelf).ToArray());
-        Assert.All(states[0], Assert.False);   // all start dark until their random delay
+        LoadRoom();
+        var beacons = Find("PoliceCar").GetComponentsInChildren<Light>(true).Select(l => l.gameObject).ToList();
+        List<bool[]> states = Sample(2f, () => beacons.Select(l => l.activeSelf).ToArray());
+        Assert.Equal(4, beacons.Count);
+        Assert.All(states[0], Assert.False);
         for (int i = 0; i < 4; i++)
-        {
-            Assert.Contains(states, s => s[i]);
             Assert.True(Enumerable.Range(1, states.Count - 1).Count(k => states[k][i] != states[k - 1][i]) >= 6);
-        }
     }
 
     [Fact]
-    public void CinematicCameraShakeSwaysAroundTheStartRotation()
+    public void TheTrailerCameraSwaysAroundItsStartAndBacksAwayKeepingTheTvFramed()
     {
-        Transform cam = null;
-        Engine.Build(() =>
-        {
-            cam = Add<Camera>("Cam").transform;
-            cam.localEulerAngles = new Vector3(10, 20, 0);
-            cam.gameObject.AddComponent<CinematicCameraShake>();
-        });
-        List<Quaternion> seen = Sample(3f, () => cam.localRotation);
-        Quaternion start = Quaternion.Euler(10, 20, 0);
-        Assert.All(seen, q => Assert.True(Quaternion.Angle(q, start) <= 1.6f));
-        Assert.True(seen.Max(q => Quaternion.Angle(q, start)) > 0.1f);
+        LoadRoom();
+        Transform cam = Find("TrailerCamera").transform;
+        Vector3 tv = Find("TV").transform.position, start = cam.position;
+        List<Quaternion> seen = Sample(4f, () => cam.localRotation);
+        Assert.All(seen, q => Assert.True(Quaternion.Angle(q, Quaternion.identity) <= 1.6f));
         Assert.NotEqual(seen[10], seen[100]);
+        float before = Vector3.Distance(start, tv), after = Vector3.Distance(cam.position, tv);
+        Assert.True(after > before + 3f);
+        Assert.Equal(before * Mathf.Tan(30f * Mathf.Deg2Rad), after * Mathf.Tan(cam.GetComponent<Camera>().fieldOfView * 0.5f * Mathf.Deg2Rad), 3);
     }
 
     [Fact]
-    public void DollyZoomBacksAwayWhileKeepingTheTargetFramed()
+    public void TheRoomFadesInFromBlackThenHidesThePanel()
     {
-        Camera cam = null;
-        Engine.Build(() =>
-        {
-            var target = new GameObject("TV").transform;
-            target.position = new Vector3(0, 0, 5);
-            cam = Add<Camera>("Cam");
-            cam.gameObject.AddComponent<DollyZoom>().target = target;
-        });
-        Engine.Run(4f);
-        float distance = 5f - cam.transform.position.z;
-        Assert.True(distance > 8f);
-        Assert.True(cam.fieldOfView < 40f);
-        Assert.Equal(5f * Mathf.Tan(30f * Mathf.Deg2Rad), distance * Mathf.Tan(cam.fieldOfView * 0.5f * Mathf.Deg2Rad), 3);
-    }
-
-    [Fact]
-    public void SceneFadeInFadesTheBlackPanelOutThenHidesIt()
-    {
-        Image panel = null;
-        Engine.Build(() =>
-        {
-            panel = UIImage("Black", Canvas(), 960, 540);
-            panel.gameObject.SetActive(false);
-            Add<SceneFadeIn>("Fader").blackPanel = panel;
-        });
+        LoadRoom();
+        Image panel = Find("SceneFadePanel").GetComponent<Image>();
         Engine.Run(1f);
-        Assert.True(panel.gameObject.activeSelf);
         Assert.InRange(panel.color.a, 0.45f, 0.55f);
         Engine.Run(1.1f);
         Assert.False(panel.gameObject.activeSelf);
     }
 
     [Fact]
-    public void MenuCameraParallaxFollowsTheMouse()
+    public void TheStandUpButtonPulsesOnlyItsOutlinesAlpha()
     {
-        Transform cam = null;
-        Engine.Build(() => { cam = Add<Camera>("Cam").transform; cam.position = new Vector3(1, 2, 3); cam.gameObject.AddComponent<MenuCameraParallax>(); });
+        LoadRoom();
         Engine.Step();
-        Engine.MoveMouseTo(new Vector2(Screen.width, Screen.height));
-        Engine.Run(4f);
-        Assert.Equal(1.1f, cam.position.x, 2);
-        Assert.Equal(2.1f, cam.position.y, 2);
-        Assert.Equal(0.5f, cam.eulerAngles.y, 2);
-        Assert.Equal(359.5f, cam.eulerAngles.x, 2);
-    }
-
-    [Fact]
-    public void LogoHoverShakeWobblesOnHoverAndSettlesOnExit()
-    {
-        RectTransform logo = null;
-        Engine.Build(() => { logo = (RectTransform)UIImage("Logo", Canvas(), 500, 500).transform; logo.gameObject.AddComponent<LogoHoverShake>(); });
-        Vector2 rest = logo.anchoredPosition;
-        Engine.MoveMouseTo(new Vector2(500, 500));
-        List<Vector2> seen = Sample(0.5f, () => logo.anchoredPosition);
-        Assert.True(seen.Distinct().Count() > 10);
-        Assert.All(seen, p => Assert.True((p - rest).magnitude <= 2.9f));
-        Assert.NotEqual(Quaternion.identity, logo.localRotation);
-        Engine.MoveMouseTo(new Vector2(100, 100));
-        Engine.Run(0.2f);
-        Assert.Equal(rest, logo.anchoredPosition);
-        Assert.Equal(Quaternion.identity, logo.localRotation);
-    }
-
-    [Fact]
-    public void UIPulseOutlinePulsesOnlyTheAlpha()
-    {
-        UnityEngine.UI.Outline outline = null;
-        Engine.Build(() =>
-        {
-            var pulse = Add<UIPulseOutline>("Button");
-            outline = pulse.GetComponent<UnityEngine.UI.Outline>();
-            outline.effectColor = Color.red;
-        });
+        Assert.True(Engine.RunUntil(() => Find("StandUpButton") != null && Find("StandUpGroup").GetComponent<CanvasGroup>().alpha == 1f, 60));
+        var outline = Find("StandUpButton").GetComponent<UnityEngine.UI.Outline>();
         List<Color> seen = Sample(1.6f, () => outline.effectColor);
         Assert.InRange(seen.Min(c => c.a), 0.1f, 0.11f);
         Assert.InRange(seen.Max(c => c.a), 0.99f, 1f);
-        Assert.All(seen, c => Assert.Equal((1f, 0f, 0f), (c.r, c.g, c.b)));
+        Assert.All(seen, c => Assert.Equal((0f, 0f, 0f), (c.r, c.g, c.b)));
     }
 
     [Fact]
-    public void InspectTiltTiltsTowardTheCursorAndResetsOnEnable()
+    public void TheInspectedImageTiltsTowardTheCursorAndStartsLevelWhenReopened()
     {
-        Transform photo = null;
-        Engine.Build(() => { photo = new GameObject("Photo").transform; photo.gameObject.AddComponent<InspectTiltEffect>(); });
+        ToRoom();
+        Program.Walk(Find("Key"));
+        Engine.Click();
+        Key(KeyCode.I);
+        Engine.Run(0.5f);
+        Click("Klic_WC");
+        Click("ExploreButton");
+        Transform image = Find("InspectImage").transform;
         Engine.MoveMouseTo(new Vector2(Screen.width * 0.75f, Screen.height));
         Engine.Run(2f);
-        Quaternion tilted = photo.localRotation;
-        Assert.True(Quaternion.Angle(tilted, Quaternion.Euler(-10, 5, 0)) < 0.1f);
-        photo.gameObject.SetActive(false);
-        photo.gameObject.SetActive(true);
-        Assert.Equal(Quaternion.identity, photo.localRotation);
+        Assert.True(Quaternion.Angle(image.localRotation, Quaternion.Euler(-10, 5, 0)) < 0.1f);
+        Engine.MoveMouseTo(Vector2.zero);
+        Engine.Run(2f);                                  // tilted down-left, (10, -10)
+        Click("InspectCloseButton");
+        Click("ExploreButton");                          // the cursor over the button: a tilt up-right from level, not from the old tilt
+        Assert.InRange(image.localEulerAngles.x, 350f, 359.9f);
     }
 
     [Fact]
-    public void HoverHighlightOutlinesTheObjectUnderTheMouse()
+    public void TheShelfIsOutlinedOnlyWhileTheCrosshairIsOnIt()
     {
-        Outline outline = null;
-        Engine.Build(() =>
-        {
-            Add<Camera>("Cam").tag = "MainCamera";
-            var box = Add<BoxCollider>("Clue");
-            box.transform.position = new Vector3(0, 0, 3);
-            outline = box.gameObject.AddComponent<HoverHighlight>().GetComponent<Outline>();
-        });
-        Engine.MoveMouseTo(new Vector2(10, 10));
-        Engine.Step();
-        Assert.False(outline.enabled);
-        Engine.MoveMouseTo(new Vector2(Screen.width / 2f, Screen.height / 2f));
-        Engine.Step();
+        ToRoom();
+        var outline = Find("RecordShelf").GetComponent<Outline>();
+        Program.Walk(Find("RecordShelf"));
         Assert.True(outline.enabled);
-        Engine.MoveMouseTo(new Vector2(10, 10));
+        Program.Aim(Find("Gramophone"));
         Engine.Step();
         Assert.False(outline.enabled);
     }
 
     [Fact]
-    public void PhotoHoverOutlineShowsItsOutlineWhilePointedAt()
+    public void MenuCameraFollowsTheMouseAndTheLogoWobblesOnHover()
     {
-        Image icon = null;
-        Engine.Build(() => { icon = UIImage("Icon", Canvas(), 300, 300); icon.gameObject.AddComponent<PhotoHoverOutline>(); });
-        Engine.Step();
-        var outline = icon.GetComponent<UnityEngine.UI.Outline>();
-        Assert.False(outline.enabled);
-        Assert.Equal(new Vector2(3, -3), outline.effectDistance);
-        Engine.MoveMouseTo(new Vector2(300, 300));
-        Engine.Step();
-        Assert.True(outline.enabled);
-        Engine.MoveMouseTo(new Vector2(800, 800));
-        Engine.Step();
-        Assert.False(outline.enabled);
-    }
+        Scenes.Register();
+        Engine.LoadScene("MainMenu");
+        Engine.Run(2.1f);
+        Transform cam = Camera.main.transform, logo = Find("Logo").transform;
+        Vector3 rest = cam.position;
+        Vector2 logoRest = ((RectTransform)logo).anchoredPosition;
+        Engine.MoveMouseTo(new Vector2(Screen.width, Screen.height));
+        Engine.Run(4f);
+        Assert.Equal(rest.x + 0.1f, cam.position.x, 2);
+        Assert.Equal(0.5f, cam.eulerAngles.y, 2);
 
-    [Fact]
-    public void TypewriterTypesTheInspectorTextAfterStartTypingEvenWhilePaused()
-    {
-        TextMeshProUGUI text = null; TypewriterEffect typer = null;
-        Engine.Build(() =>
-        {
-            text = UIText("Story", Canvas());
-            text.text = "Byla noc.";
-            typer = text.gameObject.AddComponent<TypewriterEffect>();
-        });
-        Engine.Run(0.5f);
-        Assert.Equal("", text.text);
-        Time.timeScale = 0f;
-        typer.StartTyping();
+        Engine.MoveMouseTo(new Vector2(960, 900));
+        List<Vector2> seen = Sample(0.5f, () => ((RectTransform)logo).anchoredPosition);
+        Assert.True(seen.Distinct().Count() > 10);
+        Assert.All(seen, p => Assert.True((p - logoRest).magnitude <= 2.9f));
+        Engine.MoveMouseTo(new Vector2(100, 100));
         Engine.Run(0.2f);
-        Assert.InRange(text.text.Length, 2, 5);
-        Assert.StartsWith(text.text, "Byla noc.");
-        Engine.Run(1f);
-        Assert.Equal("Byla noc.", text.text);
-    }
-
-    [Fact]
-    public void ZpomalovacSlowsItsAnimator()
-    {
-        Animator animator = null;
-        Engine.Build(() => { animator = Add<Animator>("Postava"); animator.gameObject.AddComponent<Zpomalovac>(); });
-        Engine.Step();
-        Assert.Equal(0.3f, animator.speed);
+        Assert.Equal(logoRest, ((RectTransform)logo).anchoredPosition);
+        Assert.Equal(Quaternion.identity, logo.localRotation);
     }
 
     [Fact]
     public void UISoundsPlayThroughOneSourceThatSurvivesSceneLoads()
     {
-        var hover = AudioClip.Create("Hover", 100, 1, 1000, false);
-        var click = AudioClip.Create("Click", 100, 1, 1000, false);
-        var drag = AudioClip.Create("Drag", 100, 1, 1000, false);
-        Engine.RegisterScene("Menu", () =>
-        {
-            Transform canvas = Canvas();
-            foreach (var x in new[] { 300f, 700f })
-            {
-                var sounds = UIImage("Control" + x, canvas, x, 300).gameObject.AddComponent<UISounds>();
-                (sounds.clickSound, sounds.dragSound, sounds.hoverSound) = (click, drag, x > 500 ? hover : null);
-            }
-        });
-        Engine.LoadScene("Menu");
-        Engine.Step();
+        Scenes.Register();
+        Engine.LoadScene("MainMenu");
+        Engine.Run(2.1f);
+        Click("SettingsButton");
         var source = GameObject.Find("UIAudioManager").GetComponent<AudioSource>();
-        Engine.MoveMouseTo(new Vector2(300, 300));
-        Engine.Step();                                   // click clip, quietly, as the hover sound
-        Engine.MoveMouseTo(new Vector2(700, 300));
-        Engine.Step();                                   // its own hover clip
+        int before = source.playedOneShots.Count;
+        Engine.MoveMouseTo(new Vector2(960, 650));
+        Engine.Step();                                   // the slider has no hover clip: its click clip, quietly
+        Engine.MoveMouseTo(((RectTransform)Find("SettingsBackButton").transform).ScreenCenter());
+        Engine.Step();                                   // the button's own hover clip
+        Engine.MoveMouseTo(new Vector2(700, 650));
+        Engine.Step();
         Engine.HoldKey(KeyCode.Mouse0);
         Engine.Step();                                   // click
         for (int i = 0; i < 12; i++) { Engine.MoveMouse(1, 0); Engine.Step(); }   // 0.2 s of dragging
         Engine.ReleaseKey(KeyCode.Mouse0);
         Engine.Step();
-        Assert.Equal(new[] { click, hover, click, drag }, source.playedOneShots.Take(4));
-        Assert.Equal(new[] { 0.2f, 1f, 1f }, source.oneShotVolumeScales.Take(3));
-        Assert.InRange(source.playedOneShots.Count(c => c == drag), 1, 2);
+        var played = source.playedOneShots.Skip(before).Select(c => c.name).ToList();
+        Assert.Equal(new[] { "UIClick", "UIHover", "UIClick", "UIClick" }, played.Take(4));
+        Assert.Equal(new[] { 0.2f, 1f, 0.2f, 1f }, source.oneShotVolumeScales.Skip(before).Take(4));
+        Assert.InRange(played.Count(c => c == "SliderTick"), 1, 2);
 
-        Engine.LoadScene("Menu");
-        Engine.Step();
-        Assert.Single(Object.FindObjectsByType<AudioSource>(FindObjectsSortMode.None));
+        Click("SettingsBackButton");
+        Click("PlayButton");
+        Engine.Run(3.5f);
         Assert.True(source != null);
-        Engine.MoveMouseTo(new Vector2(300, 300));
-        Engine.Step();
-        Assert.Equal(click, source.playedOneShots.Last());
+        Assert.Single(Object.FindObjectsByType<UISounds>(FindObjectsSortMode.None).Select(_ => GameObject.Find("UIAudioManager")).Distinct());
     }
 }

@@ -29,6 +29,18 @@ public abstract class GameTest : IDisposable
     protected static void Key(KeyCode key) { Engine.PressKey(key); Engine.Step(); Engine.Step(); }
     protected static string Subtitle => Find("SubtitleText")?.GetComponent<TMPro.TextMeshProUGUI>().text;
 
+    /// <summary>Runs the start with these input lines and its preferences in a file; returns what it printed.</summary>
+    protected static string RunStart(string prefsFile, params string[] lines)
+    {
+        var output = new System.IO.StringWriter();
+        System.IO.TextReader stdin = System.Console.In; System.IO.TextWriter stdout = System.Console.Out;
+        System.Console.SetIn(new System.IO.StringReader(string.Join("\n", lines)));
+        System.Console.SetOut(output);
+        try { Program.Main(new[] { prefsFile }); }
+        finally { System.Console.SetIn(stdin); System.Console.SetOut(stdout); }
+        return output.ToString();
+    }
+
     /// <summary>Loads the start's room and plays through the intro until the player stands up and has control.</summary>
     protected static void ToRoom()
     {

@@ -93,22 +93,10 @@ public class StartTests : GameTest
         string[] shows = RunStart(System.IO.Path.GetTempFileName(), "wait 2", "click PlayButton", "wait 45", "click StandUpButton", "wait 8",
             "walk TV", "show", "click", "show", "click", "show").Split("> show");
         Assert.Contains("looking at TV", shows[1]);
-        foreach (string on in new[] { shows[1], shows[3] }) Assert.Matches("lights TVLight 1.50; playing TV TVMuffled vol 0.50, .*TV video", on);
+        foreach (string on in new[] { shows[1], shows[3] }) Assert.Matches("lights TVLight 1.50.*; playing TV TVMuffled vol 0.50, .*TV video", on);
         Assert.DoesNotContain("TVLight", shows[2]);
         Assert.DoesNotContain("TV TVMuffled", shows[2]);
         Assert.DoesNotContain("TV video", shows[2]);
-    }
-
-    /// <summary>Runs the start with these input lines and its preferences in a file; returns what it printed.</summary>
-    static string RunStart(string prefsFile, params string[] lines)
-    {
-        var output = new System.IO.StringWriter();
-        System.IO.TextReader stdin = System.Console.In; System.IO.TextWriter stdout = System.Console.Out;
-        System.Console.SetIn(new System.IO.StringReader(string.Join("\n", lines)));
-        System.Console.SetOut(output);
-        try { Program.Main(new[] { prefsFile }); }
-        finally { System.Console.SetIn(stdin); System.Console.SetOut(stdout); }
-        return output.ToString();
     }
 
     [Fact]
