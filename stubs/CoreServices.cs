@@ -82,7 +82,8 @@ namespace UnityEngine
             foreach (KeyCode k in s_autoRelease) s_pendingUp.Add(k);
             s_autoRelease.Clear();
             s_delta = s_pendingDelta; s_pendingDelta = Vector2.zero;
-            s_mousePosition += s_delta;
+            // As in Unity, a locked cursor stays at the screen's centre (the movement only turns the view), and is there when freed.
+            s_mousePosition = Cursor.lockState == CursorLockMode.Locked ? new Vector2(Screen.width / 2f, Screen.height / 2f) : s_mousePosition + s_delta;
             EngineTypedText = s_pendingText; s_pendingText = "";
         }
         internal static void EndFrame() { s_down.Clear(); s_up.Clear(); s_delta = Vector2.zero; EngineTypedText = ""; }
