@@ -34,7 +34,7 @@ public static partial class Scenes
         Text("AddSuspectText", addPage.transform, 960, 620, "Someone else?");
         dm.addSuspectButton = Button("AddSuspectButton", addPage.transform, 960, 500, null);
         Image cipherPage = UIImage("DiaryCipherPage", pages, 960, 500, 1400, 760);
-        Text("DiaryCipherText", cipherPage.transform, 960, 750, "The note's key: which letters stand for N and J?");
+        Text("DiaryCipherText", cipherPage.transform, 960, 750, "Key letters from the cipher note:");
         foreach (string letter in new[] { "N", "J" })
         {
             // DiaryCipherSlot reads its right letter from the object's name.
