@@ -130,6 +130,26 @@ public class EffectsTests : GameTest
     }
 
     [Fact]
+    public void ABoardPhotosButtonsShowTheirOutlineOnlyWhilePointedAt()
+    {
+        ToRoom();
+        Program.Walk(Find("EvidenceBoard"));
+        Engine.Click();
+        Engine.Run(0.6f);
+        Engine.ClickAt(Camera.main.WorldToScreenPoint(Find("BoardPhotoAnna").transform.position));
+        Engine.Run(0.8f);
+        var outline = Find("ExamineButton").GetComponent<UnityEngine.UI.Outline>();
+        Assert.False(outline.enabled);
+        Assert.Equal(new Vector2(3, -3), outline.effectDistance);
+        Engine.MoveMouseTo(((RectTransform)outline.transform).ScreenCenter());
+        Engine.Step();
+        Assert.True(outline.enabled);
+        Engine.MoveMouseTo(new Vector2(100, 100));
+        Engine.Step();
+        Assert.False(outline.enabled);
+    }
+
+    [Fact]
     public void MenuCameraFollowsTheMouseAndTheLogoWobblesOnHover()
     {
         Scenes.Register();
