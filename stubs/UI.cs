@@ -184,6 +184,23 @@ namespace UnityEngine.UI
 
     public class GraphicRaycaster : MonoBehaviour { }
 
+    /// <summary>Lays its active children out in a row from its own position, each as wide as its rect, as Unity's layout does before a frame is drawn.</summary>
+    public class HorizontalLayoutGroup : MonoBehaviour
+    {
+        public float spacing;
+
+        void LateUpdate()
+        {
+            float x = 0f;
+            foreach (Transform child in transform)
+            {
+                if (!child.gameObject.activeSelf || !(child is RectTransform rt)) continue;
+                rt.localPosition = new Vector3(x + rt.sizeDelta.x * rt.pivot.x, 0f, 0f);
+                x += rt.sizeDelta.x + spacing;
+            }
+        }
+    }
+
     public class InputField : Selectable
     {
     }
