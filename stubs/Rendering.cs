@@ -131,6 +131,14 @@ namespace UnityEngine.Rendering
             component = null;
             return false;
         }
+
+        /// <summary>Adds an override of type T to the profile, as the editor's Add Override does.</summary>
+        public T Add<T>() where T : VolumeComponent, new()
+        {
+            T component = ScriptableObject.CreateInstance<T>();
+            components.Add(component);
+            return component;
+        }
     }
 
     public class Volume : MonoBehaviour
