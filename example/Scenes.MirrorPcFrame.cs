@@ -11,11 +11,11 @@ using UnityEngine.Video;
 
 public static partial class Scenes
 {
-    /// <summary>A point seen at a screen pixel at a depth in front of a camera: the close-ups are laid out on screen.</summary>
-    static Vector3 At(Camera cam, float x, float y, float depth) => cam.ScreenToWorldPoint(new Vector3(x, y, depth));
-
     static partial void MirrorPcFrameArea(Room room)
     {
+        // The close-ups are laid out on screen: a point seen at a pixel, at a depth in front of the close-up's camera.
+        static Vector3 At(Camera cam, float x, float y, float depth) => cam.ScreenToWorldPoint(new Vector3(x, y, depth));
+
         // ---------- the mirror on the west wall, its shards' room models and the last shard on the floor ----------
         InventoryItemData shardData = ScriptableObject.CreateInstance<InventoryItemData>();
         shardData.name = "Strep_Zrcadla"; shardData.itemName = "Strep_Zrcadla"; shardData.icon = new Sprite();
