@@ -110,7 +110,7 @@ public static partial class Scenes
         tv.videoPlayer = tvObj.AddComponent<VideoPlayer>();
         tv.videoPlayer.clip = new VideoClip(60); tv.videoPlayer.isLooping = true;
         tv.tvAudioSource = tvObj.AddComponent<AudioSource>();
-        tv.tvAudioSource.clip = Clip("TVNews", 20);
+        tv.tvAudioSource.clip = Clip("TVNews", 20); tv.tvAudioSource.volume = 0.5f;
         tv.muffledAudioClip = Clip("TVMuffled", 30);
         GameObject screen = new GameObject("Screen");
         screen.transform.SetParent(tvObj.transform, false);
@@ -134,7 +134,7 @@ public static partial class Scenes
         AudioSource music = new GameObject("GameMusic").AddComponent<AudioSource>();
         music.clip = Clip("GameTheme", 180); music.loop = true;
         AudioSource rain = new GameObject("Rain").AddComponent<AudioSource>();
-        rain.clip = Clip("Rain", 60); rain.loop = true;
+        rain.clip = Clip("Rain", 60); rain.loop = true; rain.volume = 0.8f;
 
         // UI, back to front.
         GameObject crosshair = new GameObject("Crosshair", typeof(RectTransform));
