@@ -55,7 +55,7 @@ public static class Program
             case "click":
                 if (arg == "") Engine.Click();
                 else if (Find(arg).transform is RectTransform) Engine.ClickUI(Find(arg));
-                else Engine.ClickAt(Camera.main.WorldToScreenPoint(Find(arg).transform.position));
+                else Engine.ClickAt(Seen(Find(arg).transform.position));
                 Engine.Step();
                 break;
             case "type": Engine.TypeText(arg); Engine.Step(); break;
@@ -63,6 +63,17 @@ public static class Program
             case "show": Show(); break;
             default: throw new ArgumentException("unknown command " + w[0]);
         }
+    }
+
+    /// <summary>Where a point in the room shows on screen: through a close-up's own camera when one is on and sees it (it decides the mouse, as in Unity), else the main camera.</summary>
+    static Vector2 Seen(Vector3 point)
+    {
+        foreach (Camera cam in Object.FindObjectsByType<Camera>(FindObjectsSortMode.None).Where(c => c.enabled && c != Camera.main))
+        {
+            Vector3 p = cam.WorldToScreenPoint(point);
+            if (p.z > 0 && p.x >= 0 && p.x <= Screen.width && p.y >= 0 && p.y <= Screen.height) return p;
+        }
+        return Camera.main.WorldToScreenPoint(point);
     }
 
     static KeyCode Key(string name) => Enum.Parse<KeyCode>(name, true);
