@@ -150,6 +150,7 @@ public static partial class Scenes
         inv.inventoryPanelRect = panel.rectTransform;
         inv.itemsContainer = new GameObject("Items", typeof(RectTransform)).transform;
         inv.itemsContainer.SetParent(panel.transform, false); inv.itemsContainer.localPosition = new Vector3(-450, -70, 0);
+        inv.itemsContainer.gameObject.AddComponent<HorizontalLayoutGroup>().spacing = 10;
         inv.globalExploreButton = Button("ExploreButton", panel.transform, 1380, 1045, null);
         inv.globalUseButton = Button("UseButton", panel.transform, 1380, 975, null);
         inv.notificationText = Text("NewItemText", panel.transform, 960, 1000, "New item in the inventory");

@@ -63,7 +63,7 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        private Vector3 center = Vector3.zero;
+        public Vector3 center = Vector3.zero;
         public Vector3 size = Vector3.one;
         internal override void LocalBox(out Vector3 c, out Vector3 s) { c = center; s = size; }
     }

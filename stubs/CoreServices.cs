@@ -71,7 +71,8 @@ namespace UnityEngine
 
         internal static void Press(KeyCode k) { s_pendingDown.Add(k); s_autoRelease.Add(k); }
         internal static void Hold(KeyCode k) { s_pendingDown.Add(k); s_autoRelease.Remove(k); }
-        internal static void Release(KeyCode k) => s_pendingUp.Add(k);
+        // A key held and let go before the next frame is pressed for that frame, as a tap is.
+        internal static void Release(KeyCode k) { if (s_pendingDown.Contains(k) && !s_held.Contains(k)) s_autoRelease.Add(k); else s_pendingUp.Add(k); }
 
         internal static void BeginFrame()
         {
@@ -84,6 +85,7 @@ namespace UnityEngine
             s_delta = s_pendingDelta; s_pendingDelta = Vector2.zero;
             s_mousePosition += s_delta;
             EngineTypedText = s_pendingText; s_pendingText = "";
+            if (s_down.Contains(KeyCode.Backspace)) EngineTypedText += "\b";   // as Input.inputString gets it
         }
         internal static void EndFrame() { s_down.Clear(); s_up.Clear(); s_delta = Vector2.zero; EngineTypedText = ""; }
         internal static void Reset()

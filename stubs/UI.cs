@@ -184,6 +184,23 @@ namespace UnityEngine.UI
 
     public class GraphicRaycaster : MonoBehaviour { }
 
+    /// <summary>Lays its active children out in a row from its origin, each after the previous one's width and the spacing (no padding, alignment or child sizing).</summary>
+    public class HorizontalLayoutGroup : MonoBehaviour
+    {
+        public float spacing;
+
+        void LateUpdate()
+        {
+            float x = 0f;
+            foreach (Transform child in transform)
+            {
+                if (!(child is RectTransform rt) || !rt.gameObject.activeSelf) continue;
+                rt.localPosition = new Vector3(x + rt.pivot.x * rt.sizeDelta.x, 0f, 0f);
+                x += rt.sizeDelta.x + spacing;
+            }
+        }
+    }
+
     public class InputField : Selectable
     {
     }

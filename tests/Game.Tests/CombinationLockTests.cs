@@ -1,80 +1,56 @@
-using System.Collections.Generic;
+using System.Linq;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
-public class CombinationLockTests : GameTest
+public class CombinationLockTests : PuzzleAreaTest
 {
-    CombinationLock lockScript;
-    Transform door;
-    BoxCollider item;
-    TextMeshProUGUI[] digits;
-    readonly Dictionary<string, Button> buttons = new Dictionary<string, Button>();
-
-    void BuildLock()
-    {
-        Engine.Build(() =>
-        {
-            Transform canvas = Canvas();
-            lockScript = Add<CombinationLock>("Lock");
-            door = new GameObject("Door").transform;
-            item = Add<BoxCollider>("Item");
-            digits = new[] { UIText("D1", canvas), UIText("D2", canvas), UIText("D3", canvas) };
-            lockScript.digitTexts = digits;
-            lockScript.doorTransform = door;
-            lockScript.itemsInside = new List<GameObject> { item.gameObject };
-            var methods = new System.Action[] { lockScript.Digit1Up, lockScript.Digit1Down, lockScript.Digit2Up, lockScript.Digit2Down, lockScript.Digit3Up, lockScript.Digit3Down };
-            string[] names = { "1Up", "1Down", "2Up", "2Down", "3Up", "3Down" };
-            for (int i = 0; i < 6; i++)
-            {
-                Button b = UIButton(names[i], canvas, 200 + 150 * (i / 2), i % 2 == 0 ? 600 : 400);
-                b.onClick.AddListener(new UnityEngine.Events.UnityAction(methods[i]));
-                buttons[names[i]] = b;
-            }
-        });
-        Engine.Step();
-    }
-
-    void Press(string button, int times = 1)
-    {
-        for (int i = 0; i < times; i++) Engine.ClickUI(buttons[button].gameObject);
-    }
+    static string Digits => string.Join("", Enumerable.Range(1, 3).Select(i => Find("LockDigit" + i).GetComponent<TMP_Text>().text));
+    static Transform Door => Find("LockCabinetDoor").transform;
+    static bool ItemsFree => Find("ImportantLetter").GetComponent<Collider>().enabled;
 
     [Fact]
-    public void RightCodeOpensDoorOverHalfASecondAndFreesItems()
+    public void RightCodeOpensDoorOverHalfASecondFreesItemsAndFreezesTheDials()
     {
-        BuildLock();
-        Assert.False(item.enabled);
-        Press("1Up");
-        Press("2Up", 2);
-        Press("3Down", 3);   // 1 -> 9 -> 8 -> 7
-        Assert.Equal(new[] { "2", "3", "7" }, new[] { digits[0].text, digits[1].text, digits[2].text });
-
+        Open("LockCabinet");
+        CursorManager cursors = CursorManager.Instance;
+        Engine.MoveMouseTo(((RectTransform)Find("LockDial1Up").transform).ScreenCenter());
+        Engine.Step();
+        Assert.Same(cursors.interactCursor, Cursor.currentTexture);   // a free cursor over a dial
+        Dial("1Up", "2Up", "2Up", "3Down", "3Down");
+        Assert.Equal("238", Digits);
+        Dial("3Down");   // 1 -> 9 -> 8 -> 7
         Engine.Run(0.25f);
-        float halfway = door.localEulerAngles.y;
-        Assert.InRange(halfway, 20f, 80f);
-        Assert.False(item.enabled);
+        Assert.InRange(Door.localEulerAngles.y, 20f, 80f);
+        Assert.False(ItemsFree);
         Engine.Run(0.3f);
-        Assert.Equal(90f, door.localEulerAngles.y, 1);
-        Assert.True(item.enabled);
+        Assert.Equal(90f, Door.localEulerAngles.y, 1);
+        Assert.True(ItemsFree);
 
-        Press("1Up"); // frozen once unlocked
-        Assert.Equal("2", digits[0].text);
+        Dial("1Up");
+        Assert.Equal("237", Digits);
+        Engine.MoveMouseTo(Camera.main.WorldToScreenPoint(Find("FrozenPizza").transform.position));
+        Engine.Step();
+        Assert.Same(cursors.interactCursor, Cursor.currentTexture);   // over an item it can take
+        Engine.HoldKey(KeyCode.Mouse0);
+        Engine.Step();
+        Assert.Same(cursors.grabCursor, Cursor.currentTexture);
+        Engine.ReleaseKey(KeyCode.Mouse0);
+        Engine.Step();
+        Assert.True(InventoryManager.Instance.HasItem("Pizza"));
     }
 
     [Fact]
     public void WrongCodeLeavesItShut()
     {
-        BuildLock();
-        Press("1Up");
-        Press("2Up", 2);
-        Press("3Up", 5);   // 2-3-6
-        Press("1Down");    // 1 -> wraps 9 on a second press
-        Press("1Down");
-        Assert.Equal("9", digits[0].text);
+        Open("LockCabinet");
+        ClickOn("ImportantLetter");   // behind the shut door
+        Dial("1Up", "2Up", "2Up", "3Up", "3Up", "3Up", "3Up", "3Up");
+        Dial("1Down", "1Down");   // 2 -> 1 -> wraps to 9
+        Assert.Equal("936", Digits);
         Engine.Run(1f);
-        Assert.Equal(0f, door.localEulerAngles.y, 1);
-        Assert.False(item.enabled);
+        Assert.Equal(0f, Door.localEulerAngles.y, 1);
+        Assert.False(ItemsFree);
+        Assert.Empty(InventoryManager.Instance.items);
     }
 }

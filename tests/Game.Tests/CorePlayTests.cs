@@ -1,370 +1,194 @@
-using System.Collections.Generic;
-using TMPro;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 4: walk and look, aim and use, subtitles, pick up, inventory.</summary>
-public class CorePlayTests : GameTest
+/// <summary>Walk and look, aim and use, subtitles, pick up and the inventory, on the north side of the start's room.</summary>
+public class CorePlayTests : PuzzleAreaTest
 {
-    PlayerMovement player;
-    Camera cam;
-    BoxCollider floor;
-    MonologueManager monologue;
-    TextMeshProUGUI subtitle;
-    InventoryManager inventory;
-    Transform canvas;
-    readonly AudioClip step = AudioClip.Create("step", 4410, 1, 44100, false);
-    readonly AudioClip carpetStep = AudioClip.Create("carpet", 4410, 1, 44100, false);
-
-    /// <summary>A player standing on a floor, camera at eye height looking along +z, and the subtitle manager.</summary>
-    void BuildPlayer(System.Action extra = null)
-    {
-        Engine.Build(() =>
-        {
-            canvas = Canvas();
-            floor = Add<BoxCollider>("Floor");
-            floor.size = new Vector3(50, 1, 50);
-            floor.transform.position = new Vector3(0, -0.5f, 0);
-            var body = new GameObject("Player");
-            body.transform.position = new Vector3(0, 1.3f, 0);
-            cam = Add<Camera>("Camera", body.transform);
-            cam.tag = "MainCamera";
-            cam.transform.localPosition = new Vector3(0, 0.6f, 0);
-            player = body.AddComponent<PlayerMovement>();
-            player.playerCamera = cam;
-            player.walkSpeed = 3f;
-            player.lookSpeed = 2f;
-            player.defaultFootsteps = new List<AudioClip> { step };
-            player.carpetFootsteps = new List<AudioClip> { carpetStep };
-            cam.gameObject.AddComponent<PlayerInteract>();
-
-            monologue = Add<MonologueManager>("Monologue");
-            monologue.monologuePanel = new GameObject("MonologuePanel", typeof(RectTransform));
-            monologue.monologuePanel.transform.SetParent(canvas, false);
-            subtitle = UIText("Subtitle", monologue.monologuePanel.transform);
-            monologue.subtitleText = subtitle;
-            monologue.panelBackgroundImage = monologue.monologuePanel.AddComponent<Image>();
-            monologue.defaultBackground = new Sprite();
-            monologue.instructionBackground = new Sprite();
-            extra?.Invoke();
-        });
-        Engine.Run(0.5f);
-    }
-
-    static T Thing<T>(string name, string tag, Vector3 position) where T : Component
-    {
-        var go = new GameObject(name) { tag = tag };
-        go.transform.position = position;
-        go.AddComponent<BoxCollider>();
-        go.AddComponent<Outline>();
-        return go.AddComponent<T>();
-    }
+    static PlayerMovement Player => PlayerMovement.Instance;
+    static Image Crosshair => Find("CrosshairDot").GetComponent<Image>();
 
     [Fact]
-    public void WalkLandsStepsBobsAndLooksWithinLimit()
+    public void WalkStepsBobsOnTheRugAndLooksWithinLimit()
     {
-        Animator shadow = null;
-        BuildPlayer(() =>
-        {
-            shadow = Add<Animator>("Shadow");
-            shadow.gameObject.AddComponent<ShadowAnimator>();
-        });
-        AudioSource feet = player.GetComponent<AudioSource>();
-        Assert.Equal(1f, player.transform.position.y, 2);   // fell onto the floor
-
-        Vector3 eye = cam.transform.localPosition;
+        AudioSource feet = Player.GetComponent<AudioSource>();
+        Animator shadow = Find("PlayerShadow").GetComponent<Animator>();
+        Transform cam = Camera.main.transform;
+        Vector3 eye = cam.localPosition;
         Engine.HoldKey(KeyCode.W);
         Engine.Run(1.1f);
-        Assert.InRange(player.transform.position.z, 2.8f, 3.5f);
-        Assert.True(feet.playedOneShots.Count >= 2 && feet.playedOneShots.TrueForAll(c => c == step));
-        Assert.NotEqual(eye, cam.transform.localPosition);  // head bob
+        Assert.InRange(Player.transform.position.z, 2.3f, 3f);
+        Assert.True(feet.playedOneShots.Count >= 2 && feet.playedOneShots.TrueForAll(c => c == Player.defaultFootsteps[0]));
+        Assert.NotEqual(eye, cam.localPosition);   // head bob
         Assert.Equal(1f, shadow.GetFloat("Speed"));
-        Engine.ReleaseKey(KeyCode.W);
 
-        floor.tag = "Carpet";
+        Assert.True(Engine.RunUntil(() => Player.transform.position.z > 5f, 2f));   // onto the rug
         feet.playedOneShots.Clear();
-        Engine.HoldKey(KeyCode.D);
-        Engine.Run(1.1f);
-        Assert.Contains(carpetStep, feet.playedOneShots);
-        Assert.DoesNotContain(step, feet.playedOneShots);
-        Assert.True(player.transform.position.x > 2.5f);
-        Engine.ReleaseKey(KeyCode.D);
+        Engine.Run(0.6f);
+        Engine.ReleaseKey(KeyCode.W);
         Engine.Run(0.3f);
+        Assert.Equal(new[] { Player.carpetFootsteps[0] }, feet.playedOneShots);
         Assert.Equal(0f, shadow.GetFloat("Speed"));
 
-        float yaw = player.transform.eulerAngles.y;
+        float yaw = Player.transform.eulerAngles.y;
         Engine.MoveMouse(300, 0);
         Engine.Run(0.3f);
-        Assert.True(Mathf.Abs(Mathf.DeltaAngle(yaw, player.transform.eulerAngles.y)) > 10f);
+        Assert.True(Mathf.Abs(Mathf.DeltaAngle(yaw, Player.transform.eulerAngles.y)) > 10f);
+        Assert.Equal(Player.transform.eulerAngles.y, shadow.transform.eulerAngles.y, 1);   // the shadow turns with the view
         for (int i = 0; i < 20; i++) { Engine.MoveMouse(0, 3000); Engine.Step(); }
-        Assert.InRange(cam.transform.localEulerAngles.x, 274.5f, 275.5f);   // pitch stops at 85 degrees up
+        Assert.InRange(cam.localEulerAngles.x, 274.5f, 275.5f);   // pitch stops at 85 degrees up
     }
 
     [Fact]
-    public void AimOutlinesUseByTagAndCrosshairFollows()
+    public void AimOutlinesByTagOrHighlighterAndTheCrosshairFollows()
     {
-        OpenDrawer drawer = null;
-        MonologueTrigger poster = null;
-        CrosshairController crosshair = null;
-        Sprite dot = new Sprite(), hand = new Sprite();
-        AudioClip openClip = AudioClip.Create("open", 4410, 1, 44100, false);
-        BuildPlayer(() =>
-        {
-            drawer = Thing<OpenDrawer>("Drawer", "Drawer", new Vector3(0, 1.6f, 2f));
-            drawer.openSounds = new[] { openClip };
-            poster = Thing<MonologueTrigger>("Poster", "Untagged", new Vector3(0, 1.6f, 2.9f));
-            poster.message = "Old poster.";
-            poster.gameObject.AddComponent<ObjectHighlighter>();
-            crosshair = Add<CrosshairController>("Crosshair");
-            crosshair.crosshairObject = UIText("Dot", canvas).gameObject;
-            crosshair.crosshairImage = crosshair.crosshairObject.AddComponent<Image>();
-            crosshair.defaultIcon = dot;
-            crosshair.interactIcon = hand;
-        });
-        Outline outline = drawer.GetComponent<Outline>();
-        Collider drawerCollider = drawer.GetComponent<Collider>();
-        Outline posterOutline = poster.GetComponent<Outline>();
-        Assert.True(outline.enabled);
-        Assert.Same(hand, crosshair.crosshairImage.sprite);
-
-        drawerCollider.enabled = false;     // the ray now meets the poster behind it
+        CrosshairController cross = CrosshairController.Instance;
         Engine.Step();
-        Assert.False(outline.enabled);
-        Assert.True(posterOutline.enabled); // its generic highlighter
-        Assert.Same(hand, crosshair.crosshairImage.sprite);
+        Assert.Same(cross.defaultIcon, Crosshair.sprite);   // nothing within reach
+        Program.Walk(Find("DrawerTop"));
+        Outline drawer = Find("DrawerTop").GetComponent<Outline>();
+        Assert.True(drawer.enabled);
+        Assert.Same(cross.interactIcon, Crosshair.sprite);
+
+        Program.Walk(Find("KitchenPoster"));
+        Outline poster = Find("KitchenPoster").GetComponent<Outline>();
+        Assert.False(drawer.enabled);
+        Assert.True(poster.enabled);   // its generic highlighter
+        Assert.Same(cross.interactIcon, Crosshair.sprite);
         Engine.Click();
-        Engine.Run(0.2f);
-        Assert.StartsWith("Old", subtitle.text);
+        Assert.True(Says("An old poster of the city. Someone circled the harbour."));
 
-        drawerCollider.enabled = true;
+        Program.Aim(Find("TV"));   // far out of reach
         Engine.Step();
-        Assert.False(posterOutline.enabled);
+        Assert.False(poster.enabled);
+        Assert.Same(cross.defaultIcon, Crosshair.sprite);
+        Key(KeyCode.I);
+        Assert.Null(Find("CrosshairDot"));   // hidden while the inventory holds the player
+        Key(KeyCode.I);
+        Assert.NotNull(Find("CrosshairDot"));
+    }
+
+    [Fact]
+    public void InspectOnlyItemsLineTypesAndSpaceFinishesThenSkips()
+    {
+        Program.Walk(Find("KitchenVase"));
+        MonologueManager mono = MonologueManager.Instance;
+        const string line = "Grandma's vase. Empty, except for dust.";
         Engine.Click();
-        Assert.True(drawer.GetComponent<Animator>().GetBool("isOpen"));
-        Assert.Contains(openClip, drawer.GetComponent<AudioSource>().playedOneShots);
-
-        player.transform.rotation = Quaternion.Euler(0, 180, 0);   // turn to the empty room
-        Engine.Step();
-        Assert.Same(dot, crosshair.crosshairImage.sprite);
-        PlayerState.SetInteracting(true);
-        Engine.Step();
-        Assert.False(crosshair.crosshairObject.activeSelf);
-        PlayerState.SetInteracting(false);
-        Engine.Step();
-        Assert.True(crosshair.crosshairObject.activeSelf);
-    }
-
-    [Fact]
-    public void CursorGrabsInteractsOverButtonsAndPickUps()
-    {
-        CursorManager cursors = null;
-        Button button = null;
-        BuildPlayer(() =>
-        {
-            cursors = Add<CursorManager>("Cursors");
-            cursors.defaultCursor = new Texture2D(); cursors.interactCursor = new Texture2D(); cursors.grabCursor = new Texture2D();
-            button = UIButton("Button", canvas, 100, 100);
-            Thing<PickupItem>("Key", "PickUp", new Vector3(0, 1.6f, 2f));
-        });
-        Engine.Step();
-        Assert.Same(cursors.interactCursor, Cursor.currentTexture);   // locked cursor sits on the key at screen centre
-        player.enabled = false;                  // a free cursor comes with a frozen player
-        Cursor.lockState = CursorLockMode.None;
-        Engine.MoveMouseTo(new Vector2(100, 100));
-        Engine.Step();
-        Assert.Same(cursors.interactCursor, Cursor.currentTexture);
-        Engine.MoveMouseTo(new Vector2(1500, 900));
-        Engine.Step();
-        Assert.Same(cursors.defaultCursor, Cursor.currentTexture);
-        Engine.HoldKey(KeyCode.Mouse0);
-        Engine.Step();
-        Assert.Same(cursors.grabCursor, Cursor.currentTexture);
-        Engine.ReleaseKey(KeyCode.Mouse0);
-        cursors.SetHoldCursor(true);
-        Engine.Run(0.1f);
-        Assert.Same(cursors.grabCursor, Cursor.currentTexture);
-    }
-
-    [Fact]
-    public void SubtitlesTypeQueueSkipAndUseInstructionBackground()
-    {
-        GameObject vase = null;
-        BuildPlayer(() =>
-        {
-            vase = Thing<InspectOnlyItem>("Vase", "Untagged", new Vector3(1f, 1.6f, 3f)).gameObject;
-            vase.AddComponent<MonologueTrigger>().message = "A vase.";
-        });
-        monologue.ShowMonologue("Hi <b>you</b>");
-        monologue.ShowMonologue("Hi <b>you</b>");
-        monologue.ShowMonologue("Press I", true);
-        monologue.ShowMonologue("Press I", true);
-        Assert.Equal("H", subtitle.text);
-        Assert.True(Engine.RunUntil(() => subtitle.text.Contains("<"), 2f));
-        Assert.EndsWith("<b>y", subtitle.text);          // the tag arrives whole
-        Engine.PressKey(KeyCode.Space);
-        Engine.Step();
-        Assert.Equal("Hi <b>you</b>", subtitle.text);   // first Space finishes typing
+        Assert.True(Subtitle.Length > 0 && Subtitle.Length < line.Length && line.StartsWith(Subtitle));
+        Assert.Same(mono.defaultBackground, mono.panelBackgroundImage.sprite);
+        Key(KeyCode.Space);
+        Assert.Equal(line, Subtitle);   // the first Space finishes the typing
         Engine.Run(0.5f);
-        Assert.Equal("Hi <b>you</b>", subtitle.text);
-        Engine.PressKey(KeyCode.Space);                 // second Space skips the hold
+        Assert.Equal(line, Subtitle);
+        Key(KeyCode.Space);   // the second skips the hold
         Engine.Run(0.1f);
-        Assert.StartsWith("P", subtitle.text);
-        Assert.Same(monologue.instructionBackground, monologue.panelBackgroundImage.sprite);
-        Assert.True(Engine.RunUntil(() => !monologue.IsBusy(), 6f));
-        Assert.False(monologue.monologuePanel.activeSelf);
-
-        player.enabled = false;
-        Cursor.lockState = CursorLockMode.None;         // clicked with the mouse, off the crosshair
-        Engine.ClickAt(cam.WorldToScreenPoint(vase.transform.position));
-        Engine.Run(0.1f);
-        Assert.StartsWith("A", subtitle.text);
-        Assert.Same(monologue.defaultBackground, monologue.panelBackgroundImage.sprite);
-    }
-
-    /// <summary>The inventory panel hangs from the top of the screen with a slot prefab kept in an inactive holder.</summary>
-    void BuildInventory()
-    {
-        var top = new GameObject("Top", typeof(RectTransform));
-        top.transform.SetParent(canvas, false);
-        top.transform.position = new Vector3(960, 1080, 0);
-        var panel = new GameObject("InventoryPanel", typeof(RectTransform));
-        panel.transform.SetParent(top.transform, false);
-        ((RectTransform)panel.transform).sizeDelta = new Vector2(1200, 200);
-        panel.AddComponent<Image>();
-        inventory = panel.AddComponent<InventoryManager>();
-        inventory.inventoryPanelRect = (RectTransform)panel.transform;
-        inventory.shownPosY = -100f;
-        inventory.itemsContainer = panel.transform;
-        inventory.playerMovement = player;
-        inventory.audioSource = panel.AddComponent<AudioSource>();
-        inventory.openSound = AudioClip.Create("open", 4410, 1, 44100, false);
-        inventory.notificationText = UIText("Notice", panel.transform);
-        inventory.globalExploreButton = UIButton("Explore", canvas, 1700, 700);
-        inventory.globalUseButton = UIButton("Use", canvas, 1700, 600);
-        var blur = new GameObject("InventoryBlur");
-        Add<UIManager>("UIManager").inventoryBlur = blur;
-
-        var prefabs = new GameObject("Prefabs");
-        prefabs.SetActive(false);
-        var slot = new GameObject("Slot", typeof(RectTransform));
-        slot.transform.SetParent(prefabs.transform, false);
-        ((RectTransform)slot.transform).sizeDelta = new Vector2(80, 80);
-        slot.AddComponent<Image>();
-        var icon = new GameObject("Icon", typeof(RectTransform));
-        icon.transform.SetParent(slot.transform, false);
-        ((RectTransform)icon.transform).sizeDelta = new Vector2(60, 60);
-        var ui = slot.AddComponent<InventoryItemUI>();
-        ui.itemIcon = icon.AddComponent<Image>();
-        icon.AddComponent<InventoryItem>();
-        inventory.itemSlotPrefab = slot;
-
-        var inspect = Add<InspectManager>("Inspect");
-        inspect.inspectPanel = new GameObject("InspectPanel", typeof(RectTransform));
-        inspect.inspectPanel.transform.SetParent(canvas, false);
-        inspect.itemNameText = UIText("ItemName", inspect.inspectPanel.transform);
-        inspect.itemDescriptionText = UIText("ItemDesc", inspect.inspectPanel.transform);
-        inspect.objectImage = inspect.inspectPanel.AddComponent<Image>();
-        inspect.closeButton = UIButton("CloseInspect", inspect.inspectPanel.transform, 1300, 300);
-    }
-
-    static InventoryItemData Item(string name)
-    {
-        var data = ScriptableObject.CreateInstance<InventoryItemData>();
-        data.name = name;
-        data.itemName = name;
-        data.description = name + " description";
-        data.icon = new Sprite();
-        return data;
+        Assert.Null(Find("MonologuePanel"));
+        Assert.False(mono.IsBusy());
     }
 
     [Fact]
     public void PickUpAddsItemOnceShowsHintAndPeeks()
     {
-        PickupItem key = null, coin = null;
-        AudioClip pickup = AudioClip.Create("pickup", 4410, 1, 44100, false);
-        BuildPlayer(() =>
-        {
-            BuildInventory();
-            key = Thing<PickupItem>("Key", "PickUp", new Vector3(0, 1.6f, 2f));
-            key.itemData = Item("Klic_WC");
-            key.pickupSound = pickup;
-            coin = Thing<PickupItem>("Coin", "PickUp", new Vector3(0, 1.6f, 2.9f));
-            coin.itemData = Item("Coin");
-        });
-        Engine.Click();
-        Assert.True(key == null);
-        Assert.Contains(pickup, AudioSource.clipsPlayedAtPoint);
-        Assert.NotNull(inventory.itemsContainer.Find("Klic_WC"));
-        Assert.True(inventory.HasItem("Klic_WC"));
-        Assert.StartsWith("<i>S", subtitle.text);
-        Assert.Same(monologue.instructionBackground, monologue.panelBackgroundImage.sprite);
+        Open("LockCabinet");
+        Dial("1Up", "2Up", "2Up", "3Down", "3Down", "3Down");
+        Engine.Run(0.6f);
+        InventoryManager inv = InventoryManager.Instance;
+        MonologueManager mono = MonologueManager.Instance;
+        PickupItem letter = Find("ImportantLetter").GetComponent<PickupItem>();
+        ClickOn("ImportantLetter");
+        Assert.True(letter == null);
+        Assert.Contains(AudioSource.clipsPlayedAtPoint, c => c.name == "Pickup");
+        Assert.NotNull(Find("Důležitý Dopis"));
+        Assert.True(inv.HasItem("Důležitý Dopis"));
+        Assert.StartsWith("<i>S", Subtitle);
+        Assert.Same(mono.instructionBackground, mono.panelBackgroundImage.sprite);
 
-        Assert.True(Engine.RunUntil(() => inventory.notificationText.alpha == 1f, 10f));
+        Assert.True(Engine.RunUntil(() => inv.notificationText.alpha == 1f, 10f));
         Engine.Run(0.5f);
-        Assert.Equal(150f - 60f, inventory.inventoryPanelRect.anchoredPosition.y, 1);
-        Assert.True(Engine.RunUntil(() => inventory.notificationText.alpha == 0f, 10f));
+        Assert.Equal(150f - 60f, inv.inventoryPanelRect.anchoredPosition.y, 1);
+        Assert.True(Engine.RunUntil(() => inv.notificationText.alpha == 0f, 10f));
         Engine.Run(0.5f);
-        Assert.Equal(150f, inventory.inventoryPanelRect.anchoredPosition.y, 1);
+        Assert.Equal(150f, inv.inventoryPanelRect.anchoredPosition.y, 1);
 
-        Engine.Click();     // the second pickup gives no hint
-        Assert.True(inventory.HasItem("Coin"));
+        ClickOn("FrozenPizza");   // the second pickup gives no hint
+        Assert.True(inv.HasItem("Pizza"));
+        Assert.True(Find("Pizza").transform.position.x > Find("Důležitý Dopis").transform.position.x);   // beside the first
         Engine.Run(0.2f);
-        Assert.False(monologue.IsBusy());
+        Assert.False(mono.IsBusy());
     }
 
     [Fact]
     public void InventoryOpensSelectsExploresAndCarriesBack()
     {
-        BuildPlayer(BuildInventory);
-        inventory.AddItem(Item("Fotka"));
-        Engine.Step();
-        GameObject slot = inventory.itemsContainer.GetChild(1).gameObject;   // child 0 is the notice text
-        slot.transform.localPosition = new Vector3(-400, 0, 0);
-
-        Engine.PressKey(KeyCode.I);
+        TakeLockItems();
+        Engine.MoveMouseTo(new Vector2(960, 1000));   // the free cursor at the top edge peeks
         Engine.Run(0.5f);
-        Assert.Equal(-100f, inventory.inventoryPanelRect.anchoredPosition.y, 1);
-        Assert.Contains(inventory.openSound, inventory.audioSource.playedOneShots);
-        Assert.True(UIManager.Instance.inventoryBlur.activeSelf);
-        Assert.False(player.enabled);
+        InventoryManager inv = InventoryManager.Instance;
+        Assert.Equal(90f, inv.inventoryPanelRect.anchoredPosition.y, 1);
+        Assert.True(inv.IsInventoryOpen());
+        Engine.MoveMouseTo(new Vector2(960, 540));
+        Key(KeyCode.Escape);
+        Engine.Run(0.6f);
+
+        Key(KeyCode.I);
+        Engine.Run(0.5f);
+        Assert.Equal(0f, inv.inventoryPanelRect.anchoredPosition.y, 1);
+        Assert.Contains(inv.openSound, inv.audioSource.playedOneShots);
+        Assert.NotNull(Find("InventoryBlur"));
+        Assert.False(Player.enabled);
         Assert.True(PlayerState.IsInteracting);
         Assert.Equal(CursorLockMode.None, Cursor.lockState);
-        Assert.False(inventory.globalUseButton.interactable);
+        Assert.False(inv.globalUseButton.interactable);
 
-        Engine.ClickUI(slot);
-        Assert.True(inventory.globalExploreButton.interactable && inventory.globalUseButton.interactable);
-        Engine.ClickUI(inventory.globalExploreButton.gameObject);
-        Assert.True(InspectManager.Instance.inspectPanel.activeSelf);
-        Assert.Equal("Fotka", InspectManager.Instance.itemNameText.text);
-        Engine.ClickUI(InspectManager.Instance.closeButton.gameObject);
-        Assert.False(InspectManager.Instance.inspectPanel.activeSelf);
+        Click("Důležitý Dopis");
+        Assert.True(inv.globalExploreButton.interactable && inv.globalUseButton.interactable);
+        Click("ExploreButton");
+        Assert.Equal("Důležitý Dopis", Find("InspectName").GetComponent<TMPro.TMP_Text>().text);
+        Click("InspectCloseButton");
+        Assert.Null(Find("InspectPanel"));
 
-        Engine.ClickUI(inventory.globalUseButton.gameObject);
-        Transform icon = slot.GetComponent<InventoryItemUI>().itemIcon.transform;
+        Click("UseButton");
+        Transform icon = Find("Důležitý Dopis").GetComponent<InventoryItemUI>().itemIcon.transform;
         Engine.MoveMouseTo(new Vector2(500, 400));
         Engine.Step();
-        Assert.Equal(new Vector3(500, 400, 0), icon.position);    // carried with the mouse
-        Assert.False(player.enabled);
-        Engine.Click();                                          // nothing under it: back to its slot
-        Assert.Same(slot.transform, icon.parent);
+        Assert.Equal(new Vector3(500, 400, 0), icon.position);   // carried with the mouse
+        Assert.False(Player.enabled);
+        Engine.Click();   // nothing under it: back to its slot
+        Assert.Same(Find("Důležitý Dopis").transform, icon.parent);
         Engine.Run(0.5f);
-        Assert.Equal(150f, inventory.inventoryPanelRect.anchoredPosition.y, 1);
-        Assert.True(player.enabled);
+        Assert.Equal(150f, inv.inventoryPanelRect.anchoredPosition.y, 1);
+        Assert.True(Player.enabled);
         Assert.False(PlayerState.IsInteracting);
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
 
-        Engine.PressKey(KeyCode.I);
+        Key(KeyCode.I);
         Engine.Run(0.3f);
-        Engine.PressKey(KeyCode.Escape);
+        Key(KeyCode.Escape);
         Engine.Run(0.5f);
-        Assert.True(player.enabled);
-        Assert.Equal(150f, inventory.inventoryPanelRect.anchoredPosition.y, 1);
+        Assert.True(Player.enabled);
+        Assert.False(PauseMenuManager.Instance.isPaused);
+        Assert.Equal(150f, inv.inventoryPanelRect.anchoredPosition.y, 1);
+    }
 
-        Cursor.lockState = CursorLockMode.None;
-        Engine.MoveMouseTo(new Vector2(960, 1000));          // top edge peeks
+    [Fact]
+    public void DecodedCipherIsTickedAtTheEnding()
+    {
+        Program.Walk(Find("CipherNote"));
+        Engine.Click();
+        Engine.TypeText("thankyouforplaying");
+        Engine.Step();
+        Key(KeyCode.Escape);
+        Program.Walk(Find("Key"));
+        Engine.Click();
+        Program.Walk(Find("ExitDoor"));
+        Key(KeyCode.I);
         Engine.Run(0.5f);
-        Assert.Equal(90f, inventory.inventoryPanelRect.anchoredPosition.y, 1);
-        Assert.True(inventory.IsInventoryOpen());
+        Click("Klic_WC");
+        Key(KeyCode.I);
+        Engine.Click();
+        Assert.True(Engine.RunUntil(() => Find("EndButtons").GetComponent<CanvasGroup>().interactable, 40));
+        Assert.Equal(new[] { false, false, false, true, false }, Enumerable.Range(1, 5).Select(i => Find("Check" + i) != null));
     }
 }

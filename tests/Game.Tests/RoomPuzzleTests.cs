@@ -1,422 +1,267 @@
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class RoomPuzzleTests : GameTest
+/// <summary>The north side of the start's room (example/Scenes.Puzzles.cs), played through input.</summary>
+public abstract class PuzzleAreaTest : GameTest
 {
-    TextMeshProUGUI subtitle;
-
-    static Camera Cam(Transform parent = null)
-    {
-        var cam = Add<Camera>("Camera", parent);
-        cam.gameObject.tag = "MainCamera";
-        return cam;
-    }
-
-    /// <summary>A 3D object with a box collider at a world point (a tag for PlayerInteract if given).</summary>
-    static T Prop<T>(string name, Vector3 pos, string tag = null) where T : Component
-    {
-        var go = new GameObject(name);
-        go.transform.position = pos;
-        go.AddComponent<BoxCollider>();
-        if (tag != null) go.tag = tag;
-        return go.AddComponent<T>();
-    }
-
-    void Mono(Transform canvas)
-    {
-        var m = Add<MonologueManager>("Monologue");
-        subtitle = m.subtitleText = UIText("Subtitle", canvas);
-    }
-
-    static Image Img(string name, Transform parent, float x, float y)
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent, false);
-        go.transform.position = new Vector3(x, y, 0);
-        return go.AddComponent<Image>();
-    }
-
-    static AudioClip Clip(string name) => AudioClip.Create(name, 4410, 1, 44100, false);
-
-    /// <summary>Opens the inventory, selects the item's slot and closes the inventory again.</summary>
-    static void Select(GameObject slot)
-    {
-        Engine.PressKey(KeyCode.I);
-        Engine.Step();
-        Engine.ClickUI(slot);
-        Engine.PressKey(KeyCode.I);
-        Engine.Step();
-    }
+    protected PuzzleAreaTest() => ToRoom();
 
     /// <summary>Waits until the line is on screen, then until the monologue is done.</summary>
-    bool Says(string line) =>
-        Engine.RunUntil(() => subtitle.text == line, 10f) && Engine.RunUntil(() => !MonologueManager.Instance.IsBusy(), 10f);
+    protected static bool Says(string line) =>
+        Engine.RunUntil(() => Subtitle == line, 20) && Engine.RunUntil(() => !MonologueManager.Instance.IsBusy(), 10);
 
-    InventoryManager inv;
+    /// <summary>Clicks where a named object in the room is on screen.</summary>
+    protected static void ClickOn(string name) => Engine.ClickAt(Camera.main.WorldToScreenPoint(Find(name).transform.position));
 
-    /// <summary>The inventory panel; its slot prefab is a clickable Image with InventoryItemUI and an icon carrying InventoryItem.</summary>
-    void Inventory(Transform canvas)
+    /// <summary>Walks up to an object, clicks it and waits out the camera's move to a close-up.</summary>
+    protected static void Open(string name) { Program.Walk(Find(name)); Engine.Click(); Engine.Run(0.6f); }
+
+    protected static void Dial(params string[] turns) { foreach (string t in turns) Click("LockDial" + t); }
+
+    /// <summary>Opens the lock cabinet with its code (2-3-7) and takes the letter, then the pizza, staying in the close-up.</summary>
+    protected static void TakeLockItems()
     {
-        var panel = new GameObject("Inventory", typeof(RectTransform));
-        panel.transform.SetParent(canvas, false);
-        inv = panel.AddComponent<InventoryManager>();
-        inv.itemsContainer = inv.transform;
-        var slot = new GameObject("SlotPrefab", typeof(RectTransform));
-        slot.AddComponent<Image>();
-        var ui = slot.AddComponent<InventoryItemUI>();
-        ui.itemIcon = Img("Icon", slot.transform, 0, 0);
-        ui.itemIcon.raycastTarget = false;
-        ui.itemIcon.gameObject.AddComponent<InventoryItem>();
-        inv.itemSlotPrefab = slot;
+        Open("LockCabinet");
+        Dial("1Up", "2Up", "2Up", "3Down", "3Down", "3Down");
+        Engine.Run(0.6f);
+        ClickOn("ImportantLetter");
+        ClickOn("FrozenPizza");
     }
 
-    /// <summary>Gives the player an item (asset name = item name) and returns its slot, moved to a screen x.</summary>
-    GameObject Give(string name, float x = 960)
+    /// <summary>Opens the inventory, selects an item and closes the inventory again.</summary>
+    protected static void Select(string item) { Key(KeyCode.I); Engine.Run(0.3f); Click(item); Key(KeyCode.I); }
+
+    /// <summary>How far the microwave's door has swung from shut, in degrees.</summary>
+    protected static float DoorAngle => Quaternion.Angle(Find("MicrowaveDoor").transform.rotation, Quaternion.Euler(-90, 0, 0));
+    protected static readonly int[] MicrowaveSolution = { 2, 4, 5, 3, 1, 2, 4, 6, 5, 3 };
+
+    /// <summary>In the microwave's close-up: the tiles put in order, the pizza cooked, and the receipt part taken.</summary>
+    protected static void CookPizza()
     {
-        var data = ScriptableObject.CreateInstance<InventoryItemData>();
-        data.name = data.itemName = name;
-        data.icon = new Sprite();
-        inv.AddItem(data);
-        GameObject slot = inv.transform.Find(name).gameObject;
-        slot.transform.position = new Vector3(x, 700, 0);
-        return slot;
+        foreach (int t in MicrowaveSolution.Append(4)) Click("MicrowaveTile" + t);
+        Select("Pizza");
+        ClickOn("MicrowaveSlot");
+        Assert.True(Engine.RunUntil(() => Find("ReceiptPart") != null && DoorAngle > 109, 20));
+        ClickOn("ReceiptPart");
     }
+}
 
-    /// <summary>The player (PlayerInteract) with the main camera as its child, looking along +z.</summary>
-    static Camera Player() => Cam(Add<PlayerInteract>("Player").transform);
-
+public class RoomPuzzleTests : PuzzleAreaTest
+{
     [Fact]
     public void CipherNoteTakesTheSecretAndRemembersTheTypedText()
     {
-        GameObject ui = null; CipherMinigame game = null; AchievementManager ach = null;
-        Engine.Build(() =>
-        {
-            Transform canvas = Canvas();
-            Cam();
-            ach = Add<AchievementManager>("Achievements");
-            ui = new GameObject("CipherUI", typeof(RectTransform));
-            ui.transform.SetParent(canvas, false);
-            game = ui.AddComponent<CipherMinigame>();
-            game.secretMessage = "HI YOU";
-            game.hiddenInput = Add<TMP_InputField>("HiddenInput", ui.transform);
-            game.hiddenInput.lineType = TMP_InputField.LineType.MultiLineNewline;
-            game.visibleText = UIText("Shown", ui.transform);
-            Prop<CipherNoteInteract>("Note", new Vector3(0, 0, 2)).cipherNoteUI = ui;
-        });
-        Cursor.lockState = CursorLockMode.Locked;
-        Engine.Step();
-        Assert.False(ui.activeSelf);
-
+        Program.Walk(Find("CipherNote"));
         Engine.Click();
-        Assert.True(ui.activeSelf);
+        TextMeshProUGUI shown = Find("CipherText").GetComponent<TextMeshProUGUI>();
         Assert.Equal(CursorLockMode.None, Cursor.lockState);
-        Engine.TypeText("hi yx");
+        Engine.TypeText("thank yx");
         Engine.Step();
-        Assert.Equal("H I    Y <color=#FF0000>X</color> _ ", game.visibleText.text);
+        Assert.Equal("T H A N K    Y <color=#FF0000>X</color> _    _ _ _    _ _ _ _ _ _ _ ", shown.text);
+        Key(KeyCode.I);   // the inventory stays shut while typing
+        Assert.False(InventoryManager.Instance.IsInventoryOpen());
 
-        Engine.TypeText("\b");
-        Engine.PressKey(KeyCode.Return);
+        Key(KeyCode.Backspace);
+        Key(KeyCode.Return);
+        Engine.TypeText("oufor");
         Engine.Step();
-        Engine.TypeText("ou");
+        Assert.False(AchievementManager.Instance.cipherDecoded);
+        Engine.TypeText("playing");
         Engine.Step();
-        Assert.Equal("H I    Y O U ", game.visibleText.text);
-        Assert.True(ach.cipherDecoded);
+        Assert.Equal("T H A N K    Y O U    F O R    P L A Y I N G ", shown.text);
+        Assert.True(AchievementManager.Instance.cipherDecoded);
 
-        Engine.PressKey(KeyCode.Escape);
-        Engine.Step();
-        Assert.False(ui.activeSelf);
+        Key(KeyCode.Escape);
+        Assert.Null(Find("CipherPanel"));
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
-        game.visibleText.text = "";
+        Assert.False(PauseMenuManager.Instance.isPaused);
         Engine.Click();
-        Assert.Equal("hiyou", PlayerPrefs.GetString("CipherSavedText"));
-        Assert.Equal("H I    Y O U ", game.visibleText.text);
+        Assert.Equal("thankyouforplaying", PlayerPrefs.GetString("CipherSavedText"));
+        Assert.Equal("T H A N K    Y O U    F O R    P L A Y I N G ", shown.text);
     }
 
     [Fact]
     public void CloseUpViewOpensThePizzaLidAndShowsTheRazorBlade()
     {
-        Camera cam = null; Transform lid = null, pizza = null, view = null;
-        Engine.Build(() =>
-        {
-            Transform canvas = Canvas();
-            Mono(canvas);
-            Inventory(canvas);
-            cam = Player();
-            var box = Prop<StationaryInteract>("PizzaBox", new Vector3(0, 0, 2), "Stationary");
-            box.gameObject.AddComponent<PizzaBoxInteract>();
-            view = box.viewPosition = new GameObject("View").transform;
-            view.position = new Vector3(10, 0, 0);
-            lid = Prop<PizzaLid>("Lid", new Vector3(10, 0, 2)).transform;
-            pizza = Prop<PoisonedPizza>("Pizza", new Vector3(10, -1.2f, 2)).transform;
-        });
-        Cursor.lockState = CursorLockMode.Locked;
-        Engine.Step();
-
-        Engine.Click();
-        Engine.Run(0.6f);
-        Assert.Equal(view.position, cam.transform.position);
+        Transform head = Find("Head").transform;
+        Open("PizzaBox");
+        Camera cam = Camera.main;
+        Assert.Equal(Find("PizzaView").transform.position, cam.transform.position);
         Assert.Equal(CursorLockMode.None, Cursor.lockState);
 
+        BoxCollider lid = Find("PizzaLid").GetComponent<BoxCollider>();
         void DragUp(float pixels)
         {
+            Engine.MoveMouseTo(cam.WorldToScreenPoint(lid.transform.TransformPoint(lid.center)));
+            Engine.Step();
             Engine.HoldKey(KeyCode.Mouse0);
             Engine.Step();
             Engine.MoveMouse(0, pixels);
             Engine.Step();
-            Assert.Equal(pixels * 5f, lid.localEulerAngles.y, 1);
+            Assert.Equal(pixels * 5f, lid.transform.localEulerAngles.y, 1);
             Engine.ReleaseKey(KeyCode.Mouse0);
-            Engine.Step();
-            Engine.MoveMouse(0, -pixels);
             Engine.Run(0.5f);
         }
+        ClickOn("PoisonedPizza");   // under the shut lid
+        Engine.Run(0.5f);
+        Assert.NotEqual(Find("PoisonedPizza").GetComponent<PoisonedPizza>().shockMonologue, Subtitle);
         DragUp(20);   // 100 degrees: falls shut
-        Assert.Equal(0f, lid.localEulerAngles.y, 1);
+        Assert.Equal(0f, lid.transform.localEulerAngles.y, 1);
         DragUp(30);   // 150 degrees: stays open
-        Assert.Equal(160f, lid.localEulerAngles.y, 1);
+        Assert.Equal(160f, lid.transform.localEulerAngles.y, 1);
 
-        Engine.ClickAt(cam.WorldToScreenPoint(pizza.position));
-        Assert.True(Says(pizza.GetComponent<PoisonedPizza>().shockMonologue));
+        ClickOn("PoisonedPizza");
+        Assert.True(Says(Find("PoisonedPizza").GetComponent<PoisonedPizza>().shockMonologue));
 
-        Engine.PressKey(KeyCode.Escape);
+        Key(KeyCode.Escape);
         Engine.Run(0.6f);
-        Assert.Equal(Vector3.zero, cam.transform.position);
+        Assert.True(Vector3.Distance(head.position, cam.transform.position) < 0.05f);
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
         Assert.False(PlayerState.IsInteracting);
-    }
-
-    [Fact]
-    public void ReceiptNoteOpensAndCombinesWithTheSecondPart()
-    {
-        GameObject noteUI = null, complete = null, blur = null; Button combine = null; ReadNote note = null;
-        Engine.RegisterScene("Room", () =>
-        {
-            Transform canvas = Canvas();
-            Mono(canvas);
-            Inventory(canvas);
-            Cam();
-            blur = new GameObject("WorldBlur");
-            Add<UIManager>("UI").worldBlur = blur;
-            blur.SetActive(false);
-            note = Prop<ReadNote>("Receipt", new Vector3(0, 0, 2));
-            note.gameObject.AddComponent<MonologueTrigger>().message = "Half a receipt.";
-            noteUI = note.noteUI = new GameObject("NoteUI", typeof(RectTransform));
-            noteUI.transform.SetParent(canvas, false);
-            complete = note.completeReceiptVisual = new GameObject("Complete");
-            complete.transform.SetParent(noteUI.transform, false);
-            complete.SetActive(false);
-            combine = UIButton("Combine", noteUI.transform, 300, 300, note.TryCombineNote);
-            noteUI.SetActive(false);
-        });
-        Engine.LoadScene("Room");
-        Cursor.lockState = CursorLockMode.Locked;
-        Engine.Step();
-
-        Engine.Click();
-        Assert.True(noteUI.activeSelf && blur.activeSelf);
-        Assert.True(Says("Half a receipt."));
-        Engine.PressKey(KeyCode.Escape);
-        Engine.Step();
-        Assert.False(noteUI.activeSelf || blur.activeSelf);
-
-        GameObject wrong = Give("Klic", 700), part = Give("Uctenka_Cast_2", 1200);
-        Engine.Click();
-        Engine.PressKey(KeyCode.I);
-        Engine.Step();
-        Engine.ClickUI(wrong);
-        Engine.ClickUI(combine.gameObject);
-        Assert.True(Says(note.wrongItemText));
-        Engine.ClickUI(part);
-        Engine.ClickUI(combine.gameObject);
-        Assert.True(complete.activeSelf);
-        Assert.False(inv.HasItem("Uctenka_Cast_2"));
-        Assert.Equal(1, PlayerPrefs.GetInt("UctenkaKompletni"));
-        Assert.True(Says(note.successText));
-
-        Engine.LoadScene("Room");
-        Engine.Step();
-        Assert.True(complete.activeSelf);
+        Assert.False(PauseMenuManager.Instance.isPaused);
     }
 
     [Fact]
     public void MicrowavePuzzleOpensTheDoorAndCooksThePizza()
     {
-        Camera cam = null; MicrowavePuzzle puzzle = null; MicrowaveOven oven = null; MicrowaveDoor door = null;
-        Transform resetBtn = null; Collider slot = null;
-        Engine.Build(() =>
-        {
-            Transform canvas = Canvas();
-            Mono(canvas);
-            Inventory(canvas);
-            cam = Player();
-            var view = Prop<StationaryInteract>("Microwave", new Vector3(0, 0, 2), "Stationary");
-            view.viewPosition = new GameObject("View").transform;
-            view.viewPosition.position = new Vector3(10, 0, 0);
-            oven = view.gameObject.AddComponent<MicrowaveOven>();
-            oven.interactScript = view;
-            oven.doorScript = door = Prop<MicrowaveDoor>("Door", new Vector3(10, 0, 2));
-            slot = Prop<Transform>("InsertSlot", new Vector3(10, 0, 3)).GetComponent<Collider>();
-            oven.insertSlotCollider = slot;
-            oven.rawPizzaModel = new GameObject("RawPizza");
-            oven.cookedPizzaModel = new GameObject("CookedPizza");
-            oven.receiptInteractable = new GameObject("Receipt");
-            oven.timerText = UIText("Timer", canvas);
-            oven.sfxSource = Add<AudioSource>("Sfx");
-            oven.doorOpenSound = Clip("open");
-            oven.timerBeepSound = Clip("beep");
-            puzzle = oven.puzzleScript = Add<MicrowavePuzzle>("Puzzle", canvas);
-            puzzle.doorScript = door;
-            puzzle.microwaveOvenScript = oven;
-            puzzle.puzzleButtons = new Button[6];
-            puzzle.buttonTexts = new TextMeshProUGUI[6];
-            for (int i = 0; i < 6; i++)
-            {
-                puzzle.puzzleButtons[i] = UIButton("Tile" + i, canvas, 200 + 150 * i, 200);
-                puzzle.buttonTexts[i] = UIText("Text", puzzle.puzzleButtons[i].transform);
-            }
-            var reset = Prop<MicrowaveResetButton>("Reset", new Vector3(11.5f, 0, 2));
-            reset.puzzleScript = puzzle;
-            resetBtn = reset.transform;
-        });
-        Cursor.lockState = CursorLockMode.Locked;
-        Engine.Step();
-        string Tiles() => string.Join(" ", System.Array.ConvertAll(puzzle.buttonTexts, t => t.text == "" ? "_" : t.text));
-        void Tile(int i) => Engine.ClickUI(puzzle.puzzleButtons[i].gameObject);
-        GameObject pizza = Give("Pizza", 700), key = Give("Klic", 1200);
-
-        Engine.Click();
-        Engine.Run(0.6f);
+        TakeLockItems();
+        Key(KeyCode.Escape);
+        Open("Microwave");
+        MicrowavePuzzle puzzle = Find("MicrowavePanel").GetComponent<MicrowavePuzzle>();
+        MicrowaveOven oven = Find("Microwave").GetComponent<MicrowaveOven>();
+        string Tiles() => string.Join(" ", puzzle.buttonTexts.Select(t => t.text == "" ? "_" : t.text));
         Assert.Equal("4 5 _ 1 2 3", Tiles());
-        Engine.ClickAt(cam.WorldToScreenPoint(door.transform.position));
-        Assert.True(Says(door.lockedText));
-        Select(pizza);
-        Engine.ClickAt(cam.WorldToScreenPoint(slot.transform.position));
+        ClickOn("MicrowaveDoor");
+        Assert.True(Says(Find("MicrowaveDoor").GetComponent<MicrowaveDoor>().lockedText));
+        Select("Pizza");
+        ClickOn("MicrowaveSlot");
         Assert.True(Says("The puzzle needs to be solved first before I can use the microwave."));
-        Select(key);
-        Engine.ClickAt(cam.WorldToScreenPoint(slot.transform.position));
+        Select("Důležitý Dopis");
+        ClickOn("MicrowaveSlot");
         Assert.True(Says("Nah, I don't need this warm haha"));
 
-        Tile(3);
+        Click("MicrowaveTile4");
         Assert.Equal("4 5 1 _ 2 3", Tiles());
-        Engine.ClickAt(cam.WorldToScreenPoint(resetBtn.position));
+        ClickOn("MicrowaveResetButton");
         Assert.Equal("4 5 _ 1 2 3", Tiles());
-        foreach (int i in new[] { 1, 3, 4, 2, 0, 1, 3, 5, 4, 2 }) Tile(i);
+        foreach (int t in MicrowaveSolution) Click("MicrowaveTile" + t);
         Assert.Equal("1 2 _ 3 4 5", Tiles());
         Assert.Equal(puzzle.colorCorrect, puzzle.buttonTexts[0].color);
         Assert.Equal(puzzle.colorGroupB, puzzle.buttonTexts[3].color);
-        Tile(3);
+        Click("MicrowaveTile4");
         Assert.Equal("1 2 3 _ 4 5", Tiles());
         Assert.Contains(oven.doorOpenSound, oven.sfxSource.playedOneShots);
-        Engine.ClickAt(cam.WorldToScreenPoint(resetBtn.position));
-        Assert.Equal("1 2 3 _ 4 5", Tiles());
         Engine.Run(0.5f);
-        Assert.Equal(110f, door.transform.localEulerAngles.z, 1);
+        ClickOn("MicrowaveResetButton");
+        Assert.Equal("1 2 3 _ 4 5", Tiles());
+        Assert.Equal(110f, DoorAngle, 1);
 
-        Select(pizza);
-        Engine.ClickAt(cam.WorldToScreenPoint(slot.transform.position));
-        Assert.False(inv.HasItem("Pizza"));
+        Select("Pizza");
+        ClickOn("MicrowaveSlot");
+        Assert.False(InventoryManager.Instance.HasItem("Pizza"));
         Assert.True(oven.rawPizzaModel.activeSelf);
         Assert.True(Engine.RunUntil(() => oven.timerText.text == "00:10", 5f));
-        Assert.Equal(0f, door.transform.localEulerAngles.z, 1);
+        Assert.Equal(0f, DoorAngle, 1);
         Assert.True(Engine.RunUntil(() => oven.cookedPizzaModel.activeSelf, 11f));
         Assert.Equal("00:00", oven.timerText.text);
-        Assert.Equal(10, oven.sfxSource.playedOneShots.FindAll(c => c == oven.timerBeepSound).Count);
-        Assert.True(oven.receiptInteractable.activeSelf);
+        Assert.Equal(10, oven.sfxSource.playedOneShots.Count(c => c == oven.timerBeepSound));
         Assert.False(oven.rawPizzaModel.activeSelf);
+        Assert.NotNull(Find("ReceiptPart"));
         Engine.Run(2f);
-        Assert.Equal(110f, door.transform.localEulerAngles.z, 1);
+        Assert.Equal(110f, DoorAngle, 1);
+        ClickOn("ReceiptPart");
+        Assert.True(InventoryManager.Instance.HasItem("Uctenka_Cast_2"));
+    }
+
+    [Fact]
+    public void ReceiptNoteOpensAndCombinesWithTheSecondPart()
+    {
+        TakeLockItems();
+        Key(KeyCode.Escape);
+        Open("Microwave");
+        CookPizza();
+        Key(KeyCode.Escape);
+        Engine.Run(0.6f);
+        Open("PizzaBox");
+        ReadNote note = Find("ReceiptNote").GetComponent<ReadNote>();
+        ClickOn("ReceiptNote");
+        Assert.NotNull(Find("ReceiptPanel"));
+        Assert.True(Says("Half a receipt. The other half is missing."));
+
+        Select("Důležitý Dopis");
+        Click("CombineButton");
+        Assert.True(Says(note.wrongItemText));
+        Assert.Null(Find("ReceiptComplete"));
+        Select("Uctenka_Cast_2");
+        Click("CombineButton");
+        Assert.NotNull(Find("ReceiptComplete"));
+        Assert.NotNull(Find("ReceiptSecondHalf"));
+        Assert.False(InventoryManager.Instance.HasItem("Uctenka_Cast_2"));
+        Assert.Equal(1, PlayerPrefs.GetInt("UctenkaKompletni"));
+        Assert.True(Says(note.successText));
+
+        Key(KeyCode.Escape);   // the note closes, the close-up stays
+        Assert.Null(Find("ReceiptPanel"));
+        Assert.True(StationaryInteract.IsInDetailView());
+        Engine.LoadScene("SampleScene");
+        Engine.Step();
+        Assert.True(Object.FindAnyObjectByType<ReadNote>().completeReceiptVisual.activeSelf);
     }
 
     [Fact]
     public void PaperComparisonTakesEvidenceAndChecksTheTopPaper()
     {
-        GameObject panel = null, blur = null; Button compare = null, use = null, stackButton = null;
-        Image slot = null, shown = null; PaperStack stack = null;
-        Engine.Build(() =>
-        {
-            Transform canvas = Canvas();
-            Mono(canvas);
-            Inventory(canvas);
-            use = inv.globalUseButton = UIButton("Use", canvas, 1500, 800);
-            Player();
-            blur = new GameObject("WorldBlur");
-            Add<UIManager>("UI").worldBlur = blur;
-            Prop<PaperInteract>("Paper", new Vector3(0, 0, 2), "Paper");
-            var manager = Add<PaperManager>("PaperManager");
-            manager.correctPaperIndexInStack = 1;
-            panel = manager.paperUIPanel = new GameObject("PaperPanel", typeof(RectTransform));
-            panel.transform.SetParent(canvas, false);
-            compare = manager.compareButton = UIButton("Compare", panel.transform, 1500, 300);
-            stackButton = UIButton("Stack", panel.transform, 960, 400);
-            stack = manager.paperStackScript = stackButton.gameObject.AddComponent<PaperStack>();
-            stackButton.onClick.AddListener(stack.CycleNextPaper);
-            for (int i = 0; i < 3; i++) stack.papers.Add(Img("Page" + i, stackButton.transform, 960, 400).gameObject);
-            slot = Img("EvidenceSlot", panel.transform, 400, 400);
-            var evidence = slot.gameObject.AddComponent<EvidenceSlot>();
-            evidence.paperManager = manager;
-            shown = evidence.bigDisplayImage = Img("Shown", panel.transform, 400, 700);
-            shown.gameObject.SetActive(false);
-        });
-        Cursor.lockState = CursorLockMode.Locked;
-        Engine.Step();
-        void Drop(GameObject item)
-        {
-            Engine.PressKey(KeyCode.I);
-            Engine.Step();
-            Engine.ClickUI(item);
-            Engine.ClickUI(use.gameObject);
-            Engine.ClickUI(slot.gameObject);
-        }
-        void Compare(string line) { Engine.ClickUI(compare.gameObject); Assert.True(Says(line)); }
-
+        TakeLockItems();
+        Key(KeyCode.Escape);
+        Program.Walk(Find("Papers"));
         Engine.Click();
-        Assert.True(panel.activeSelf && blur.activeSelf);
+        Assert.NotNull(Find("PaperPanel"));
         Assert.Equal(CursorLockMode.None, Cursor.lockState);
+        void Drop(string item) { Key(KeyCode.I); Engine.Run(0.3f); Click(item); Click("UseButton"); Click("EvidenceSlot"); }
+        void Compare(string line) { Click("CompareButton"); Assert.True(Says(line)); }
+
         Compare("I need to find some evidence first.");
-        Drop(Give("Fotka", 700));
+        Drop("Pizza");
         Compare("No, that doesn't fit the evidence.");
-        GameObject letter = Give("Důležitý Dopis", 1200);
-        Sprite icon = letter.GetComponent<InventoryItemUI>().GetItemData().icon;
-        Drop(letter);
-        Assert.True(shown.gameObject.activeSelf);
-        Assert.Equal(icon, shown.sprite);
-        Compare("No, that doesn't fit the evidence.");
-        Engine.ClickUI(stackButton.gameObject);
-        Assert.Equal(2, stack.papers[1].transform.GetSiblingIndex());
+        Drop("Důležitý Dopis");
+        Assert.NotNull(Find("EvidenceImage"));
+        Assert.Null(Find("Důležitý Dopis"));
+        Compare("No, that doesn't fit the evidence.");   // the wrong paper on top
+        Click("PaperStack");
+        Assert.Equal(2, Find("PaperPage2").transform.GetSiblingIndex());
         Compare("Hell yeah! That's the guy who's been threatening me! I should write him down somewhere...");
+
+        Key(KeyCode.Escape);
+        Assert.Null(Find("PaperPanel"));
+        Assert.True(PlayerMovement.Instance.enabled);
+        Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
     }
 
     [Fact]
     public void DrawerTogglesWithItsSoundAndKeepsItsOutline()
     {
-        Camera cam = null; OpenDrawer drawer = null; Outline outline = null;
-        Engine.Build(() =>
-        {
-            cam = Player();
-            drawer = Prop<OpenDrawer>("Drawer", new Vector3(0, 0, 2), "Drawer");
-            outline = drawer.gameObject.AddComponent<Outline>();
-            drawer.openSounds = new[] { Clip("open") };
-            drawer.closeSounds = new[] { Clip("close") };
-        });
-        Cursor.lockState = CursorLockMode.Locked;
-        Engine.Step();
+        Program.Walk(Find("DrawerTop"));
+        OpenDrawer drawer = Find("DrawerTop").GetComponent<OpenDrawer>();
+        Outline outline = drawer.GetComponent<Outline>();
+        AudioSource audio = drawer.GetComponent<AudioSource>();
         Assert.True(outline.enabled);
-        var animator = drawer.GetComponent<Animator>();
-        var audio = drawer.GetComponent<AudioSource>();
 
         Engine.Click();
-        Assert.True(animator.GetBool("isOpen"));
+        Assert.True(drawer.GetComponent<Animator>().GetBool("isOpen"));
         Assert.Equal(drawer.openSounds[0], audio.playedOneShots[0]);
         Assert.False(outline.enabled);
-        cam.transform.rotation = Quaternion.Euler(0, 90, 0);
+        Program.Aim(Find("DrawerBottom"));
         Engine.Step();
-        Engine.AimAt(drawer.gameObject);
+        Assert.True(Find("DrawerBottom").GetComponent<Outline>().enabled);
+        Program.Aim(drawer.gameObject);
         Engine.Step();
         Assert.True(outline.enabled);
 
         Engine.Click();
-        Assert.False(animator.GetBool("isOpen"));
+        Assert.False(drawer.GetComponent<Animator>().GetBool("isOpen"));
         Assert.Equal(drawer.closeSounds[0], audio.playedOneShots[1]);
     }
 }
