@@ -71,11 +71,6 @@ public static partial class Scenes
         cipher.audioSource = cipherPanel.gameObject.AddComponent<AudioSource>();
         cipher.typingSounds = new[] { Clip("TypeKey", 0.1f) }; cipher.successSound = Clip("CipherSolved", 1);
 
-        // A vase that only gives a thought.
-        GameObject vase = Solid("KitchenVase", "Untagged", new Vector3(8.5f, 1, 5), new Vector3(0.2f, 0.4f, 0.2f));
-        vase.AddComponent<MonologueTrigger>().message = "Grandma's vase. Empty, except for dust.";
-        vase.AddComponent<InspectOnlyItem>();
-
         // The pizza box on the table, seen close up: a lid to drag open over the poisoned pizza, and half a receipt beside it.
         Vector3 pizzaViewSpot = new Vector3(0.3f, 1.35f, 8.45f);
         StationaryInteract pizzaBox = Solid("PizzaBox", "Stationary", new Vector3(0.3f, 0.8f, 9.05f), new Vector3(1, 0.3f, 0.8f)).AddComponent<StationaryInteract>();
@@ -97,7 +92,7 @@ public static partial class Scenes
         receipt.noteUI = receiptPanel.gameObject;
         UIImage("ReceiptHalf", receiptPanel.transform, 880, 560, 160, 300);
         receipt.completeReceiptVisual = UIImage("ReceiptComplete", receiptPanel.transform, 960, 560, 320, 300).gameObject;
-        Button("CombineButton", receiptPanel.transform, 960, 280, receipt.TryCombineNote);
+        Button("ReceiptCombineButton", receiptPanel.transform, 960, 280, receipt.TryCombineNote);
         receipt.physicalSecondPiece = Solid("ReceiptSecondHalf", "Untagged", new Vector3(0.55f, 0.77f, 9.12f), new Vector3(0.12f, 0.01f, 0.04f));
         receipt.wrongItemText = "No, this doesn't go with the receipt.";
         receipt.successText = "So the planted pizza is from Pete! I didn't know he could be one of the suspects...";
@@ -141,7 +136,7 @@ public static partial class Scenes
         reset.axis = MicrowaveResetButton.PushAxis.Z; reset.puzzleScript = puzzle; reset.microwaveOvenScript = oven;
 
         // The paper comparison: a stack of papers on the desk opens the comparison, with evidence dropped from the inventory.
-        GameObject paperPile = Solid("Papers", "Paper", new Vector3(6.5f, 0.8f, 9), new Vector3(0.4f, 0.05f, 0.3f));
+        GameObject paperPile = Solid("PaperPile", "Paper", new Vector3(6.5f, 0.8f, 9), new Vector3(0.4f, 0.05f, 0.3f));
         paperPile.AddComponent<Outline>();
         paperPile.AddComponent<PaperInteract>();
         PaperManager papers = new GameObject("PaperManager").AddComponent<PaperManager>();
@@ -149,7 +144,7 @@ public static partial class Scenes
         papers.correctPaperIndexInStack = 1;
         Image paperPanel = UIImage("PaperPanel", canvas, 960, 450, 1400, 700);
         papers.paperUIPanel = paperPanel.gameObject;
-        papers.compareButton = Button("CompareButton", paperPanel.transform, 960, 170, null);
+        papers.compareButton = Button("PaperCompareButton", paperPanel.transform, 960, 170, null);
         papers.uiAudioSource = papers.gameObject.AddComponent<AudioSource>();
         papers.openSound = Clip("PaperOpen", 0.3f); papers.closeSound = Clip("PaperClose", 0.3f); papers.evidenceDropSound = Clip("EvidenceDrop", 0.3f);
         papers.compareSound = Clip("Compare", 0.3f); papers.pageFlipSound = Clip("PageFlip", 0.3f);
@@ -157,9 +152,9 @@ public static partial class Scenes
         PaperStack stack = papers.paperStackScript = stackButton.gameObject.AddComponent<PaperStack>();
         stackButton.onClick.AddListener(stack.CycleNextPaper);
         for (int i = 0; i < 3; i++) stack.papers.Add(UIImage("PaperPage" + (i + 1), stackButton.transform, 1250 + 10 * i, 480 - 10 * i, 380, 480).gameObject);
-        EvidenceSlot slot = UIImage("EvidenceSlot", paperPanel.transform, 600, 480, 320, 320).gameObject.AddComponent<EvidenceSlot>();
+        EvidenceSlot slot = UIImage("PaperEvidenceSlot", paperPanel.transform, 600, 480, 320, 320).gameObject.AddComponent<EvidenceSlot>();
         slot.paperManager = papers;
-        slot.bigDisplayImage = UIImage("EvidenceImage", slot.transform, 600, 480, 280, 280);
+        slot.bigDisplayImage = UIImage("PaperEvidenceImage", slot.transform, 600, 480, 280, 280);
         slot.bigDisplayImage.raycastTarget = false;
         slot.bigDisplayImage.gameObject.SetActive(false);
 
@@ -168,24 +163,29 @@ public static partial class Scenes
         poster.AddComponent<Outline>();
         poster.AddComponent<ObjectHighlighter>();
         poster.AddComponent<MonologueTrigger>().message = "An old poster of the city. Someone circled the harbour.";
-    }
 
-    /// <summary>A close-up view spot looking at a point.</summary>
-    static Transform View(string name, Vector3 position, Vector3 lookAt)
-    {
-        Transform t = new GameObject(name).transform;
-        t.position = position; t.rotation = Quaternion.LookRotation(lookAt - position);
-        return t;
-    }
+        // A vase that only gives a thought when clicked.
+        GameObject vase = Solid("KitchenVase", "Untagged", new Vector3(8.5f, 1, 5), new Vector3(0.2f, 0.4f, 0.2f));
+        vase.AddComponent<MonologueTrigger>().message = "Grandma's vase. Empty, except for dust.";
+        vase.AddComponent<InspectOnlyItem>();
 
-    /// <summary>An item lying in the room, tagged for PlayerInteract, that hands its data to the inventory (asset name = item name).</summary>
-    static GameObject Pickup(string name, Vector3 position, string item, string description)
-    {
-        InventoryItemData data = ScriptableObject.CreateInstance<InventoryItemData>();
-        data.name = item; data.itemName = item; data.icon = new Sprite(); data.description = description;
-        PickupItem pickup = Solid(name, "PickUp", position, new Vector3(0.25f, 0.05f, 0.25f)).AddComponent<PickupItem>();
-        pickup.itemData = data; pickup.pickupSound = Clip("Pickup", 0.5f);
-        pickup.gameObject.AddComponent<Outline>();
-        return pickup.gameObject;
+        // A close-up view spot looking at a point.
+        static Transform View(string name, Vector3 position, Vector3 lookAt)
+        {
+            Transform t = new GameObject(name).transform;
+            t.position = position; t.rotation = Quaternion.LookRotation(lookAt - position);
+            return t;
+        }
+
+        // An item lying in the room, tagged for PlayerInteract, that hands its data to the inventory (asset name = item name).
+        static GameObject Pickup(string name, Vector3 position, string item, string description)
+        {
+            InventoryItemData data = ScriptableObject.CreateInstance<InventoryItemData>();
+            data.name = item; data.itemName = item; data.icon = new Sprite(); data.description = description;
+            PickupItem pickup = Solid(name, "PickUp", position, new Vector3(0.25f, 0.05f, 0.25f)).AddComponent<PickupItem>();
+            pickup.itemData = data; pickup.pickupSound = Clip("Pickup", 0.5f);
+            pickup.gameObject.AddComponent<Outline>();
+            return pickup.gameObject;
+        }
     }
 }

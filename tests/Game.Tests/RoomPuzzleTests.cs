@@ -78,9 +78,11 @@ public class RoomPuzzleTests : PuzzleAreaTest
         Assert.Null(Find("CipherPanel"));
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
         Assert.False(PauseMenuManager.Instance.isPaused);
-        Engine.Click();
         Assert.Equal("thankyouforplaying", PlayerPrefs.GetString("CipherSavedText"));
-        Assert.Equal("T H A N K    Y O U    F O R    P L A Y I N G ", shown.text);
+        ToRoom();   // a new visit to the room
+        Program.Walk(Find("CipherNote"));
+        Engine.Click();
+        Assert.Equal("T H A N K    Y O U    F O R    P L A Y I N G ", Find("CipherText").GetComponent<TextMeshProUGUI>().text);
     }
 
     [Fact]
@@ -192,11 +194,11 @@ public class RoomPuzzleTests : PuzzleAreaTest
         Assert.True(Says("Half a receipt. The other half is missing."));
 
         Select("Důležitý Dopis");
-        Click("CombineButton");
+        Click("ReceiptCombineButton");
         Assert.True(Says(note.wrongItemText));
         Assert.Null(Find("ReceiptComplete"));
         Select("Uctenka_Cast_2");
-        Click("CombineButton");
+        Click("ReceiptCombineButton");
         Assert.NotNull(Find("ReceiptComplete"));
         Assert.NotNull(Find("ReceiptSecondHalf"));
         Assert.False(InventoryManager.Instance.HasItem("Uctenka_Cast_2"));
@@ -216,18 +218,19 @@ public class RoomPuzzleTests : PuzzleAreaTest
     {
         TakeLockItems();
         Key(KeyCode.Escape);
-        Program.Walk(Find("Papers"));
+        Program.Walk(Find("PaperPile"));
         Engine.Click();
         Assert.NotNull(Find("PaperPanel"));
         Assert.Equal(CursorLockMode.None, Cursor.lockState);
-        void Drop(string item) { Key(KeyCode.I); Engine.Run(0.3f); Click(item); Click("UseButton"); Click("EvidenceSlot"); }
-        void Compare(string line) { Click("CompareButton"); Assert.True(Says(line)); }
+        void Drop(string item) { Key(KeyCode.I); Engine.Run(0.3f); Click(item); Click("UseButton"); Click("PaperEvidenceSlot"); }
+        void Compare(string line) { Click("PaperCompareButton"); Assert.True(Says(line)); }
 
         Compare("I need to find some evidence first.");
         Drop("Pizza");
         Compare("No, that doesn't fit the evidence.");
+        Sprite letter = Find("Důležitý Dopis").GetComponent<InventoryItemUI>().GetItemData().icon;
         Drop("Důležitý Dopis");
-        Assert.NotNull(Find("EvidenceImage"));
+        Assert.Same(letter, Find("PaperEvidenceImage").GetComponent<Image>().sprite);
         Assert.Null(Find("Důležitý Dopis"));
         Compare("No, that doesn't fit the evidence.");   // the wrong paper on top
         Click("PaperStack");
