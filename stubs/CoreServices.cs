@@ -71,7 +71,8 @@ namespace UnityEngine
 
         internal static void Press(KeyCode k) { s_pendingDown.Add(k); s_autoRelease.Add(k); }
         internal static void Hold(KeyCode k) { s_pendingDown.Add(k); s_autoRelease.Remove(k); }
-        internal static void Release(KeyCode k) => s_pendingUp.Add(k);
+        // A key held and let go before the next frame is pressed for that frame, as a tap is.
+        internal static void Release(KeyCode k) { if (s_pendingDown.Contains(k) && !s_held.Contains(k)) s_autoRelease.Add(k); else s_pendingUp.Add(k); }
 
         internal static void BeginFrame()
         {
@@ -85,6 +86,7 @@ namespace UnityEngine
             // As in Unity, a locked cursor stays at the screen's centre (the movement only turns the view), and is there when freed.
             s_mousePosition = Cursor.lockState == CursorLockMode.Locked ? new Vector2(Screen.width / 2f, Screen.height / 2f) : s_mousePosition + s_delta;
             EngineTypedText = s_pendingText; s_pendingText = "";
+            if (s_down.Contains(KeyCode.Backspace)) EngineTypedText += "\b";   // as Input.inputString gets it
         }
         internal static void EndFrame() { s_down.Clear(); s_up.Clear(); s_delta = Vector2.zero; EngineTypedText = ""; }
         internal static void Reset()
