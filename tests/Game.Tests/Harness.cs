@@ -1,12 +1,10 @@
 using System;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>Each test starts from a fresh engine stand-in; helpers build the plain objects a scene would hold.</summary>
+/// <summary>Each test starts from a fresh engine stand-in and plays the start's scenes with the player's hands.</summary>
 public abstract class GameTest : IDisposable
 {
     protected GameTest() => Fresh();
@@ -50,43 +48,5 @@ public abstract class GameTest : IDisposable
         Assert.True(Engine.RunUntil(() => Find("StandUpButton") != null && Find("StandUpGroup").GetComponent<CanvasGroup>().alpha == 1f, 60));
         Click("StandUpButton");
         Assert.True(Engine.RunUntil(() => !PauseMenuManager.Instance.isIntroRunning, 30));
-    }
-
-    protected static T Add<T>(string name, Transform parent = null) where T : Component
-    {
-        var go = new GameObject(name);
-        if (parent != null) go.transform.SetParent(parent, false);
-        return go.AddComponent<T>();
-    }
-
-    /// <summary>A screen-space canvas with an event system, as the scenes have.</summary>
-    protected static Transform Canvas()
-    {
-        new GameObject("EventSystem").AddComponent<EventSystem>();
-        var canvas = new GameObject("Canvas", typeof(RectTransform));
-        canvas.AddComponent<Canvas>();
-        canvas.transform.position = new Vector3(960, 540, 0);
-        return canvas.transform;
-    }
-
-    /// <summary>A UI button at a screen point under the canvas.</summary>
-    protected static Button UIButton(string name, Transform canvas, float x, float y, Action onClick = null)
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(canvas, false);
-        go.AddComponent<Image>();
-        go.transform.position = new Vector3(x, y, 0);
-        var b = go.AddComponent<Button>();
-        if (onClick != null) b.onClick.AddListener(() => onClick());
-        return b;
-    }
-
-    protected static TMPro.TextMeshProUGUI UIText(string name, Transform canvas)
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(canvas, false);
-        var t = go.AddComponent<TMPro.TextMeshProUGUI>();
-        t.raycastTarget = false;
-        return t;
     }
 }
