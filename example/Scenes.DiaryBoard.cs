@@ -78,9 +78,9 @@ public static partial class Scenes
         Solid("DiaryDesk", "Untagged", new Vector3(5.5f, 0.4f, -3.2f), new Vector3(1.6f, 0.8f, 0.8f));
         Solid("Diary", "Diary", new Vector3(5.2f, 0.84f, -3.2f), new Vector3(0.25f, 0.08f, 0.35f)).AddComponent<DiaryInteraction>().diaryManager = dm;
         Solid("DiaryShelf", "Untagged", new Vector3(7.8f, 0.5f, -3.5f), new Vector3(1.6f, 1f, 0.5f));
-        SuspectPhoto("PhotoBob", "photo_bob", "Bob Novak, the landlord, in front of the house.", new Vector3(5.9f, 0.82f, -3.3f));
-        SuspectPhoto("PhotoCyril", "photo_cyril", "Cyril Marek. Torn off a pinboard.", new Vector3(7.4f, 1.02f, -3.5f));
-        SuspectPhoto("PhotoLena", "photo_lena", "A cat on a windowsill. 'Lena' on the back.", new Vector3(8.2f, 1.02f, -3.5f));
+        Pickup("PhotoBob", new Vector3(5.9f, 0.82f, -3.3f), PhotoSize, "photo_bob", "Bob Novak, the landlord, in front of the house.");
+        Pickup("PhotoCyril", new Vector3(7.4f, 1.02f, -3.5f), PhotoSize, "photo_cyril", "Cyril Marek. Torn off a pinboard.");
+        Pickup("PhotoLena", new Vector3(8.2f, 1.02f, -3.5f), PhotoSize, "photo_lena", "A cat on a windowsill. 'Lena' on the back.");
 
         // The evidence board on the east wall, seen from a spot in front of it.
         GameObject boardObj = Solid("EvidenceBoard", "Nastenka", new Vector3(8.95f, 1.6f, 0), new Vector3(0.1f, 1.2f, 2f));
@@ -150,14 +150,8 @@ public static partial class Scenes
         return page.gameObject;
     }
 
-    /// <summary>A photo lying in the room, picked up into the inventory under its item name.</summary>
-    static void SuspectPhoto(string name, string item, string description, Vector3 position)
-    {
-        InventoryItemData data = ScriptableObject.CreateInstance<InventoryItemData>();
-        data.name = item; data.itemName = item; data.description = description; data.icon = new Sprite();
-        PickupItem pickup = Solid(name, "PickUp", position, new Vector3(0.2f, 0.04f, 0.25f)).AddComponent<PickupItem>();
-        pickup.itemData = data; pickup.pickupSound = Clip("Pickup", 0.5f);
-    }
+    /// <summary>The size of a photo lying in the room.</summary>
+    static readonly Vector3 PhotoSize = new Vector3(0.2f, 0.04f, 0.25f);
 
     static Transform BoardSpot(string name, Vector3 position)
     {

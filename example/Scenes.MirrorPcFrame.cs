@@ -17,11 +17,9 @@ public static partial class Scenes
         static Vector3 At(Camera cam, float x, float y, float depth) => cam.ScreenToWorldPoint(new Vector3(x, y, depth));
 
         // ---------- the mirror on the west wall, its shards' room models and the last shard on the floor ----------
-        InventoryItemData shardData = ScriptableObject.CreateInstance<InventoryItemData>();
-        shardData.name = "Strep_Zrcadla"; shardData.itemName = "Strep_Zrcadla"; shardData.icon = new Sprite();
-        shardData.description = "A sharp piece of mirror glass.";
-        PickupItem shard = Solid("MirrorShard", "PickUp", new Vector3(-7.5f, 0.05f, 3.6f), new Vector3(0.3f, 0.1f, 0.3f)).AddComponent<PickupItem>();
-        shard.itemData = shardData; shard.pickupSound = Clip("ShardPickup", 0.5f);
+        PickupItem shard = Pickup("MirrorShard", new Vector3(-7.5f, 0.05f, 3.6f), new Vector3(0.3f, 0.1f, 0.3f), "Strep_Zrcadla", "A sharp piece of mirror glass.");
+        shard.pickupSound = Clip("ShardPickup", 0.5f);
+        InventoryItemData shardData = shard.itemData;
 
         GameObject mirrorObj = Solid("Mirror", "Mirror", new Vector3(-8.9f, 1.6f, 2.5f), new Vector3(0.05f, 1.2f, 0.8f));
         MirrorInspectTrigger mirror = mirrorObj.AddComponent<MirrorInspectTrigger>();

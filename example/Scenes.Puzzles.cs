@@ -43,8 +43,8 @@ public static partial class Scenes
         lockScript.doorTransform = door.transform;
         lockScript.itemsInside = new List<GameObject>
         {
-            Pickup("ImportantLetter", new Vector3(-6.25f, 0.8f, 9.2f), "Důležitý Dopis", "A letter: \"Stop digging, or you will regret it.\" No name under it."),
-            Pickup("FrozenPizza", new Vector3(-6, 1.1f, 9.2f), "Pizza", "A frozen pizza. Who keeps pizza in a locked cabinet?"),
+            Item("ImportantLetter", new Vector3(-6.25f, 0.8f, 9.2f), "Důležitý Dopis", "A letter: \"Stop digging, or you will regret it.\" No name under it."),
+            Item("FrozenPizza", new Vector3(-6, 1.1f, 9.2f), "Pizza", "A frozen pizza. Who keeps pizza in a locked cabinet?"),
         };
         Vector3 dialsAt = new Vector3(-5.68f, 1, 8.94f);
         Transform dials = WorldCanvas("LockDials", dialsAt, Quaternion.LookRotation(dialsAt - lockViewSpot), 260, 400);
@@ -117,7 +117,7 @@ public static partial class Scenes
         oven.rawPizzaModel = new GameObject("MicrowaveRawPizza");
         oven.cookedPizzaModel = new GameObject("MicrowaveCookedPizza");
         oven.rawPizzaModel.transform.position = oven.cookedPizzaModel.transform.position = new Vector3(3.35f, 0.87f, 9.2f);
-        oven.receiptInteractable = Pickup("ReceiptPart", new Vector3(3.35f, 0.88f, 9.1f), "Uctenka_Cast_2", "The other half of a receipt, warm from the microwave.");
+        oven.receiptInteractable = Item("ReceiptPart", new Vector3(3.35f, 0.88f, 9.1f), "Uctenka_Cast_2", "The other half of a receipt, warm from the microwave.");
         oven.interiorLight = new GameObject("MicrowaveLight").AddComponent<Light>();
         oven.interiorLight.transform.position = new Vector3(3.35f, 1.2f, 9.2f);
         Vector3 panelAt = new Vector3(3.74f, 1.08f, 8.89f);
@@ -169,23 +169,20 @@ public static partial class Scenes
         vase.AddComponent<MonologueTrigger>().message = "Grandma's vase. Empty, except for dust.";
         vase.AddComponent<InspectOnlyItem>();
 
+        // An item that lies in the area, outlined while aimed at.
+        static GameObject Item(string name, Vector3 position, string item, string description)
+        {
+            PickupItem pickup = Pickup(name, position, new Vector3(0.25f, 0.05f, 0.25f), item, description);
+            pickup.gameObject.AddComponent<Outline>();
+            return pickup.gameObject;
+        }
+
         // A close-up view spot looking at a point.
         static Transform View(string name, Vector3 position, Vector3 lookAt)
         {
             Transform t = new GameObject(name).transform;
             t.position = position; t.rotation = Quaternion.LookRotation(lookAt - position);
             return t;
-        }
-
-        // An item lying in the room, tagged for PlayerInteract, that hands its data to the inventory (asset name = item name).
-        static GameObject Pickup(string name, Vector3 position, string item, string description)
-        {
-            InventoryItemData data = ScriptableObject.CreateInstance<InventoryItemData>();
-            data.name = item; data.itemName = item; data.icon = new Sprite(); data.description = description;
-            PickupItem pickup = Solid(name, "PickUp", position, new Vector3(0.25f, 0.05f, 0.25f)).AddComponent<PickupItem>();
-            pickup.itemData = data; pickup.pickupSound = Clip("Pickup", 0.5f);
-            pickup.gameObject.AddComponent<Outline>();
-            return pickup.gameObject;
         }
     }
 }

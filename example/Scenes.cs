@@ -121,11 +121,7 @@ public static partial class Scenes
         tv.tvLight.transform.SetParent(tvObj.transform, false); tv.tvLight.transform.localPosition = new Vector3(0, 0, 0.5f);
         tv.tvLight.intensity = 1.5f;
 
-        InventoryItemData keyData = ScriptableObject.CreateInstance<InventoryItemData>();
-        keyData.name = "Klic_WC"; keyData.itemName = "Klic_WC"; keyData.icon = new Sprite();
-        keyData.description = "A small key with a tag: WC.";
-        PickupItem key = Solid("Key", "PickUp", new Vector3(-1.5f, 1f, 1f), new Vector3(0.3f, 0.3f, 0.3f)).AddComponent<PickupItem>();
-        key.itemData = keyData; key.pickupSound = Clip("Pickup", 0.5f);
+        Pickup("Key", new Vector3(-1.5f, 1f, 1f), new Vector3(0.3f, 0.3f, 0.3f), "Klic_WC", "A small key with a tag: WC.");
 
         DoorInteract door = Solid("ExitDoor", "Door", new Vector3(2.5f, 1, 1.5f), new Vector3(0.1f, 2.2f, 1.2f)).AddComponent<DoorInteract>();
         door.doorName = "Exit"; door.isExitDoor = true;
@@ -323,6 +319,16 @@ public static partial class Scenes
         go.transform.position = position;
         go.AddComponent<BoxCollider>().size = size;
         return go;
+    }
+
+    /// <summary>An item lying in the room, tagged for PlayerInteract, that hands its data to the inventory (asset name = item name).</summary>
+    static PickupItem Pickup(string name, Vector3 position, Vector3 size, string item, string description)
+    {
+        InventoryItemData data = ScriptableObject.CreateInstance<InventoryItemData>();
+        data.name = item; data.itemName = item; data.icon = new Sprite(); data.description = description;
+        PickupItem pickup = Solid(name, "PickUp", position, size).AddComponent<PickupItem>();
+        pickup.itemData = data; pickup.pickupSound = Clip("Pickup", 0.5f);
+        return pickup;
     }
 
     /// <summary>A canvas in the room, w x h pixels of a millimetre each, centred on position; it faces the viewer who looks along its forward, as Unity draws it.</summary>
