@@ -71,10 +71,13 @@ public static class Program
         foreach (Camera cam in Object.FindObjectsByType<Camera>(FindObjectsSortMode.None).Where(c => c.enabled && c != Camera.main))
         {
             Vector3 p = cam.WorldToScreenPoint(point);
-            if (p.z > 0 && p.x >= 0 && p.x <= Screen.width && p.y >= 0 && p.y <= Screen.height) return p;
+            if (InView(p)) return p;
         }
         return Camera.main.WorldToScreenPoint(point);
     }
+
+    /// <summary>True for a screen point (z the depth) in front of its camera and on the screen.</summary>
+    static bool InView(Vector3 p) => p.z > 0 && p.x >= 0 && p.x <= Screen.width && p.y >= 0 && p.y <= Screen.height;
 
     static KeyCode Key(string name) => Enum.Parse<KeyCode>(name, true);
 
@@ -168,8 +171,7 @@ public static class Program
     {
         if (rt.GetComponentInParent<Canvas>().renderMode == RenderMode.WorldSpace)
         {
-            Vector3 sp = Camera.main != null ? Camera.main.WorldToScreenPoint(rt.position) : Vector3.back;
-            return sp.z > 0 && sp.x >= 0 && sp.x <= Screen.width && sp.y >= 0 && sp.y <= Screen.height;
+            return Camera.main != null && InView(Camera.main.WorldToScreenPoint(rt.position));
         }
         Vector3 p = rt.position, s = rt.lossyScale;
         float w = rt.sizeDelta.x * s.x, h = rt.sizeDelta.y * s.y, x0 = p.x - rt.pivot.x * w, y0 = p.y - rt.pivot.y * h;
