@@ -153,10 +153,5 @@ public static partial class Scenes
     /// <summary>The size of a photo lying in the room.</summary>
     static readonly Vector3 PhotoSize = new Vector3(0.2f, 0.04f, 0.25f);
 
-    static Transform BoardSpot(string name, Vector3 position)
-    {
-        Transform t = new GameObject(name).transform;
-        t.position = position; t.rotation = Quaternion.Euler(0, 90, 0);   // facing the east wall
-        return t;
-    }
+    static Transform BoardSpot(string name, Vector3 position) => Spot(name, position, Quaternion.Euler(0, 90, 0));   // facing the east wall
 }

@@ -68,8 +68,7 @@ public static partial class Scenes
 
         // ---------- the PC on the west wall: its screen is a canvas in the room, seen from the chair ----------
         MonitorInteract monitor = Solid("Monitor", "Monitor", new Vector3(-8.6f, 1.2f, -1f), new Vector3(0.1f, 0.4f, 0.6f)).AddComponent<MonitorInteract>();
-        monitor.viewPosition = new GameObject("MonitorView").transform;
-        monitor.viewPosition.position = new Vector3(-8.05f, 1.2f, -1f); monitor.viewPosition.rotation = Quaternion.Euler(0, -90, 0);
+        monitor.viewPosition = Spot("MonitorView", new Vector3(-8.05f, 1.2f, -1f), Quaternion.Euler(0, -90, 0));
         monitor.playerCamera = room.cam; monitor.playerMovementScript = room.move; monitor.playerCameraScript = room.move;
         monitor.audioSource = monitor.gameObject.AddComponent<AudioSource>();
         monitor.sitDownSounds = new[] { Clip("ChairSit", 0.8f) }; monitor.leaveSounds = new[] { Clip("ChairLeave", 0.8f) };

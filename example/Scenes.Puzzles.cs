@@ -178,11 +178,6 @@ public static partial class Scenes
         }
 
         // A close-up view spot looking at a point.
-        static Transform View(string name, Vector3 position, Vector3 lookAt)
-        {
-            Transform t = new GameObject(name).transform;
-            t.position = position; t.rotation = Quaternion.LookRotation(lookAt - position);
-            return t;
-        }
+        static Transform View(string name, Vector3 position, Vector3 lookAt) => Spot(name, position, Quaternion.LookRotation(lookAt - position));
     }
 }

@@ -99,10 +99,8 @@ public static partial class Scenes
         move.walkSpeed = 2.5f; move.lookSpeed = 2f; move.lookXLimit = 85f;
         move.defaultFootsteps = new List<AudioClip> { Clip("Step", 0.3f) };
 
-        Transform sofaStart = new GameObject("SofaViewStart").transform;
-        sofaStart.position = new Vector3(0, 1.1f, -2f); sofaStart.rotation = Quaternion.Euler(5, 180, 0);
-        Transform sofaEnd = new GameObject("SofaViewEnd").transform;
-        sofaEnd.position = new Vector3(0, 1.1f, -2.6f); sofaEnd.rotation = Quaternion.Euler(8, 180, 0);
+        Transform sofaStart = Spot("SofaViewStart", new Vector3(0, 1.1f, -2f), Quaternion.Euler(5, 180, 0));
+        Transform sofaEnd = Spot("SofaViewEnd", new Vector3(0, 1.1f, -2.6f), Quaternion.Euler(8, 180, 0));
 
         GameObject tvObj = Solid("TV", "TV", new Vector3(0, 1, -4.5f), new Vector3(1.2f, 0.7f, 0.1f));
         tvObj.AddComponent<Outline>();
@@ -319,6 +317,14 @@ public static partial class Scenes
         go.transform.position = position;
         go.AddComponent<BoxCollider>().size = size;
         return go;
+    }
+
+    /// <summary>An empty spot in the room (a view or a camera's place), turned as given.</summary>
+    static Transform Spot(string name, Vector3 position, Quaternion rotation)
+    {
+        Transform t = new GameObject(name).transform;
+        t.position = position; t.rotation = rotation;
+        return t;
     }
 
     /// <summary>An item lying in the room, tagged for PlayerInteract, that hands its data to the inventory (asset name = item name).</summary>
