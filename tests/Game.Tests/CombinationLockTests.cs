@@ -44,7 +44,7 @@ public class CombinationLockTests : PuzzleAreaTest
     public void WrongCodeLeavesItShut()
     {
         Open("LockCabinet");
-        ClickOn("ImportantLetter");   // behind the shut door
+        ClickInRoom("ImportantLetter");   // behind the shut door
         Dial("1Up", "2Up", "2Up", "3Up", "3Up", "3Up", "3Up", "3Up");
         Dial("1Down", "1Down");   // 2 -> 1 -> wraps to 9
         Assert.Equal("936", Digits);

@@ -97,7 +97,7 @@ public class CorePlayTests : PuzzleAreaTest
         InventoryManager inv = InventoryManager.Instance;
         MonologueManager mono = MonologueManager.Instance;
         PickupItem letter = Find("ImportantLetter").GetComponent<PickupItem>();
-        ClickOn("ImportantLetter");
+        ClickInRoom("ImportantLetter");
         Assert.True(letter == null);
         Assert.Contains(AudioSource.clipsPlayedAtPoint, c => c.name == "Pickup");
         Assert.NotNull(Find("Důležitý Dopis"));
@@ -112,7 +112,7 @@ public class CorePlayTests : PuzzleAreaTest
         Engine.Run(0.5f);
         Assert.Equal(150f, inv.inventoryPanelRect.anchoredPosition.y, 1);
 
-        ClickOn("FrozenPizza");   // the second pickup gives no hint
+        ClickInRoom("FrozenPizza");   // the second pickup gives no hint
         Assert.True(inv.HasItem("Pizza"));
         Assert.True(Find("Pizza").transform.position.x > Find("Důležitý Dopis").transform.position.x);   // beside the first
         Engine.Run(0.2f);

@@ -13,9 +13,7 @@ public class DiaryBoardTests : GameTest
     static bool Said(string line) => Engine.RunUntil(() => Subtitle == line, 15);
 
     // ---- the player's hands ----
-    static void WalkAndClick(string name) { Program.Walk(Find(name)); Engine.Click(); }
-    static void ClickInRoom(string name) => Engine.ClickAt(Camera.main.WorldToScreenPoint(Find(name).transform.position));
-    static void ToBoard() { WalkAndClick("EvidenceBoard"); Engine.Run(0.6f); }
+    static void ToBoard() { Use("EvidenceBoard"); Engine.Run(0.6f); }
     static void ZoomOn(string name) { ClickInRoom(name); Engine.Run(0.8f); }
     static void Back() { Key(KeyCode.Escape); Engine.Run(0.6f); }
     static void Name(string text) { Click("SuspectNameField"); Engine.TypeText(text); Engine.Step(); Key(KeyCode.Return); }
@@ -27,7 +25,7 @@ public class DiaryBoardTests : GameTest
     /// <summary>Takes Cyril's photo from the shelf and pins it on the board, ending in its close-up.</summary>
     static void PinCyril()
     {
-        WalkAndClick("PhotoCyril");
+        Use("PhotoCyril");
         ToBoard(); ZoomOn("BoardPhotoPin");
         Key(KeyCode.I); Click("photo_cyril"); ClickInRoom("BoardPhotoPin"); Key(KeyCode.I);
     }
@@ -36,7 +34,7 @@ public class DiaryBoardTests : GameTest
     public void DiaryIsCollectedOpenedPagedAndClosed()
     {
         ToRoom();
-        WalkAndClick("Diary");
+        Use("Diary");
         Assert.Null(Find("Diary"));
         Assert.True(Diary.IsDiaryOpen());
         Assert.NotNull(Find("SuspectPage"));
@@ -61,7 +59,7 @@ public class DiaryBoardTests : GameTest
     {
         ToRoom();
         AchievementManager ach = AchievementManager.Instance;
-        WalkAndClick("Diary");
+        Use("Diary");
         Name("Nobody");
         Assert.Equal("", Shown.nameInputField.text);
         Assert.True(Said("This name doesn't match my clues..."));
@@ -87,7 +85,7 @@ public class DiaryBoardTests : GameTest
     public void PhotoSlotsTakeTheirPhotosAndTheEndingShowsTheTickedRows()
     {
         ToRoom();
-        WalkAndClick("Diary");
+        Use("Diary");
         Name("Anna Kova"); AddAndName("Bob Novak"); AddAndName("Cyril Marek"); AddAndName("Lena");
         Key(KeyCode.Tab);
         PinCyril();
@@ -109,7 +107,7 @@ public class DiaryBoardTests : GameTest
         Assert.Null(Find("BoardPhotoAnna"));
         Assert.False(AchievementManager.Instance.photosMatched);
         Key(KeyCode.Tab); Back(); Back();
-        WalkAndClick("PhotoBob");
+        Use("PhotoBob");
         Key(KeyCode.Tab); Click("DiaryNextButton");
         Key(KeyCode.I); Click("photo_bob"); Click("SuspectPhotoSlot");
         Assert.False(InventoryManager.Instance.HasItem("photo_bob"));
@@ -117,7 +115,7 @@ public class DiaryBoardTests : GameTest
         Assert.All(Diary.suspectDatabase.Where(s => s.isMainSuspect), s => Assert.True(s.clueImage.activeSelf));
 
         Key(KeyCode.I); Key(KeyCode.Escape);
-        WalkAndClick("Key");
+        Use("Key");
         Program.Walk(Find("ExitDoor"));
         Key(KeyCode.I); Engine.Run(0.5f); Click("Klic_WC"); Key(KeyCode.I);
         Engine.Click();
@@ -129,7 +127,7 @@ public class DiaryBoardTests : GameTest
     public void CipherLettersLockWhenRightAndComeBackOnLoad()
     {
         ToRoom();
-        WalkAndClick("Diary"); Click("DiaryTabCipher");
+        Use("Diary"); Click("DiaryTabCipher");
         TMP_InputField n = Find("N").GetComponent<TMP_InputField>();
         Click("N"); Engine.TypeText("x"); Engine.Step();
         Assert.Equal(Color.red, n.textComponent.color);
@@ -146,7 +144,7 @@ public class DiaryBoardTests : GameTest
         Key(KeyCode.Tab);
 
         ToRoom();
-        WalkAndClick("Diary"); Click("DiaryTabCipher");
+        Use("Diary"); Click("DiaryTabCipher");
         n = Find("N").GetComponent<TMP_InputField>();
         Assert.Equal("N", n.text);
         Assert.False(n.interactable);
@@ -157,7 +155,7 @@ public class DiaryBoardTests : GameTest
     public void SuspectMarksShowTheirCircle()
     {
         ToRoom();
-        WalkAndClick("Diary"); Name("Anna Kova");
+        Use("Diary"); Name("Anna Kova");
         SuspectStatus st = Shown.statusScript;
         Assert.True(st.suspectCircle.activeSelf && !st.innocentCircle.activeSelf);
         Click("MarkInnocentButton");
@@ -202,7 +200,7 @@ public class DiaryBoardTests : GameTest
         Assert.Same(Find("Head").transform, cam.transform.parent);
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
 
-        WalkAndClick("Diary"); Key(KeyCode.Tab);
+        Use("Diary"); Key(KeyCode.Tab);
         ToBoard(); ZoomOn("BoardPhotoAnna"); Click("TakePhotoButton");
         Assert.True(Diary.IsDiaryOpen());
         Assert.NotNull(Find("BoardPhotoAnnaGhost"));
@@ -215,7 +213,7 @@ public class DiaryBoardTests : GameTest
         Assert.True(TakeButton.interactable);
         Back(); Back();
 
-        WalkAndClick("PhotoLena");
+        Use("PhotoLena");
         ToBoard(); ZoomOn("BoardPhotoPin");
         Assert.False(TakeButton.interactable);
         Key(KeyCode.I); Click("photo_lena"); ClickInRoom("BoardPhotoPin");

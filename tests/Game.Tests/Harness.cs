@@ -25,6 +25,10 @@ public abstract class GameTest : IDisposable
     protected static GameObject Find(string name) => GameObject.Find(name);
     protected static void Click(string name) => Engine.ClickUI(Find(name));
     protected static void Key(KeyCode key) { Engine.PressKey(key); Engine.Step(); Engine.Step(); }
+    /// <summary>Walks up to an object in the room and clicks it with the crosshair.</summary>
+    protected static void Use(string name) { Program.Walk(Find(name)); Engine.Click(); }
+    /// <summary>Clicks an object in the room where the main camera shows it (the cursor free).</summary>
+    protected static void ClickInRoom(string name) => Engine.ClickAt(Camera.main.WorldToScreenPoint(Find(name).transform.position));
     protected static string Subtitle => Find("SubtitleText")?.GetComponent<TMPro.TextMeshProUGUI>().text;
 
     /// <summary>Runs the start with these input lines and its preferences in a file; returns what it printed.</summary>

@@ -8,7 +8,6 @@ using Xunit;
 /// <summary>The west of the start's room: the mirror, the PC and its gallery, the revelation, the falling frame and its wires.</summary>
 public class MirrorPcFrameTests : GameTest
 {
-    static void Use(string name) { Program.Walk(Find(name)); Engine.Click(); }
 
     static bool Says(string line, float seconds = 10f) => Engine.RunUntil(() => Subtitle == line, seconds);
 

@@ -13,11 +13,8 @@ public abstract class PuzzleAreaTest : GameTest
     protected static bool Says(string line) =>
         Engine.RunUntil(() => Subtitle == line, 20) && Engine.RunUntil(() => !MonologueManager.Instance.IsBusy(), 10);
 
-    /// <summary>Clicks where a named object in the room is on screen.</summary>
-    protected static void ClickOn(string name) => Engine.ClickAt(Camera.main.WorldToScreenPoint(Find(name).transform.position));
-
     /// <summary>Walks up to an object, clicks it and waits out the camera's move to a close-up.</summary>
-    protected static void Open(string name) { Program.Walk(Find(name)); Engine.Click(); Engine.Run(0.6f); }
+    protected static void Open(string name) { Use(name); Engine.Run(0.6f); }
 
     protected static void Dial(params string[] turns) { foreach (string t in turns) Click("LockDial" + t); }
 
@@ -27,8 +24,8 @@ public abstract class PuzzleAreaTest : GameTest
         Open("LockCabinet");
         Dial("1Up", "2Up", "2Up", "3Down", "3Down", "3Down");
         Engine.Run(0.6f);
-        ClickOn("ImportantLetter");
-        ClickOn("FrozenPizza");
+        ClickInRoom("ImportantLetter");
+        ClickInRoom("FrozenPizza");
     }
 
     /// <summary>Opens the inventory, selects an item and closes the inventory again.</summary>
@@ -43,9 +40,9 @@ public abstract class PuzzleAreaTest : GameTest
     {
         foreach (int t in MicrowaveSolution.Append(4)) Click("MicrowaveTile" + t);
         Select("Pizza");
-        ClickOn("MicrowaveSlot");
+        ClickInRoom("MicrowaveSlot");
         Assert.True(Engine.RunUntil(() => Find("ReceiptPart") != null && DoorAngle > 109, 20));
-        ClickOn("ReceiptPart");
+        ClickInRoom("ReceiptPart");
     }
 }
 
@@ -107,7 +104,7 @@ public class RoomPuzzleTests : PuzzleAreaTest
             Engine.ReleaseKey(KeyCode.Mouse0);
             Engine.Run(0.5f);
         }
-        ClickOn("PoisonedPizza");   // under the shut lid
+        ClickInRoom("PoisonedPizza");   // under the shut lid
         Engine.Run(0.5f);
         Assert.NotEqual(Find("PoisonedPizza").GetComponent<PoisonedPizza>().shockMonologue, Subtitle);
         DragUp(20);   // 100 degrees: falls shut
@@ -115,7 +112,7 @@ public class RoomPuzzleTests : PuzzleAreaTest
         DragUp(30);   // 150 degrees: stays open
         Assert.Equal(160f, lid.transform.localEulerAngles.y, 1);
 
-        ClickOn("PoisonedPizza");
+        ClickInRoom("PoisonedPizza");
         Assert.True(Says(Find("PoisonedPizza").GetComponent<PoisonedPizza>().shockMonologue));
 
         Key(KeyCode.Escape);
@@ -136,18 +133,18 @@ public class RoomPuzzleTests : PuzzleAreaTest
         MicrowaveOven oven = Find("Microwave").GetComponent<MicrowaveOven>();
         string Tiles() => string.Join(" ", puzzle.buttonTexts.Select(t => t.text == "" ? "_" : t.text));
         Assert.Equal("4 5 _ 1 2 3", Tiles());
-        ClickOn("MicrowaveDoor");
+        ClickInRoom("MicrowaveDoor");
         Assert.True(Says(Find("MicrowaveDoor").GetComponent<MicrowaveDoor>().lockedText));
         Select("Pizza");
-        ClickOn("MicrowaveSlot");
+        ClickInRoom("MicrowaveSlot");
         Assert.True(Says("The puzzle needs to be solved first before I can use the microwave."));
         Select("Důležitý Dopis");
-        ClickOn("MicrowaveSlot");
+        ClickInRoom("MicrowaveSlot");
         Assert.True(Says("Nah, I don't need this warm haha"));
 
         Click("MicrowaveTile4");
         Assert.Equal("4 5 1 _ 2 3", Tiles());
-        ClickOn("MicrowaveResetButton");
+        ClickInRoom("MicrowaveResetButton");
         Assert.Equal("4 5 _ 1 2 3", Tiles());
         foreach (int t in MicrowaveSolution) Click("MicrowaveTile" + t);
         Assert.Equal("1 2 _ 3 4 5", Tiles());
@@ -157,12 +154,12 @@ public class RoomPuzzleTests : PuzzleAreaTest
         Assert.Equal("1 2 3 _ 4 5", Tiles());
         Assert.Contains(oven.doorOpenSound, oven.sfxSource.playedOneShots);
         Engine.Run(0.5f);
-        ClickOn("MicrowaveResetButton");
+        ClickInRoom("MicrowaveResetButton");
         Assert.Equal("1 2 3 _ 4 5", Tiles());
         Assert.Equal(110f, DoorAngle, 1);
 
         Select("Pizza");
-        ClickOn("MicrowaveSlot");
+        ClickInRoom("MicrowaveSlot");
         Assert.False(InventoryManager.Instance.HasItem("Pizza"));
         Assert.True(oven.rawPizzaModel.activeSelf);
         Assert.True(Engine.RunUntil(() => oven.timerText.text == "00:10", 5f));
@@ -174,7 +171,7 @@ public class RoomPuzzleTests : PuzzleAreaTest
         Assert.NotNull(Find("ReceiptPart"));
         Engine.Run(2f);
         Assert.Equal(110f, DoorAngle, 1);
-        ClickOn("ReceiptPart");
+        ClickInRoom("ReceiptPart");
         Assert.True(InventoryManager.Instance.HasItem("Uctenka_Cast_2"));
     }
 
@@ -189,7 +186,7 @@ public class RoomPuzzleTests : PuzzleAreaTest
         Engine.Run(0.6f);
         Open("PizzaBox");
         ReadNote note = Find("ReceiptNote").GetComponent<ReadNote>();
-        ClickOn("ReceiptNote");
+        ClickInRoom("ReceiptNote");
         Assert.NotNull(Find("ReceiptPanel"));
         Assert.True(Says("Half a receipt. The other half is missing."));
 
