@@ -121,12 +121,13 @@ namespace UnityEngine
             set => m_localPosition = new Vector3(value.x, value.y, m_localPosition.z);
         }
 
-        internal bool EngineContainsScreenPoint(Vector2 p)
+        /// <summary>True when the screen point falls in this rect: on an overlay canvas directly, on a world-space canvas (worldCamera given) through that camera's ray.</summary>
+        internal bool EngineContainsScreenPoint(Vector2 p, Camera worldCamera)
         {
-            if (EngineInWorld(out Camera cam))
+            if (worldCamera != null)
             {
                 // The camera's ray through the point meets the element's plane inside its rect.
-                Ray ray = cam.ScreenPointToRay(p);
+                Ray ray = worldCamera.ScreenPointToRay(p);
                 Vector3 n = rotation * Vector3.forward;
                 float d = Vector3.Dot(ray.direction, n);
                 if (Mathf.Abs(d) < 1e-6f) return false;
@@ -148,7 +149,7 @@ namespace UnityEngine
             return new Vector2(pos.x + (0.5f - pivot.x) * sizeDelta.x * s.x, pos.y + (0.5f - pivot.y) * sizeDelta.y * s.y);
         }
         /// <summary>True when the element sits on a world-space canvas and a main camera looks at the room.</summary>
-        internal bool EngineInWorld(out Camera cam)
+        bool EngineInWorld(out Camera cam)
         {
             Canvas c = GetComponentInParent<Canvas>(true);
             cam = c != null && c.renderMode == RenderMode.WorldSpace ? Camera.main : null;

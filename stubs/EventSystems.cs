@@ -98,6 +98,7 @@ namespace UnityEngine.EventSystems
         {
             var hits = new List<RaycastResult>();
             List<Transform> order = GameObject.EngineDrawOrder();
+            Camera main = null;   // looked up once, for the first element on a world-space canvas
             for (int i = 0; i < order.Count; i++)
             {
                 Transform t = order[i];
@@ -110,7 +111,8 @@ namespace UnityEngine.EventSystems
                     Canvas canvas = g.GetComponentInParent<Canvas>();
                     if (canvas == null || !canvas.enabled) continue;
                     if (!CanvasGroup.EngineAllows(t, false)) continue;
-                    if (!rt.EngineContainsScreenPoint(point)) continue;
+                    Camera world = canvas.renderMode == RenderMode.WorldSpace ? main ?? (main = Camera.main) : null;
+                    if (!rt.EngineContainsScreenPoint(point, world)) continue;
                     hits.Add(new RaycastResult { gameObject = g.gameObject, depth = i, sortingOrder = canvas.sortingOrder });
                     break;
                 }
