@@ -108,7 +108,7 @@ public static partial class Scenes
         tv.videoPlayer = tvObj.AddComponent<VideoPlayer>();
         tv.videoPlayer.clip = new VideoClip(60); tv.videoPlayer.isLooping = true;
         tv.tvAudioSource = tvObj.AddComponent<AudioSource>();
-        tv.tvAudioSource.clip = Clip("TVNews", 20); tv.tvAudioSource.volume = 0.5f;
+        tv.tvAudioSource.clip = Clip("TVNews", 20); tv.tvAudioSource.volume = 0.5f; tv.tvAudioSource.loop = true;
         tv.muffledAudioClip = Clip("TVMuffled", 30);
         GameObject screen = new GameObject("Screen");
         screen.transform.SetParent(tvObj.transform, false);

@@ -22,6 +22,8 @@ public class TvGramophoneTests : GameTest
         Engine.Click();
         Assert.Same(video, screen.material);
         Assert.InRange(tv.tvAudioSource.time, 28f, 28.1f);      // 2 s before the end of the 30 s clip
+        Engine.Run(10);
+        Assert.True(tv.tvAudioSource.isPlaying && tv.GetComponent<VideoPlayer>().isPlaying);   // the sound loops on with the picture
     }
 
     [Fact]
