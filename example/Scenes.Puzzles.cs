@@ -63,6 +63,7 @@ public static partial class Scenes
         Image cipherPanel = UIImage("CipherPanel", canvas, 960, 500, 1200, 700);
         cipherNote.cipherNoteUI = cipherPanel.gameObject;
         Text("CipherCode", cipherPanel.transform, 960, 700, "WKDQN BRX IRU SODBLQJ");
+        cipherPanel.gameObject.SetActive(false);   // saved hidden, so the minigame wakes with its fields set
         CipherMinigame cipher = cipherPanel.gameObject.AddComponent<CipherMinigame>();
         cipher.visibleText = Text("CipherText", cipherPanel.transform, 960, 500, "");
         cipher.hiddenInput = Element<TMP_InputField>("CipherInput", cipherPanel.transform, 960, 300, 10, 10);

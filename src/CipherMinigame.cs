@@ -32,7 +32,7 @@ public class CipherMinigame : MonoBehaviour
 
     private bool isLoading = false;
 
-    void Start()
+    void Awake()
     {
         // Sets the number of typeable characters, which also caps the input. For example, "THANK
         // YOU FOR PLAYING" gives 18.

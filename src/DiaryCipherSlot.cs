@@ -79,7 +79,8 @@ public class DiaryCipherSlot : MonoBehaviour
 
     IEnumerator DelayedLock()
     {
-        inputField.text = correctLetter;
+        // Without notify, so a lowercase letter turned uppercase is not checked a second time.
+        inputField.SetTextWithoutNotify(correctLetter);
         inputField.textComponent.color = normalColor;
         yield return new WaitForEndOfFrame();
         inputField.interactable = false;

@@ -111,6 +111,8 @@ public class DiaryManager : MonoBehaviour
 
     void Start()
     {
+        if (uiAudioSource == null) uiAudioSource = GetComponent<AudioSource>();
+
         if (uiAudioSource != null && sfxMixerGroup != null)
             uiAudioSource.outputAudioMixerGroup = sfxMixerGroup;
 
@@ -129,8 +131,6 @@ public class DiaryManager : MonoBehaviour
         if (tabSaveButton != null) tabSaveButton.onClick.AddListener(() => GoToSection(saveSectionPage));
 
         if (addSuspectButton != null) addSuspectButton.onClick.AddListener(AddNewBlankPage);
-
-        if (uiAudioSource == null) uiAudioSource = GetComponent<AudioSource>();
 
         // Clue images start hidden and are shown only after the main-suspect photos are matched.
         foreach (var profile in suspectDatabase)

@@ -195,10 +195,10 @@ public class FrameInspector : MonoBehaviour
         {
             GameObject plate = plateTransform.gameObject;
             plate.transform.SetParent(null);
-            // The null-coalescing operator sees a missing component as real null here, since
-            // GetComponent returns null for a missing Rigidbody in a player build, so one is added
-            // when absent.
-            Rigidbody rb = plate.GetComponent<Rigidbody>() ?? plate.AddComponent<Rigidbody>();
+            // Unity's == sees a missing component as null in the editor too, where ?? would not,
+            // so one is added when absent.
+            Rigidbody rb = plate.GetComponent<Rigidbody>();
+            if (rb == null) rb = plate.AddComponent<Rigidbody>();
             rb.useGravity = true;
             // Pushes the plate along its own back direction as it detaches.
             rb.AddRelativeForce(Vector3.back * 3.0f, ForceMode.Impulse);

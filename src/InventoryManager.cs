@@ -78,6 +78,12 @@ public class InventoryManager : MonoBehaviour
             inventoryPanelRect = GetComponent<RectTransform>();
         inventoryPanelRect.anchoredPosition = new Vector2(inventoryPanelRect.anchoredPosition.x, hiddenPosY);
 
+        // Zajistíme, aby byla audioSource připravena
+        if (audioSource == null)
+        {
+            audioSource = GetComponent<AudioSource>();
+        }
+
         // Automaticky připojíme zvuky ke správnému kanálu v Mixéru
         if (audioSource != null && sfxMixerGroup != null)
         {
@@ -91,12 +97,6 @@ public class InventoryManager : MonoBehaviour
 
         if (globalExploreButton != null) globalExploreButton.onClick.AddListener(OnGlobalExploreClick);
         if (globalUseButton != null) globalUseButton.onClick.AddListener(OnGlobalUseClick);
-
-        // Zajistíme, aby byla audioSource připravena
-        if (audioSource == null)
-        {
-            audioSource = GetComponent<AudioSource>();
-        }
 
         if (notificationText != null) notificationText.alpha = 0f;
         UpdateButtonsState();
@@ -216,11 +216,11 @@ public class InventoryManager : MonoBehaviour
         yield return new WaitForSeconds(notificationDuration);
 
         // If the player opened the panel during the wait, it is left open and the notice text is
-        // left as ToggleInventory set it.
+        // left as ToggleInventory set it. A mouse peek keeps the panel at the peek until it ends.
         if (!isOpen)
         {
             if (notificationText != null) notificationText.alpha = 0f;
-            yield return StartCoroutine(AnimateToY(hiddenPosY));
+            if (!isMousePeeking) yield return StartCoroutine(AnimateToY(hiddenPosY));
         }
     }
 

@@ -148,6 +148,12 @@ public class MirrorShard : MonoBehaviour
         }
     }
 
+    // Closing the minigame mid-press means OnMouseUp never comes, so the hold is let go here.
+    void OnDisable()
+    {
+        isDraggingAnyShard = false;
+    }
+
     void OnMouseUp()
     {
         isDraggingAnyShard = false;

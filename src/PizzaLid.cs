@@ -26,6 +26,7 @@ public class PizzaLid : MonoBehaviour
     private bool isLockedOpen = false; 
     private Collider lidCollider;
     private bool hasPlayedSoundThisDrag = false;
+    private bool wasHovering = false;
 
     void Start()
     {
@@ -58,18 +59,27 @@ public class PizzaLid : MonoBehaviour
     void HandleInteraction()
     {
         Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+        bool isHovering = false;
         
         if (Physics.Raycast(ray, out RaycastHit hit))
         {
             if (hit.collider == lidCollider)
             {
-                if (!isDragging) Cursor.SetCursor(interactiveCursor, hotSpot, CursorMode.Auto);
+                isHovering = true;
+                if (!isDragging) { Cursor.SetCursor(interactiveCursor, hotSpot, CursorMode.Auto); wasHovering = true; }
                 if (Input.GetMouseButtonDown(0)) 
                 {
                     isDragging = true;
                     hasPlayedSoundThisDrag = false; 
                 }
             }
+        }
+
+        // Away from the lid and not dragging, the lid's cursor is given back once.
+        if (wasHovering && !isHovering && !isDragging)
+        {
+            Cursor.SetCursor(null, Vector2.zero, CursorMode.Auto);
+            wasHovering = false;
         }
 
         if (isDragging)

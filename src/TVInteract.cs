@@ -100,11 +100,12 @@ public class TVInteract : MonoBehaviour
         {
             try
             {
-                if (tvAudioSource.clip != null && tvAudioSource.clip.length > 0)
+                if (tvAudioSource.clip != null && tvAudioSource.clip == muffledAudioClip && tvAudioSource.clip.length > 0)
                 {
 
-                    // Playback starts startFromEndOffset before the end. Example: a 10 s clip with
-                    // 2.0 starts at 8 s. A clip shorter than the offset starts at 0.
+                    // The muffled clip starts startFromEndOffset before the end; the intro news plays
+                    // from its start. Example: a 10 s clip with 2.0 starts at 8 s. A clip shorter than
+                    // the offset starts at 0.
                     float newTime = Mathf.Max(0f, tvAudioSource.clip.length - startFromEndOffset);
 
 

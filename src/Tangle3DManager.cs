@@ -63,6 +63,7 @@ public class Tangle3DManager : MonoBehaviour
     public float maxPitch = 1.1f;
 
     private Transform selectedHole, draggingPoint;
+    private int fallingRopes = 0;
 
     private void Start()
     {
@@ -345,6 +346,7 @@ public class Tangle3DManager : MonoBehaviour
         // Removed before the fall animates, so the crossing checks and hole lookups ignore it, and
         // the count can reach zero below.
         ropes.Remove(target);
+        fallingRopes++;
 
         float duration = 0.8f;
         float elapsed = 0;
@@ -374,7 +376,8 @@ public class Tangle3DManager : MonoBehaviour
         Destroy(target.ropeObject);
 
         // The plate opens only after the last wire finishes falling.
-        if (ropes.Count == 0 && plateTransform != null)
+        fallingRopes--;
+        if (ropes.Count == 0 && fallingRopes == 0 && plateTransform != null)
         {
             StartCoroutine(OpenPlateCoroutine());
         }

@@ -57,6 +57,13 @@ namespace TMPro
             }
         }
 
+        /// <summary>As the text setter, but onValueChanged is not raised.</summary>
+        public void SetTextWithoutNotify(string value)
+        {
+            m_text = value ?? ""; m_caret = m_text.Length;
+            if (textComponent != null) textComponent.text = m_text;
+        }
+
         public int caretPosition
         {
             get => Mathf.Clamp(m_caret, 0, m_text.Length);

@@ -58,6 +58,11 @@ public class RoomPuzzleTests : PuzzleAreaTest
         Engine.TypeText("thank yx");
         Engine.Step();
         Assert.Equal("T H A N K    Y <color=#FF0000>X</color> _    _ _ _    _ _ _ _ _ _ _ ", shown.text);
+        ToRoom();   // a new visit: the saved letters come back on the first look, the wrong one marked
+        Program.Walk(Find("CipherNote"));
+        Engine.Click();
+        shown = Find("CipherText").GetComponent<TextMeshProUGUI>();
+        Assert.Equal("T H A N K    Y <color=#FF0000>X</color> _    _ _ _    _ _ _ _ _ _ _ ", shown.text);
         Key(KeyCode.I);   // the inventory stays shut while typing
         Assert.False(InventoryManager.Instance.IsInventoryOpen());
 

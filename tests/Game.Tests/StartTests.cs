@@ -108,6 +108,7 @@ public class StartTests : GameTest
         Assert.Equal(Find("SofaViewStart").transform.position, cam.transform.position);
         Assert.Equal(1f, Find("BlackScreen").GetComponent<CanvasGroup>().alpha);
         Assert.True(Find("TV").GetComponent<AudioSource>().isPlaying);
+        Assert.True(Find("TV").GetComponent<AudioSource>().time < 1f);   // the news from its start
         Assert.True(Engine.RunUntil(() => Find("IntroImage").GetComponent<CanvasGroup>().alpha == 1f, 5));
         Assert.True(Engine.RunUntil(() => Find("BlackScreenText").GetComponent<TextMeshProUGUI>().text == "Nobody else wanted this case.", 25));
         Assert.True(Engine.RunUntil(() => Subtitle == "The news again. Still no word about the missing man.", 10));
