@@ -65,8 +65,8 @@ public class PizzaLid : MonoBehaviour
         {
             if (hit.collider == lidCollider)
             {
-                isHovering = true;
-                if (!isDragging) { Cursor.SetCursor(interactiveCursor, hotSpot, CursorMode.Auto); wasHovering = true; }
+                isHovering = wasHovering = true;
+                if (!isDragging) Cursor.SetCursor(interactiveCursor, hotSpot, CursorMode.Auto);
                 if (Input.GetMouseButtonDown(0)) 
                 {
                     isDragging = true;

@@ -50,9 +50,7 @@ namespace TMPro
             {
                 value = value ?? "";
                 if (value == m_text) return;
-                m_text = value;
-                m_caret = value.Length;
-                if (textComponent != null) textComponent.text = value;
+                SetTextWithoutNotify(value);
                 onValueChanged.Invoke(value);
             }
         }
