@@ -213,7 +213,7 @@ public class IntroManager : MonoBehaviour
         Cursor.visible = false;
     }
 
-    // 3.4 NOVÁ ROUTINA: Pozvolné zesílení zvuku TV
+    // ROUTINA: Pozvolné zesílení zvuku TV
     IEnumerator AudioFadeInRoutine()
     {
         // 1. Počkáme zadanou dobu (např. 5 sekund) v tichu
@@ -260,7 +260,7 @@ public class IntroManager : MonoBehaviour
         }
     }
 
-    // 3.5 NOVÁ ROUTINA: Násilné vyhození ze TV, jakmile zvuk doběhne do konce
+    // ROUTINA: Násilné vyhození ze TV, jakmile zvuk doběhne do konce
     IEnumerator WaitForAudioAndSwap()
     {
         if (tvScript != null && tvScript.tvAudioSource != null && tvScript.tvAudioSource.clip != null)
@@ -338,27 +338,27 @@ public class IntroManager : MonoBehaviour
                 blackScreenText.text = text;
             }
 
-            float imgT = 0f;
-            while (imgT < 1f)
+            float textAlpha = 0f;
+            while (textAlpha < 1f)
             {
-                imgT = imgT + Time.deltaTime;
+                textAlpha = textAlpha + Time.deltaTime;
                 if (blackScreenText)
                 {
-                    blackScreenText.alpha = imgT;
+                    blackScreenText.alpha = textAlpha;
                 }
                 yield return null;
             }
 
             yield return new WaitForSeconds(textDisplayTime);
 
-            // imgT starts slightly above 1 here, so the fade-out can take a frame longer than the
+            // textAlpha starts slightly above 1 here, so the fade-out can take a frame longer than the
             // fade-in and may end with a small negative alpha.
-            while (imgT > 0f)
+            while (textAlpha > 0f)
             {
-                imgT = imgT - Time.deltaTime;
+                textAlpha = textAlpha - Time.deltaTime;
                 if (blackScreenText)
                 {
-                    blackScreenText.alpha = imgT;
+                    blackScreenText.alpha = textAlpha;
                 }
                 yield return null;
             }

@@ -90,7 +90,7 @@ public class MonologueManager : MonoBehaviour
         }
     }
 
-    // NOVÁ METODA pro klíčové interakce (přeruší vše a řekne novou zprávu)
+    // Metoda pro klíčové interakce (přeruší vše a řekne novou zprávu)
     public void OverrideMonologue(string text, bool isInstruction = false)
     {
         ClearAndHide();
