@@ -40,7 +40,7 @@ public class MagnifyingGlass : MonoBehaviour
         Vector2 currentMousePosition = Input.mousePosition;
 
         // Držíme lupu přesně v ruce
-        lupaUI.position = (Vector3)currentMousePosition;
+        lupaUI.position = currentMousePosition;
 
         // Fyzika
         float mouseDeltaX = currentMousePosition.x - lastMousePosition.x;

@@ -121,7 +121,7 @@ public class PlayerInteract : MonoBehaviour
         }
         else
         {
-            ManageHighlight(ref currentHighlighter, (ObjectHighlighter)null);
+            ManageHighlight(ref currentHighlighter, null);
             if (CrosshairController.Instance != null) CrosshairController.Instance.SetInteractIcon(true);
         }
 

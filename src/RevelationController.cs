@@ -47,7 +47,7 @@ public class RevelationController : MonoBehaviour
     private float originalFOV;
     private float[] originalBgVolumes;
     private float originalDramaticVolume;
-    private UnityEngine.Rendering.Universal.Vignette ppVignette;
+    private Vignette ppVignette;
 
     void Start()
     {
