@@ -123,7 +123,7 @@ public class DemoEndManager : MonoBehaviour
         // 1. Ztmavení na černou
         float timer = 0f;
         // The alpha rises linearly over fadeDuration, e.g. 1 s into a 2 s fade gives 0.5. It can
-        // overshoot 1 on the last frame, so line 116 pins it to black.
+        // overshoot 1 on the last frame, so the line after the loop pins it to black.
         while (timer < fadeDuration)
         {
             timer += Time.deltaTime;
