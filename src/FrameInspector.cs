@@ -154,8 +154,8 @@ public class FrameInspector : MonoBehaviour
 
         if (showingBack)
         {
-            Tangle3DManager taggle = Object.FindFirstObjectByType<Tangle3DManager>();
-            if (taggle != null) taggle.TriggerInitialMonologue();
+            Tangle3DManager tangle = Object.FindFirstObjectByType<Tangle3DManager>();
+            if (tangle != null) tangle.TriggerInitialMonologue();
         }
 
         isRotating = false;

@@ -65,10 +65,9 @@ public class ItemSlot : MonoBehaviour
         // Porovnání bez ohledu na velikost písmen a okrajové mezery.
         if (itemInCursor.name.Trim().ToLower() == requiredItemName.Trim().ToLower())
         {
-            InventoryItemData itemData = itemInCursor;
-            if (slotImage != null && itemData != null)
+            if (slotImage != null && itemInCursor != null)
             {
-                slotImage.sprite = itemData.icon;
+                slotImage.sprite = itemInCursor.icon;
                 slotImage.color = Color.white;
                 slotImage.preserveAspect = true;
                 var shadows = slotImage.GetComponents<Shadow>();
@@ -79,7 +78,7 @@ public class ItemSlot : MonoBehaviour
             }
             var parentPage = GetComponentInParent<SuspectPageUI>();
             if (parentPage != null) parentPage.OnPhotoSuccessfullyPlaced();
-            InventoryManager.Instance.RemoveItem(itemData.name);
+            InventoryManager.Instance.RemoveItem(itemInCursor.name);
             InventoryManager.Instance.ClearSelectedItem();
             onItemPlaced?.Invoke();
         }

@@ -82,14 +82,14 @@ public class MicrowaveDoor : MonoBehaviour
         }
     }
 
-    private IEnumerator AnimateDoor(float targetYAngle)
+    private IEnumerator AnimateDoor(float targetZAngle)
     {
         isAnimating = true;
 
         Quaternion startRot = transform.localRotation;
         // The target is relative to the rotation captured in Start, so 0 always means fully
         // closed.
-        Quaternion endRot = closedRotation * Quaternion.Euler(0f, 0f, targetYAngle);
+        Quaternion endRot = closedRotation * Quaternion.Euler(0f, 0f, targetZAngle);
 
         float t = 0f;
         while (t < 1f)
@@ -104,7 +104,7 @@ public class MicrowaveDoor : MonoBehaviour
 
         transform.localRotation = endRot;
         // Open is any non-zero target angle.
-        isOpen = (targetYAngle != 0f);
+        isOpen = (targetZAngle != 0f);
         isAnimating = false;
     }
 }
