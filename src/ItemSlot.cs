@@ -65,7 +65,7 @@ public class ItemSlot : MonoBehaviour
         // Porovnání bez ohledu na velikost písmen a okrajové mezery.
         if (itemInCursor.name.Trim().ToLower() == requiredItemName.Trim().ToLower())
         {
-            if (slotImage != null && itemInCursor != null)
+            if (slotImage != null)
             {
                 slotImage.sprite = itemInCursor.icon;
                 slotImage.color = Color.white;
